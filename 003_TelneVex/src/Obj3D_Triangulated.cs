@@ -1,0 +1,18 @@
+namespace TelneVex
+{
+  /// <summary>
+  /// Obj3D_Triangulated.
+  /// </summary>
+  public abstract class Obj3D_Triangulated : Obj3D
+  {
+    /// <summary>
+    /// ToString
+    /// </summary>
+    /// <returns></returns>
+    public override string ToString()
+    {
+      // GetNbTriangles is supplied by the subclass.
+      return base.ToString() + ", NbTriangles: " + GetNbTriangles();
+    }
+  }
+}

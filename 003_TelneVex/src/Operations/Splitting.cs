@@ -1,0 +1,88 @@
+using BRepBuilderAPI = OCC.BRepBuilderAPI;
+using BRep = OCC.BRep;
+using TopoDS = OCC.TopoDS;
+using Geom = OCC.Geom;
+using GeomConvert = OCC.GeomConvert;
+using GeomAdaptor = OCC.GeomAdaptor;
+using Adaptor3d = OCC.Adaptor3d;
+using GeomAbs = OCC.GeomAbs;
+using TopAbs = OCC.TopAbs;
+using gp = OCC.gp;
+using Standard = OCC.Standard;
+
+namespace TelneVex.Operations
+{
+	/// <summary>
+	/// Cuts a B-spline face into two faces at a normalised parameter and sews them into a shell.
+	/// </summary>
+	public class Splitting
+	{
+		public Obj3D_Shell SplitBSplineSurface(Obj3D_Face face, double splitAt, bool uSplit)
+		{
+			TopoDS.TopoDS_Shell shell = Splitting.SplitBSplineSurface(face.TopoDS_Face, splitAt, uSplit);
+			return new Obj3D_Shell() { Shape = shell };
+		}
+
+		/// <summary>
+		/// Returns null for non-B-spline faces, for splitAt outside the open interval (0, 1), when
+		/// a face cannot be built, or when sewing does not yield a shell.
+		/// </summary>
+		internal static TopoDS.TopoDS_Shell SplitBSplineSurface(TopoDS.TopoDS_Face face, double splitAt, bool uSplit)
+		{
+			TopoDS.TopoDS_Shell outResult = null;
+			Geom.Geom_Surface surface = BRep.BRep_Tool.Surface(face);
+			if (new GeomAdaptor.GeomAdaptor_Surface(surface).GetSurfaceType() == GeomAbs.GeomAbs_SurfaceType.GeomAbs_BSplineSurface)
+			{
+				Geom.Geom_BSplineSurface[] bsplineSurfaces = Splitting.SplitBSplineSurface(GeomConvert.GeomConvert.SurfaceToBSplineSurface(surface), splitAt, uSplit);
+				if (bsplineSurfaces == null)
+				{
+					return null;
+				}
+				TopoDS.TopoDS_Face[] faces = new TopoDS.TopoDS_Face[2];
+				for (int i = 0; i < 2; i++)
+				{
+					// Each half gets its own face with 1e-05 tolerance; if either fails the whole
+					// split fails.
+					BRepBuilderAPI.BRepBuilderAPI_MakeFace ms = new BRepBuilderAPI.BRepBuilderAPI_MakeFace(bsplineSurfaces[i], 1e-05);
+					if (ms.IsDone())
+					{
+						faces[i] = TopoDS.TopoDS.ToFace(ms.Shape());
+					}
+					else
+					{
+						return null;
+					}
+				}
+				Sewing sewing = new Sewing();
+				sewing.Add(faces[0]);
+				sewing.Add(faces[1]);
+				Obj3D sewingResult = sewing.Perform();
+				// Sewing may return another shape type, for example separate faces when the halves
+				// do not join; only a shell is accepted.
+				if ((sewingResult != null) && !sewingResult.Shape.IsNull() && sewingResult.Shape.ShapeType() == TopAbs.TopAbs_ShapeEnum.TopAbs_SHELL)
+				{
+					outResult = TopoDS.TopoDS.ToShell(sewingResult.Shape);
+				}
+			}
+			return outResult;
+		}
+
+		/// <summary>
+		/// splitAt is passed straight through as the parameter bound, e.g. 0.3 gives the ranges
+		/// 0..0.3 and 0.3..1; 0 and 1 themselves are rejected to avoid an empty half.
+		/// </summary>
+		internal static Geom.Geom_BSplineSurface[] SplitBSplineSurface(Geom.Geom_BSplineSurface surface, double splitAt, bool uSplit)
+		{
+			Geom.Geom_BSplineSurface[] result = null;
+			if ((splitAt > 0) && (splitAt < 1))
+			{
+				result = new Geom.Geom_BSplineSurface[]
+				{
+					GeomConvert.GeomConvert.SplitBSplineSurface(surface, 0, splitAt, uSplit, gp.gp.Resolution()),
+					GeomConvert.GeomConvert.SplitBSplineSurface(surface, splitAt, 1, uSplit, gp.gp.Resolution()),
+				};
+			}
+			return result;
+		}
+	}
+}
