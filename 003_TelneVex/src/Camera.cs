@@ -1,4 +1,3 @@
-using OCCC;
 using Graphic3d;
 
 namespace TelneVex

@@ -1,4 +1,3 @@
-using OCC;
 
 namespace TelneVex
 {

@@ -3,9 +3,9 @@ namespace TelneVex
     using System;
     using System.Linq;
 
-    class MathFunctions
+    static class MathFunctions
     {
-        public static bool IsValidDouble(double d)
+        public static bool IsValidDouble(this double d)
         {
             return !(double.IsNaN(d) || double.IsInfinity(d));
         }

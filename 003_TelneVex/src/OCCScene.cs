@@ -1,5 +1,4 @@
 using Graphic3d;
-using OCCC;
 using Quantity;
 using System;
 

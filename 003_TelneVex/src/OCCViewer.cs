@@ -163,11 +163,11 @@ namespace TelneVex
         {
             get
             {
-                return view.ShadingModel();
+                return (ShadingModel)view.ShadingModel();
             }
             set
             {
-                view.SetShadingModel(value); 
+                view.SetShadingModel((Graphic3d_TypeOfShadingModel)value); 
             }
         }
 

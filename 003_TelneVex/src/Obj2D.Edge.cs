@@ -5,7 +5,6 @@ using Geom;
 using Geom2d;
 using Geom2dAPI;
 using Geom2dConvert;
-using Geom2dGcc;
 using gp;
 using LogThis;
 
@@ -167,7 +166,7 @@ namespace TelneVex
             {
                 Geom2d_Curve curveThis = null;
                 Geom2d_Curve curveOther = null;
-                intersector.Segment(i,curveThis,curveOther);
+                intersector.Segment(i, ref curveThis, ref curveOther);
                 
                 Obj2D_Edge thisSegment = new Obj2D_Edge();
                 Obj2D_Edge otherSegment = new Obj2D_Edge();

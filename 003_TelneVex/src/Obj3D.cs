@@ -5,7 +5,6 @@ using AIS;
 using BRep;
 using BRepBuilderAPI;
 using BRepTools;
-using TelneVex.Enums;
 using TelneVex.Operations;
 using GeomAbs;
 using Graphic3d;
@@ -133,6 +132,12 @@ namespace TelneVex
 
             if (this is INonTriangulated)
                 SetDisplayMode(DisplayMode.Wireframe, false);
+        }
+
+        public Obj3D(string name, string shortName)
+            : this()
+        {
+            SetName(name, shortName, name);
         }
 
         public void Remove(bool recursive, bool queue)
@@ -284,7 +289,7 @@ namespace TelneVex
                         Graphic3d_AspectFillArea3d shadingAspect = AisObject.Attributes().ShadingAspect().Aspect();
                         if (objectManager.ShowTriangulations)
                         {
-                            shadingAspect.SetEdgeColor(new Quantity_Color(Quantity_NameOfColor.chartreuse));
+                            shadingAspect.SetEdgeColor(new Quantity_Color(Quantity_NameOfColor.Quantity_NOC_CHARTREUSE));
                             shadingAspect.SetEdgeOn();
                         }
                         else
@@ -365,7 +370,7 @@ namespace TelneVex
                 Orientation result = Orientation.EXTERNAL;
                 TopoDS_Shape sh = Shape;
                 if (sh.NotNull())
-                    result = sh.Orientation();
+                    result = (Orientation)sh.Orientation();
 
                 return result;
             }
@@ -373,7 +378,7 @@ namespace TelneVex
             {
                 TopoDS_Shape sh = Shape;
                 if (sh.NotNull() && value != Orientation.UNDEFINED)
-                    sh.Orientation(value);
+                    sh.Orientation((TopAbs_Orientation)value);
             }
         }
 
@@ -647,7 +652,7 @@ namespace TelneVex
         #region Geometry: TransformPersistence
         protected Graphic3d_TransformPers TransformPersistence { get; private set; }
 
-        internal void SetTransformPersistence(Graphic3d_TransformPers transformPers, bool recursive)
+        internal void SetTransformPersistence(Graphic3d_TransformPers transformPers, bool recursive = true)
         {
             TreeExecuteSet<Obj3D>(o => ((Obj3D)o).SetTransformPersistenceOfThis(transformPers), true, recursive);
         }
@@ -765,7 +770,7 @@ namespace TelneVex
             if (this is INonTriangulated || AisObject == null)
                 return;
 
-            Graphic3d_MaterialAspect ma = new Graphic3d_MaterialAspect(m);
+            Graphic3d_MaterialAspect ma = new Graphic3d_MaterialAspect((Graphic3d_NameOfMaterial)m);
             Quantity_Color col = ma.DiffuseColor();
             // The diffuse part is dimmed and the specular part and shine raised, so every material
             // looks the same way in this viewer.
@@ -801,7 +806,7 @@ namespace TelneVex
             // color; the stored color stays as requested.
             if (!IsActive)
                 c = objectManager == null ?
-                     new Quantity_Color(Quantity_NameOfColor.WHITE) :
+                     new Quantity_Color(Quantity_NameOfColor.Quantity_NOC_WHITE) :
                      objectManager.InactiveColor;
 
             DoSetColorOfThis(c);
@@ -843,7 +848,7 @@ namespace TelneVex
         /// <summary>
         /// Set pickable state for this and all components (recursive)
         /// </summary>
-        public void SetPickable(bool pickable, bool recursive)
+        public void SetPickable(bool pickable, bool recursive = true)
         {
             TreeExecuteSet<Obj3D>(o => ((Obj3D)o).IsPickable = pickable, true, recursive);
         }
@@ -867,7 +872,7 @@ namespace TelneVex
 
         private bool _autoMeshing = false;
 
-        public void SetAutoMeshing(bool isAutoMeshing, bool recursive)
+        public void SetAutoMeshing(bool isAutoMeshing, bool recursive = true)
         {
             TreeExecuteSet<Obj3D>(o => ((Obj3D)o)._autoMeshing = isAutoMeshing, true, recursive);
         }

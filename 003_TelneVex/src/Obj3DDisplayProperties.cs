@@ -1,6 +1,6 @@
-using occViz = OCC.V3d;
-using occQty = OCC.Quantity;
-using occAIS = OCC.AIS;
+using occViz = V3d;
+using occQty = Quantity;
+using occAIS = AIS;
 
 namespace TelneVex
 {

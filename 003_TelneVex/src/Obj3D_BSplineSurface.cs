@@ -3,8 +3,6 @@ using GeomAbs;
 using gp;
 using Graphic3d;
 using GeomAPI;
-using OCCT_Enumerations;
-using OCCC;
 using System;
 using TColStd;
 
@@ -40,7 +38,7 @@ namespace TelneVex
 		public void SetDataInterpolate(Obj3D_PointAr2 pointAr2, ParametrizationType parametrization)
 		{
 			ComputeSurface(op =>
-				op.Interpolate(pointAr2.TColgp_Array2OfPnt, parametrization));
+				op.Interpolate(pointAr2.TColgp_Array2OfPnt, (Approx.Approx_ParametrizationType)parametrization));
 		}
 
 		private void ComputeSurface(Action<GeomAPI_PointsToBSplineSurface> surfaceFromPointsFunc)

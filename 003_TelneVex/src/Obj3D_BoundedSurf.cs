@@ -72,7 +72,7 @@ namespace TelneVex
                 {
                     Edge = edge,
                     Face = face,
-                    Continuity = continuity,
+                    Continuity = (GeomAbs_Shape)continuity,
                     IsBound = isBound
                 });
             }

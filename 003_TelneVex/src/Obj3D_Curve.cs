@@ -1,15 +1,10 @@
-using AISExt;
-using Event;
 using OCCExt;
-using StdPrs;
 using TopoDS;
 using TopExp;
 using BRepCheck;
 using GeomConvert;
 using Geom;
 using BRepLib;
-using TelneVex.Properties;
-using GCPnts;
 
 namespace TelneVex
 {

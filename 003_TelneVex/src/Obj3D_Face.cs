@@ -205,7 +205,7 @@ namespace TelneVex
 		public Obj3D_Point GetPointIso(double u, double v)
 		{
             BRepAdaptor_Surface adaptor;
-            return new Obj3D_Point(GetAdaptor(out adaptor) ? adaptor.Value(u, v) : null);
+            return GetAdaptor(out adaptor) ? new Obj3D_Point(adaptor.Value(u, v)) : null;
 		}
 		
 		public Obj3D_PointAr2 GetPointsIso(DoubleArray uVals, DoubleArray vVals)
@@ -370,6 +370,17 @@ namespace TelneVex
 			if (!inUDir){templSurf.ExchangeUV();}
 
 			Geom_Surface = templSurf;
+		}
+
+		/// <summary>
+		/// The piece of the BSpline-surface between two 0-based knot indices.
+		/// </summary>
+		public Obj3D_Face Splitted(int knot1, int knot2, bool uSplit)
+		{
+			Geom_BSplineSurface tempSurf;
+			if (!GetBSplineSurf(out tempSurf))
+				throw new Exception("Only possible for BSpline-surfaces!");
+			return new Obj3D_Face { Geom_Surface = GeomConvert.GeomConvert.SplitBSplineSurface(tempSurf, knot1 + 1, knot2 + 1, uSplit) };
 		}
 
 		public Obj3D_Face Trimmed(double param1, double param2, bool uSplit)

@@ -214,7 +214,7 @@ namespace TelneVex
             sideComp.AddComponent(curves);
             sideComp.AddComponent(surface);
             
-            curves.SetDefaultName();
+            curves?.SetDefaultName();
         }
 
         private void RenameSides(Obj3D composite)
@@ -565,7 +565,7 @@ namespace TelneVex
         
         protected void AddSurface(ISurface oSurf)
         {
-            surfaces.AddComponent2(oSurf.GetObj3D());
+            surfaces.AddComponent(oSurf.GetObj3D());
         }
         
         protected void AddCurve(Obj3D_Curve curve, int sideIndex)
@@ -630,7 +630,7 @@ namespace TelneVex
             {
                 GeomAPI.GeomAPI_PointsToBSplineSurface temp =
                     new GeomAPI.GeomAPI_PointsToBSplineSurface();
-                temp.Interpolate(points_Temp, ParametrizationType);
+                temp.Interpolate(points_Temp, (Approx.Approx_ParametrizationType)ParametrizationType);
 
                 return temp.Surface();
             }

@@ -193,7 +193,7 @@ namespace TelneVex
 		{
 			if (mesh != null)
 			{
-				Graphic3d_MaterialAspect m = new Graphic3d_MaterialAspect(material);
+				Graphic3d_MaterialAspect m = new Graphic3d_MaterialAspect((Graphic3d_NameOfMaterial)material);
 
 				if (GetColor() != null)
 				{

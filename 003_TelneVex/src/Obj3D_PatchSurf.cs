@@ -57,7 +57,7 @@ namespace TelneVex
                     Points = pointAr3[0];
                     Points.SetDefaultName();
                     Surface = InterpolateSurface(pointAr3[0]);
-                    Surfaces.AddComponent2(Surface);
+                    Surfaces.AddComponent(Surface);
                     Curves = InterpolationStrategy.Curves;
                 }
                 else

@@ -1,9 +1,7 @@
 using TelneVex.Operations;
 using Graphic3d;
-using OCCC;
 using Quantity;
 using System;
-using Transformations;
 
 namespace TelneVex
 {

@@ -1,7 +1,5 @@
 using gp;
 using Graphic3d;
-using HLRBRep;
-using OCCC;
 using Quantity;
 
 namespace TelneVex

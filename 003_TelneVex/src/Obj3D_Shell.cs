@@ -112,8 +112,8 @@ namespace TelneVex
           //try to find it among the children
           for (int i = 0; i < sewed.ComponentCount; i++)
           {
-            shell = sewed[i].Shape;
-            if (shell.NotNull() && (shell.ShapeType() == TopAbs_ShapeEnum.TopAbs_SHELL || shell.ShapeType() == TopAbs_ShapeEnum.TopAbs_SOLID)) break;
+            var child = sewed[i].Shape;
+            if (child.NotNull() && child.ShapeType() == TopAbs_ShapeEnum.TopAbs_SHELL) { shell = child; break; }
           }
         }
         if (shell.NotNull())

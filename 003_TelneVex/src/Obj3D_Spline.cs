@@ -308,6 +308,14 @@ namespace TelneVex
                 result.AddCurve(DoSplit(knotIndices[i - 1], knotIndices[i]));
             return result;
         }
+
+        /// <summary>
+        /// Knot indices are 0-based; one piece per consecutive pair, as SplittedByKnots.
+        /// </summary>
+        public System.Collections.Generic.List<Obj3D_Spline> Split(System.Collections.Generic.List<int> knotIndices)
+        {
+            return SplittedByKnots(new IntegerArray() { Values = knotIndices.ToArray() }).Components.Cast<Obj3D_Spline>().ToList();
+        }
         
 		//Remapping from uStart to uEnd while keeping local distances (delta(t))/delta(u)==const. 
         public void Reparametrize(double uStart, double uEnd)   

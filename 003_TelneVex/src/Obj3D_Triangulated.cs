@@ -5,6 +5,10 @@ namespace TelneVex
   /// </summary>
   public abstract class Obj3D_Triangulated : Obj3D
   {
+    protected Obj3D_Triangulated() { }
+
+    protected Obj3D_Triangulated(string name, string shortName) : base(name, shortName) { }
+
     /// <summary>
     /// ToString
     /// </summary>

@@ -8,8 +8,8 @@ namespace TelneVex
         public void Init()
         {
             // Makes incremental meshing run in parallel by default for all later mesh calls.
-            OCC.BRepMesh.BRepMesh_IncrementalMesh.SetParallelDefault(true);
-            OCC.Message.Message.DefaultMessenger().Printers().Clear(); // Default OCC Messanger shouldnt display error messages etc. in GUI
+            BRepMesh.BRepMesh_IncrementalMesh.SetParallelDefault(true);
+            Message.Message.DefaultMessenger().Printers().Clear(); // Default OCC Messanger shouldnt display error messages etc. in GUI
             wrapperStarter = new OCCExt.OCCExt_Starter();
         }
 
@@ -32,9 +32,9 @@ namespace TelneVex
         {
             get
             {
-                return OCC.Standard.Standard_Version.Major() + "."
-                        + OCC.Standard.Standard_Version.Minor() + "."
-                        + OCC.Standard.Standard_Version.Maintenance();
+                return Standard.Standard_Version.Major() + "."
+                        + Standard.Standard_Version.Minor() + "."
+                        + Standard.Standard_Version.Maintenance();
             }
         }
         /// <summary>
@@ -54,7 +54,7 @@ namespace TelneVex
         {
             // Adds a printer without removing earlier ones, so calling this twice writes to both
             // paths.
-            OCC.Message.Message.DefaultMessenger().AddPrinter(new OCC.Message.Message_PrinterOStream(path, true));
+            Message.Message.DefaultMessenger().AddPrinter(new Message.Message_PrinterOStream(path, true));
             // Lets redirection work even when Init was not called first.
             if (this.wrapperStarter == null)
                 this.wrapperStarter = new OCCExt.OCCExt_Starter();

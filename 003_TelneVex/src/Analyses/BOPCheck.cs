@@ -6,7 +6,6 @@ using OCCExt;
 using Geom;
 using TColgp;
 using BRepAdaptor;
-using BRepProj;
 using TopTools;
 
 namespace TelneVex.Analyses

@@ -37,6 +37,16 @@ namespace TelneVex.Analyses
           }
 
           /// <summary>
+          /// Calculates surface area of the shape.
+          /// </summary>
+          internal static double CalcArea( TopoDS_Shape s )
+          {
+               double area;
+               CalcSurfaceProps( s, out area );
+               return area;
+          }
+
+          /// <summary>
           /// Calculates volume, centerOfMass and inertial moment of the shape.
           /// </summary>
           internal static bool CalcVolumeProps( TopoDS_Shape s, out double volume, out gp_Pnt centerOfMass,

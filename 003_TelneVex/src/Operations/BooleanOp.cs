@@ -149,7 +149,7 @@ namespace TelneVex.Operations
         /// <param name="tools"> All shapes that are considered g2 </param>
         /// <param name="dsFiller"> DSFiller structure containing intersections on all shapes: You can improve performance by inputting such a structure if you are going to reuse the same shapes, especially valuable when making CompSolids. </param>
         /// <returns></returns>
-        protected TopoDS_Shape DoOperation(BOPAlgo_Operation operation, TopTools_ListOfShape arguments, TopTools_ListOfShape tools, BOPAlgo_PaveFiller dsFiller)
+        protected TopoDS_Shape DoOperation(BOPAlgo_Operation operation, TopTools_ListOfShape arguments, TopTools_ListOfShape tools, BOPAlgo_PaveFiller dsFiller = null)
         {
             switch (operation)
             {

@@ -307,11 +307,10 @@ namespace TelneVex.Operations
                // The ancestor face comes from the first or the second sectioned shape. Each edge
                // is added only to the face it lies on.
                TakeFaceDel takeWireFace = takeFacesFromSectionShape1 ? (TakeFaceDel)section.Sectioner.HasAncestorFaceOn1 : section.Sectioner.HasAncestorFaceOn2;
-               // The |= means that once any edge finds its face, faceAdded stays true. It also
-               // makes the test true for every later edge, so those edges are added with whatever
-               // face f holds even if their own lookup failed.
-               if (faceAdded |= takeWireFace(e, ref f))
+               // Once any edge finds its face, faceAdded stays true.
+               if (takeWireFace(e, ref f))
                {
+                  faceAdded = true;
                   splitter.Add(e, f.ToFace());
                }
             }

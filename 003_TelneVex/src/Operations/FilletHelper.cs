@@ -39,6 +39,20 @@ namespace TelneVex.Operations
 
 
         /// <summary>
+        /// Loads each configuration's definitions into its filleter and builds those that took
+        /// all their definitions.
+        /// </summary>
+        static void Perform(FilletConfig[] configs)
+        {
+            foreach (var config in configs)
+            {
+                if (DefinitionsToFilleter(config.Filleter, config.Definitions))
+                    config.Filleter.Build();
+            }
+        }
+
+
+        /// <summary>
         /// Order matters: the new and modified face sets are synced against the filleted geometry,
         /// so that geometry must exist first.
         /// </summary>

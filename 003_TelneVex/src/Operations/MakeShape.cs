@@ -1,7 +1,3 @@
-using BRepBuilderAPI = OCC.BRepBuilderAPI;
-using TopoDS = OCC.TopoDS;
-using TopTools = OCC.TopTools;
-using TopAbs = OCC.TopAbs;
 using System.Collections.Generic;
 
 namespace TelneVex.Operations

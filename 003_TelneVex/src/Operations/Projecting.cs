@@ -43,7 +43,7 @@ namespace TelneVex.Operations
             {
                 var curveproject = new BRepOffsetAPI.BRepOffsetAPI_NormalProjection(face.Shape);
                 curveproject.SetMaxDistance(MaxDist);
-                curveproject.SetParams(Tol3D, Tol2D, InternalContinuity, MaxDegree, MaxSeg);
+                curveproject.SetParams(Tol3D, Tol2D, (GeomAbs.GeomAbs_Shape)InternalContinuity, MaxDegree, MaxSeg);
                 curveproject.Add(shape);
                 curveproject.Build();
 

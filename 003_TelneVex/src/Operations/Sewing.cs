@@ -72,6 +72,36 @@ namespace TelneVex.Operations
         }
 
 
+        /// <summary> Starts a sewing to which shapes are added one by one. </summary>
+        /// <param name="tolerance"> Union tolerance. </param>
+        public void Init(double tolerance)
+        {
+            Sewer = new BRepBuilderAPI_Sewing(tolerance, true, true, true, NonManifoldProcessing);
+        }
+
+        /// <summary> Adds the shape of the object to the sewing. </summary>
+        public void Add(Obj3D o)
+        {
+            Add(o.Shape);
+        }
+
+        /// <summary> Adds a shape to the sewing; without Init, the sewing starts with a tolerance of 1e-6. </summary>
+        public void Add(TopoDS_Shape shape)
+        {
+            if (Sewer == null)
+                Init(1e-6);
+            Sewer.Add(shape);
+        }
+
+        /// <summary> Sews the added shapes. </summary>
+        /// <returns> Sewed shape object. </returns>
+        public Obj3D Perform()
+        {
+            Sewer.Perform();
+            return Topology.CreateObj3D(Sewer.SewedShape());
+        }
+
+
         /// <summary> Performs sewing of the content of the surface object. </summary>
         /// <param name="surfacesObj"> Container that contains surfaces to sew together. </param>
         /// <param name="tolerance"> Union tolerance. </param>

@@ -1,15 +1,3 @@
-using BRepBuilderAPI = OCC.BRepBuilderAPI;
-using BRep = OCC.BRep;
-using TopoDS = OCC.TopoDS;
-using Geom = OCC.Geom;
-using GeomConvert = OCC.GeomConvert;
-using GeomAdaptor = OCC.GeomAdaptor;
-using Adaptor3d = OCC.Adaptor3d;
-using GeomAbs = OCC.GeomAbs;
-using TopAbs = OCC.TopAbs;
-using gp = OCC.gp;
-using Standard = OCC.Standard;
-
 namespace TelneVex.Operations
 {
 	/// <summary>

@@ -5,7 +5,6 @@ using TopAbs;
 using TopoDS;
 using TopTools;
 using TelneVex;
-using TelneVex.OCC;
 using OCCExt;
 
 namespace TelneVex.Operations
@@ -85,7 +84,7 @@ namespace TelneVex.Operations
 
             // This uses the pipe shell created by InitSpine. Calling it before InitSpine leaves
             // sweep null, and it fails before the mode is set.
-            this.sweep.SetMode(auxiliarySpine.TopoDS_Wire, curvilinearEquivalence, keepContact);
+            this.sweep.SetMode(auxiliarySpine.TopoDS_Wire, curvilinearEquivalence, (BRepFill.BRepFill_TypeOfContact)keepContact);
         }
 
         /// <summary>
@@ -106,11 +105,11 @@ namespace TelneVex.Operations
                 throw new Exception("Profile shape is null.");
             // A bare edge is wrapped into a one-edge wire here, because the checks that follow
             // accept only wires and vertices. Faces and all other shape types are rejected.
-            if (shape.ShapeType() == TopAbs_ShapeEnum.EDGE)
+            if (shape.ShapeType() == TopAbs_ShapeEnum.TopAbs_EDGE)
                 shape = new BRepBuilderAPI_MakeWire(OCCExt.OCCExt_TopoDSCast.ToEdge(shape)).Wire();
 
-            if (shape.ShapeType() != TopAbs_ShapeEnum.WIRE &&
-                shape.ShapeType() != TopAbs_ShapeEnum.VERTEX)
+            if (shape.ShapeType() != TopAbs_ShapeEnum.TopAbs_WIRE &&
+                shape.ShapeType() != TopAbs_ShapeEnum.TopAbs_VERTEX)
                 throw new Exception("Profile is not a wire and is not a vertex!");
 
             // Profiles are kept in the order they are added. They are used along the spine in that

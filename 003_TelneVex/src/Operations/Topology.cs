@@ -25,14 +25,13 @@ using Adaptor3d;
 using GeomConvert;
 using GeomLib;
 using ShapeBuild;
-using ShapeExtend;
 
 namespace TelneVex.Operations
 {
 	/// <summary>
 	/// Represents Shapes as regions, points, vectors...
 	/// </summary>
-	internal class Topology
+	internal static class Topology
 	{
 		/// <summary>
 		/// Builds one compound from the given shapes; null or empty shapes are skipped, so an empty
@@ -108,7 +107,7 @@ namespace TelneVex.Operations
 		/// <summary>
 		/// Shape may become an invalid result.
 		/// </summary>
-		public static TopoDS_Shape PruneCompound(TopoDS_Shape shape)
+		public static TopoDS_Shape PruneCompound(this TopoDS_Shape shape)
 		{
 			// A compound holding exactly one sub shape is replaced by that sub shape; otherwise
 			// the shape is returned unchanged.
@@ -123,7 +122,7 @@ namespace TelneVex.Operations
 			return shape;
 		}
 
-		public static TopoDS_Shape PruneShell(TopoDS_Shape shape)
+		public static TopoDS_Shape PruneShell(this TopoDS_Shape shape)
 		{
 			// A shell holding exactly one face is replaced by that face, so the result may no
 			// longer be a shell.
@@ -341,7 +340,7 @@ namespace TelneVex.Operations
 			return r;
 		}
 
-		public static bool IsValidShape(TopoDS_Shape s)
+		public static bool IsValidShape(this TopoDS_Shape s)
 		{
 			if(IsNull(s))
 			{
@@ -538,7 +537,7 @@ namespace TelneVex.Operations
 		/// <param name="shape">The shape.</param>
 		/// <param name="unique">If true all duplicates will be removed.</param>
 		/// <returns>The edges in the shape.</returns>
-		internal static List<TopoDS_Edge> DeriveEdges(TopoDS_Shape shape, bool unique = false)
+		internal static List<TopoDS_Edge> DeriveEdges(this TopoDS_Shape shape, bool unique = false)
 		{
 			List<TopoDS_Edge> res = new List<TopoDS_Edge>();
 			foreach(var e in DeriveTypedSubShapes(shape, TopAbs_ShapeEnum.TopAbs_EDGE, unique))
@@ -554,7 +553,7 @@ namespace TelneVex.Operations
 		/// <param name="shape">The shape.</param>
 		/// <param name="unique">If true all duplicates will be removed.</param>
 		/// <returns>The vertices in the shape.</returns>
-		internal static List<TopoDS_Vertex> DeriveVertices(TopoDS_Shape shape, bool unique = false)
+		internal static List<TopoDS_Vertex> DeriveVertices(this TopoDS_Shape shape, bool unique = false)
 		{
 			List<TopoDS_Vertex> res = new List<TopoDS_Vertex>();
 			foreach(var f in DeriveTypedSubShapes(shape, TopAbs_ShapeEnum.TopAbs_VERTEX, unique))
@@ -632,7 +631,7 @@ namespace TelneVex.Operations
 			return s == null || s.IsNull();
 		}
 
-		public static bool NotNull(TopoDS_Shape s)
+		public static bool NotNull(this TopoDS_Shape s)
 		{
 			return !IsNull(s);
 		}
@@ -641,7 +640,7 @@ namespace TelneVex.Operations
 		/// <summary>
 		/// Gets the max tolerance of a subshape.
 		/// </summary>
-		public static bool GetToleranceMax(TopoDS_Shape s, out double result)
+		public static bool GetToleranceMax(this TopoDS_Shape s, out double result)
 		{
 			// On a null shape result is double.MaxValue and the method returns false.
 			if(NotNull(s))
@@ -693,7 +692,7 @@ namespace TelneVex.Operations
 		/// Gets triangulations.
 		/// </summary>
 		/// <param name="s">The shape</param>
-		public static IEnumerable<Poly_Triangulation> GetTriangulations(TopoDS_Shape s)
+		public static IEnumerable<Poly_Triangulation> GetTriangulations(this TopoDS_Shape s)
 		{
 			if(NotNull(s))
 			{

@@ -78,7 +78,7 @@ public class NetgenMesher {
 		try {
 			HashSet<Obj3D> meshed = new HashSet<Obj3D>();
 			// Configure netgen mesher
-			OCCExt.OCCExt_NetgenParameters meshingParam = new OCCExt.OCCExt_NetgenParameters(minSize, maxSize, grading, granularity, optimization, isVolumeMesh);
+			OCCExt.OCCExt_NetgenParameters meshingParam = new OCCExt.OCCExt_NetgenParameters(minSize, maxSize, (OCCExt.OCCExt_Grading)grading, (OCCExt.OCCExt_Granularity)granularity, (OCCExt.OCCExt_Optimization)optimization, isVolumeMesh);
 			foreach (Obj3D obj in objects) {
 				if (obj.HasShape && obj.IsActive &&
 				    (!onlyVisible || obj.IsPathVisible) && (!isVolumeMesh || obj.GetShapeType() == ShapeType.SOLID)) {
@@ -249,7 +249,7 @@ public class NetgenMesher {
 	}
 
 	public bool ExportVolumeMesh(ExportFormatVol exportFormat, string path) {
-		return mesher.ExportVolumeMesh(exportFormat, path);
+		return mesher.ExportVolumeMesh((OCCExt.OCCExt_ExportFormatVol)exportFormat, path);
 	}
 
 	public uint NumberOfMeshPoints() {

@@ -6,7 +6,6 @@ using STEPControl;
 using STEPCAFControl;
 using TCollection;
 using TDocStd;
-using XCAFApp;
 using XCAFDoc;
 using IFSelect;
 using Interface;
