@@ -72,7 +72,7 @@ namespace TelneVex
                 {
                     Edge = edge,
                     Face = face,
-                    Continuity = (GeomAbs_Shape)continuity,
+                    Continuity = (GeomAbs.GeomAbs_Shape)continuity,
                     IsBound = isBound
                 });
             }

@@ -1,11 +1,12 @@
 // Stand-in for OpenCASCADE's Standard package (.NET binding): the common base of the
-// stand-in's classes. Nothing of the real kernel is rebuilt here.
+// stand-in's classes, run-time type descriptors and the version. Nothing of the real kernel is
+// rebuilt here; types are described by their .NET types.
 using System;
 
 namespace Standard
 {
     /// <summary>Base of every stand-in class: a disposable handle that is never null once made.</summary>
-    public class Standard_Transient : IDisposable
+    public partial class Standard_Transient : IDisposable
     {
         public Standard_Transient() { }
 
@@ -13,5 +14,32 @@ namespace Standard
         public virtual bool IsNull() { return false; }
 
         public virtual void Dispose() { }
+
+        public virtual Standard_Type DynamicType() => new Standard_Type(GetType());
+        /// <summary>True if this object is of the given type or of a type derived from it.</summary>
+        public bool IsKind(Standard_Type type) => type != null && type.Type.IsInstanceOfType(this);
+        public bool IsInstance(Standard_Type type) => type != null && type.Type == GetType();
+    }
+
+    /// <summary>Run-time type descriptor; a class's static TypeOf() returns Standard_Type.Of&lt;ThatClass&gt;().</summary>
+    public partial class Standard_Type : Standard_Transient
+    {
+        internal Type Type { get; }
+        public Standard_Type(Type type) { Type = type ?? throw new ArgumentNullException(nameof(type)); }
+        public static Standard_Type Of<T>() => new Standard_Type(typeof(T));
+        public string Name() => Type.Name;
+        public bool SubType(Standard_Type other) => other != null && other.Type.IsAssignableFrom(Type);
+        public override bool Equals(object obj) => obj is Standard_Type t && t.Type == Type;
+        public override int GetHashCode() => Type.GetHashCode();
+        public override string ToString() => Type.Name;
+    }
+
+    /// <summary>Version of the OCCT binding this stand-in implements.</summary>
+    public static partial class Standard_Version
+    {
+        public static int Major() => 7;
+        public static int Minor() => 3;
+        public static int Maintenance() => 0;
+        public static string String() => "7.3.0";
     }
 }

@@ -1,0 +1,448 @@
+// Stand-in for OpenCASCADE's BRepBuilderAPI package (.NET binding): builders assemble real shapes
+// from their inputs (a vertex holds its point, an edge its curve and end vertices, a wire its
+// edges, a face its surface and wires). Conversions that would need the kernel hand back the input.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BRep;
+using Geom;
+using Geom2d;
+using gp;
+using Standard;
+using TopAbs;
+using TopExp;
+using TopLoc;
+using TopoDS;
+using TopTools;
+
+namespace BRepBuilderAPI
+{
+    public enum BRepBuilderAPI_EdgeError
+    {
+        BRepBuilderAPI_EdgeDone, BRepBuilderAPI_PointProjectionFailed, BRepBuilderAPI_ParameterOutOfRange,
+        BRepBuilderAPI_DifferentPointsOnClosedCurve, BRepBuilderAPI_PointWithInfiniteParameter,
+        BRepBuilderAPI_DifferentsPointAndParameter, BRepBuilderAPI_LineThroughIdenticPoints
+    }
+    public enum BRepBuilderAPI_FaceError
+    {
+        BRepBuilderAPI_FaceDone, BRepBuilderAPI_NoFace, BRepBuilderAPI_NotPlanar, BRepBuilderAPI_CurveProjectionFailed, BRepBuilderAPI_ParametersOutOfRange
+    }
+    public enum BRepBuilderAPI_WireError
+    {
+        BRepBuilderAPI_WireDone, BRepBuilderAPI_EmptyWire, BRepBuilderAPI_DisconnectedWire, BRepBuilderAPI_NonManifoldWire
+    }
+    public enum BRepBuilderAPI_PipeError
+    {
+        BRepBuilderAPI_PipeDone, BRepBuilderAPI_PipeNotDone, BRepBuilderAPI_PlaneNotIntersectGuide, BRepBuilderAPI_ImpossibleContact
+    }
+
+    public partial class BRepBuilderAPI_Command : Standard_Transient
+    {
+        bool done;
+        public virtual bool IsDone() => done;
+        public void Check() { if (!IsDone()) throw new InvalidOperationException("StdFail_NotDone"); }
+        protected void Done() => done = true;
+        protected void NotDone() => done = false;
+    }
+
+    /// <summary>Base of the shape builders and algorithms: holds the result shape; histories are empty.</summary>
+    public partial class BRepBuilderAPI_MakeShape : BRepBuilderAPI_Command
+    {
+        protected TopoDS_Shape myShape = new TopoDS_Shape();
+        public virtual void Build() { }
+        public virtual TopoDS_Shape Shape()
+        {
+            if (!IsDone()) Build();
+            Check();
+            return myShape;
+        }
+        public virtual TopTools_ListOfShape Generated(TopoDS_Shape s) => new TopTools_ListOfShape();
+        public virtual TopTools_ListOfShape Modified(TopoDS_Shape s) => new TopTools_ListOfShape();
+        public virtual bool IsDeleted(TopoDS_Shape s) => false;
+
+        /// <summary>Sets the result and reports done.</summary>
+        protected void StandIn_SetResult(TopoDS_Shape s) { myShape = s ?? new TopoDS_Shape(); Done(); }
+    }
+
+    /// <summary>Shared construction helpers of the stand-in builders.</summary>
+    internal static class StandIn_Make
+    {
+        internal const double Tol = 1e-7;
+        static readonly BRep_Builder B = new BRep_Builder();
+
+        internal static TopoDS_Vertex Vertex(gp_Pnt p, double tol = Tol)
+        {
+            var v = new TopoDS_Vertex();
+            B.MakeVertex(ref v, p, tol);
+            return v;
+        }
+
+        /// <summary>An edge on a curve over [f, l] between two vertices (made at the curve ends when null).</summary>
+        internal static TopoDS_Edge Edge(Geom_Curve c, double f, double l, TopoDS_Vertex v1 = null, TopoDS_Vertex v2 = null)
+        {
+            var e = new TopoDS_Edge();
+            B.MakeEdge(ref e, c, Tol);
+            B.Range(e, f, l);
+            if (v1 == null) v1 = Vertex(c.Value(f));
+            if (v2 == null) v2 = c.Value(l).Distance(BRep_Tool.Pnt(v1)) <= Tol ? v1 : Vertex(c.Value(l));
+            TopoDS_Shape es = e;
+            B.Add(ref es, v1.Oriented(TopAbs_Orientation.TopAbs_FORWARD));
+            B.Add(ref es, v2.Oriented(TopAbs_Orientation.TopAbs_REVERSED));
+            return e;
+        }
+
+        internal static TopoDS_Wire Wire(IEnumerable<TopoDS_Edge> edges)
+        {
+            var w = new TopoDS_Wire();
+            B.MakeWire(ref w);
+            TopoDS_Shape ws = w;
+            foreach (var e in edges) B.Add(ref ws, e);
+            w.Closed(BRep_Tool.IsClosed(w));
+            return w;
+        }
+
+        internal static TopoDS_Face Face(Geom_Surface s, IEnumerable<TopoDS_Wire> wires)
+        {
+            var f = new TopoDS_Face();
+            B.MakeFace(ref f, s, Tol);
+            TopoDS_Shape fs = f;
+            foreach (var w in wires) B.Add(ref fs, w);
+            return f;
+        }
+
+        /// <summary>A face bounded by the four iso curves of a finite surface (none when a bound is infinite);
+        /// coincident corners share a vertex, collapsed isos are degenerated, a periodic seam is one edge used twice.</summary>
+        internal static TopoDS_Face NaturalFace(Geom_Surface s)
+        {
+            double u1 = 0, u2 = 0, v1 = 0, v2 = 0;
+            s.Bounds(ref u1, ref u2, ref v1, ref v2);
+            var wires = new List<TopoDS_Wire>();
+            if (new[] { u1, u2, v1, v2 }.All(x => Math.Abs(x) < 1e100))
+            {
+                var c = new List<TopoDS_Vertex>();
+                foreach (var p in new[] { s.Value(u1, v1), s.Value(u2, v1), s.Value(u2, v2), s.Value(u1, v2) })
+                    c.Add(c.Find(x => BRep_Tool.Pnt(x).Distance(p) <= Tol) ?? Vertex(p));
+                TopoDS_Edge Iso(Geom_Curve g, double a, double b, TopoDS_Vertex va, TopoDS_Vertex vb)
+                {
+                    var e = Edge(g, a, b, va, vb);
+                    e.Node.Degenerated = va.IsSame(vb) && g.Value((a + b) / 2).Distance(BRep_Tool.Pnt(va)) <= Tol;
+                    return e;
+                }
+                var bottom = Iso(s.VIso(v1), u1, u2, c[0], c[1]);
+                var right = Iso(s.UIso(u2), v1, v2, c[1], c[2]);
+                var top = s.IsVPeriodic() ? bottom : Iso(s.VIso(v2), u1, u2, c[3], c[2]);
+                var left = s.IsUPeriodic() ? right : Iso(s.UIso(u1), v1, v2, c[0], c[3]);
+                wires.Add(Wire(new[] { bottom, right, (TopoDS_Edge)top.Reversed(), (TopoDS_Edge)left.Reversed() }));
+            }
+            var f = Face(s, wires);
+            B.NaturalRestriction(f, true);
+            return f;
+        }
+
+        /// <summary>Vertex points of a wire in walking order.</summary>
+        internal static List<gp_Pnt> WirePoints(TopoDS_Wire w)
+        {
+            var pts = new List<gp_Pnt>();
+            for (var ex = new BRepTools.BRepTools_WireExplorer(w); ex.More(); ex.Next())
+            {
+                var v = ex.CurrentVertex();
+                if (v != null && !v.IsNull()) pts.Add(BRep_Tool.Pnt(v));
+            }
+            return pts;
+        }
+
+        /// <summary>Newell normal of a closed polygon (its length is twice the polygon's area).</summary>
+        internal static gp_XYZ Newell(IList<gp_Pnt> p)
+        {
+            double x = 0, y = 0, z = 0;
+            for (int i = 0; i < p.Count; i++)
+            {
+                gp_Pnt a = p[i], b = p[(i + 1) % p.Count];
+                x += (a.Y() - b.Y()) * (a.Z() + b.Z());
+                y += (a.Z() - b.Z()) * (a.X() + b.X());
+                z += (a.X() - b.X()) * (a.Y() + b.Y());
+            }
+            return new gp_XYZ(x, y, z);
+        }
+
+        /// <summary>Deep copy of the node tree (shared sub-shapes stay shared); geometry copied when asked.</summary>
+        internal static TopoDS_Shape Copy(TopoDS_Shape s, bool copyGeom, bool copyMesh)
+        {
+            if (s == null || s.IsNull()) return s;
+            var nodes = new Dictionary<TopoDS_TShape, TopoDS_TShape>();
+            var surfaces = new Dictionary<Geom_Surface, Geom_Surface>();
+            Geom_Surface Surf(Geom_Surface g)
+            {
+                if (g == null || !copyGeom) return g;
+                if (!surfaces.TryGetValue(g, out var c)) surfaces[g] = c = (Geom_Surface)g.Copy();
+                return c;
+            }
+            TopoDS_TShape CopyNode(TopoDS_TShape n)
+            {
+                if (nodes.TryGetValue(n, out var c)) return c;
+                nodes[n] = c = new TopoDS_TShape(n.Type);
+                TopoDS_Shape.StandIn_CopyData(n, c);
+                if (copyGeom)
+                {
+                    if (n.Pnt != null) c.Pnt = new gp_Pnt(n.Pnt.X(), n.Pnt.Y(), n.Pnt.Z());
+                    if (n.Curve != null) c.Curve = (Geom_Curve)n.Curve.Copy();
+                    c.Surface = Surf(n.Surface);
+                    c.PCurves.Clear();
+                    foreach (var kv in n.PCurves) c.PCurves.Add(new KeyValuePair<Geom_Surface, Geom2d_Curve>(Surf(kv.Key), kv.Value));
+                }
+                if (n.Triangulation != null) c.Triangulation = copyMesh ? new Poly.Poly_Triangulation(n.Triangulation) : null;
+                foreach (var ch in n.Children) c.Children.Add(TopoDS_Shape.StandIn_View(CopyNode(ch.Node), ch.Location(), ch.Orientation()));
+                return c;
+            }
+            return TopoDS_Shape.StandIn_View(CopyNode(s.Node), s.Location(), s.Orientation());
+        }
+    }
+
+    public partial class BRepBuilderAPI_MakeVertex : BRepBuilderAPI_MakeShape
+    {
+        public BRepBuilderAPI_MakeVertex(gp_Pnt p) { StandIn_SetResult(StandIn_Make.Vertex(p)); }
+        public TopoDS_Vertex Vertex() => (TopoDS_Vertex)Shape();
+    }
+
+    public partial class BRepBuilderAPI_MakeEdge : BRepBuilderAPI_MakeShape
+    {
+        BRepBuilderAPI_EdgeError error = BRepBuilderAPI_EdgeError.BRepBuilderAPI_EdgeDone;
+
+        public BRepBuilderAPI_MakeEdge(Geom_Curve c) : this(c, c.FirstParameter(), c.LastParameter()) { }
+        public BRepBuilderAPI_MakeEdge(Geom_Curve c, double p1, double p2)
+        {
+            if (Math.Abs(p1) >= 1e100 || Math.Abs(p2) >= 1e100) { error = BRepBuilderAPI_EdgeError.BRepBuilderAPI_PointWithInfiniteParameter; return; }
+            StandIn_SetResult(StandIn_Make.Edge(c, p1, p2));
+        }
+        public BRepBuilderAPI_MakeEdge(gp_Pnt p1, gp_Pnt p2)
+        {
+            double d = p1.Distance(p2);
+            if (d <= StandIn_Make.Tol) { error = BRepBuilderAPI_EdgeError.BRepBuilderAPI_LineThroughIdenticPoints; return; }
+            StandIn_SetResult(StandIn_Make.Edge(new Geom_Line(p1, new gp_Dir(new gp_Vec(p1, p2))), 0, d));
+        }
+        public BRepBuilderAPI_MakeEdge(TopoDS_Vertex v1, TopoDS_Vertex v2)
+        {
+            gp_Pnt p1 = BRep_Tool.Pnt(v1), p2 = BRep_Tool.Pnt(v2);
+            double d = p1.Distance(p2);
+            if (d <= StandIn_Make.Tol) { error = BRepBuilderAPI_EdgeError.BRepBuilderAPI_LineThroughIdenticPoints; return; }
+            StandIn_SetResult(StandIn_Make.Edge(new Geom_Line(p1, new gp_Dir(new gp_Vec(p1, p2))), 0, d, v1, v2));
+        }
+        public BRepBuilderAPI_MakeEdge(gp_Circ c) : this(new Geom_Circle(c), 0, 2 * Math.PI) { }
+
+        /// <summary>An edge lying on a surface through its 2D curve; it has no 3D curve until BRepLib.BuildCurve3d.</summary>
+        public BRepBuilderAPI_MakeEdge(Geom2d_Curve c, Geom_Surface s)
+        {
+            double f = c.FirstParameter(), l = c.LastParameter();
+            if (Math.Abs(f) >= 1e100 || Math.Abs(l) >= 1e100) { error = BRepBuilderAPI_EdgeError.BRepBuilderAPI_PointWithInfiniteParameter; return; }
+            gp_Pnt2d a = c.Value(f), b = c.Value(l);
+            var v1 = StandIn_Make.Vertex(s.Value(a.X(), a.Y()));
+            var pl = s.Value(b.X(), b.Y());
+            var v2 = pl.Distance(BRep_Tool.Pnt(v1)) <= StandIn_Make.Tol ? v1 : StandIn_Make.Vertex(pl);
+            var bb = new BRep_Builder();
+            var e = new TopoDS_Edge();
+            bb.MakeEdge(ref e);
+            bb.UpdateEdge(e, c, s, new TopLoc_Location(), StandIn_Make.Tol);
+            bb.Range(e, f, l);
+            TopoDS_Shape es = e;
+            bb.Add(ref es, v1.Oriented(TopAbs_Orientation.TopAbs_FORWARD));
+            bb.Add(ref es, v2.Oriented(TopAbs_Orientation.TopAbs_REVERSED));
+            StandIn_SetResult(e);
+        }
+
+        public BRepBuilderAPI_EdgeError Error() => error;
+        public TopoDS_Edge Edge() => (TopoDS_Edge)Shape();
+        public TopoDS_Vertex Vertex1() => TopExp.TopExp.FirstVertex(Edge());
+        public TopoDS_Vertex Vertex2() => TopExp.TopExp.LastVertex(Edge());
+    }
+
+    /// <summary>Chains edges into a wire; an edge end that meets a wire vertex (within tolerance) is put on that vertex.</summary>
+    public partial class BRepBuilderAPI_MakeWire : BRepBuilderAPI_MakeShape
+    {
+        readonly List<TopoDS_Edge> edges = new List<TopoDS_Edge>();
+        BRepBuilderAPI_WireError error = BRepBuilderAPI_WireError.BRepBuilderAPI_EmptyWire;
+        TopoDS_Edge lastEdge = new TopoDS_Edge();
+
+        public BRepBuilderAPI_MakeWire() { }
+        public BRepBuilderAPI_MakeWire(TopoDS_Edge e1) { Add(e1); }
+        public BRepBuilderAPI_MakeWire(TopoDS_Edge e1, TopoDS_Edge e2) { Add(e1); Add(e2); }
+        public BRepBuilderAPI_MakeWire(TopoDS_Edge e1, TopoDS_Edge e2, TopoDS_Edge e3) { Add(e1); Add(e2); Add(e3); }
+        public BRepBuilderAPI_MakeWire(TopoDS_Edge e1, TopoDS_Edge e2, TopoDS_Edge e3, TopoDS_Edge e4) { Add(e1); Add(e2); Add(e3); Add(e4); }
+        public BRepBuilderAPI_MakeWire(TopoDS_Wire w) { Add(w); }
+        public BRepBuilderAPI_MakeWire(TopoDS_Wire w, TopoDS_Edge e) { Add(w); Add(e); }
+
+        IEnumerable<TopoDS_Vertex> WireVertices() => edges.SelectMany(e => new[] { TopExp.TopExp.FirstVertex(e), TopExp.TopExp.LastVertex(e) });
+
+        public void Add(TopoDS_Edge e)
+        {
+            if (error != BRepBuilderAPI_WireError.BRepBuilderAPI_WireDone && error != BRepBuilderAPI_WireError.BRepBuilderAPI_EmptyWire) return;
+            if (e == null || e.IsNull()) return;
+            if (edges.Count > 0)
+            {
+                var ends = new[] { TopExp.TopExp.FirstVertex(e), TopExp.TopExp.LastVertex(e) };
+                var mapped = new TopoDS_Vertex[2];
+                bool connected = false;
+                for (int k = 0; k < 2; k++)
+                {
+                    if (ends[k].IsNull()) continue;
+                    var p = BRep_Tool.Pnt(ends[k]);
+                    double tol = BRep_Tool.Tolerance(ends[k]);
+                    foreach (var v in WireVertices())
+                    {
+                        if (v.IsNull()) continue;
+                        if (v.IsSame(ends[k]) || p.Distance(BRep_Tool.Pnt(v)) <= Math.Max(tol, BRep_Tool.Tolerance(v)) + StandIn_Make.Tol)
+                        { mapped[k] = v; connected = true; break; }
+                    }
+                }
+                if (!connected) { error = BRepBuilderAPI_WireError.BRepBuilderAPI_DisconnectedWire; NotDone(); return; }
+                if ((mapped[0] != null && !mapped[0].IsSame(ends[0])) || (mapped[1] != null && !mapped[1].IsSame(ends[1])))
+                    e = Replace(e, ends, mapped);
+            }
+            if (edges.Count > 0)
+            {   // orient the edge to continue the chain from its free end (or to lead into its start)
+                TopoDS_Vertex first = TopExp.TopExp.FirstVertex(edges[0], true), last = TopExp.TopExp.LastVertex(edges[edges.Count - 1], true);
+                TopoDS_Vertex s = TopExp.TopExp.FirstVertex(e, true), t = TopExp.TopExp.LastVertex(e, true);
+                if (!s.IsSame(last) && (t.IsSame(last) || s.IsSame(first) && !t.IsSame(first))) e = (TopoDS_Edge)e.Reversed();
+            }
+            edges.Add(e);
+            lastEdge = e;
+            error = BRepBuilderAPI_WireError.BRepBuilderAPI_WireDone;
+            StandIn_SetResult(StandIn_Make.Wire(edges));
+        }
+
+        /// <summary>A copy of the edge whose end vertices are replaced by the wire's vertices they meet.</summary>
+        static TopoDS_Edge Replace(TopoDS_Edge e, TopoDS_Vertex[] ends, TopoDS_Vertex[] mapped)
+        {
+            var copy = (TopoDS_Edge)e.EmptyCopied();
+            var b = new BRep_Builder();
+            TopoDS_Shape cs = copy;
+            copy.Location(new TopLoc_Location());
+            foreach (var c in e.StandIn_Children(false))
+            {
+                int k = c.IsSame(ends[0]) && c.Orientation() == TopAbs_Orientation.TopAbs_FORWARD ? 0
+                      : c.IsSame(ends[1]) && c.Orientation() == TopAbs_Orientation.TopAbs_REVERSED ? 1 : -1;
+                b.Add(ref cs, k >= 0 && mapped[k] != null ? mapped[k].Oriented(c.Orientation()) : c);
+            }
+            copy.Location(e.Location());
+            return copy;
+        }
+
+        public void Add(TopoDS_Wire w)
+        {
+            for (var ex = new BRepTools.BRepTools_WireExplorer(w); ex.More(); ex.Next()) Add(ex.Current());
+        }
+        public void Add(TopTools_ListOfShape l) { foreach (var s in l) Add(TopoDS.TopoDS.Edge(s)); }
+
+        public BRepBuilderAPI_WireError Error() => error;
+        public TopoDS_Wire Wire() => (TopoDS_Wire)Shape();
+        public TopoDS_Edge Edge() => lastEdge;
+    }
+
+    public partial class BRepBuilderAPI_MakeFace : BRepBuilderAPI_MakeShape
+    {
+        BRepBuilderAPI_FaceError error = BRepBuilderAPI_FaceError.BRepBuilderAPI_NoFace;
+
+        void SetFace(TopoDS_Face f) { error = BRepBuilderAPI_FaceError.BRepBuilderAPI_FaceDone; StandIn_SetResult(f); }
+
+        public BRepBuilderAPI_MakeFace() { }
+        public BRepBuilderAPI_MakeFace(Geom_Surface s, double tolDegen) { SetFace(StandIn_Make.NaturalFace(s)); }
+        public BRepBuilderAPI_MakeFace(Geom_Surface s, TopoDS_Wire w, bool inside = true) { SetFace(StandIn_Make.Face(s, new[] { w })); }
+        public BRepBuilderAPI_MakeFace(gp_Pln p) { SetFace(StandIn_Make.Face(new Geom_Plane(p.Location(), p.Axis().Direction()), new TopoDS_Wire[0])); }
+        public BRepBuilderAPI_MakeFace(gp_Sphere s) { SetFace(StandIn_Make.Face(new Geom_SphericalSurface(s), new TopoDS_Wire[0])); }
+        public BRepBuilderAPI_MakeFace(TopoDS_Face f) { SetFace(f); }
+        public BRepBuilderAPI_MakeFace(TopoDS_Face f, TopoDS_Wire w) { SetFace(f); Add(w); }
+
+        /// <summary>A planar face through the wire's vertices; not done when they are not in one plane.</summary>
+        public BRepBuilderAPI_MakeFace(TopoDS_Wire w, bool onlyPlane = false)
+        {
+            var pts = StandIn_Make.WirePoints(w);
+            var n = StandIn_Make.Newell(pts);
+            if (pts.Count < 3 || n.Modulus() <= 1e-12) { error = BRepBuilderAPI_FaceError.BRepBuilderAPI_NotPlanar; return; }
+            var dir = new gp_Dir(n);
+            var o = pts[0];
+            double tol = Math.Max(1e-6, pts.Max(p => p.Distance(o)) * 1e-9);
+            if (pts.Any(p => Math.Abs(new gp_Vec(o, p).Dot(new gp_Vec(dir))) > tol)) { error = BRepBuilderAPI_FaceError.BRepBuilderAPI_NotPlanar; return; }
+            SetFace(StandIn_Make.Face(new Geom_Plane(o, dir), new[] { w }));
+        }
+
+        public void Add(TopoDS_Wire w)
+        {
+            if (myShape.IsNull()) return;
+            TopoDS_Shape f = myShape;
+            new BRep_Builder().Add(ref f, w);
+            Done();
+        }
+
+        public BRepBuilderAPI_FaceError Error() => error;
+        public TopoDS_Face Face() => (TopoDS_Face)Shape();
+    }
+
+    public partial class BRepBuilderAPI_MakeShell : BRepBuilderAPI_MakeShape
+    {
+        public BRepBuilderAPI_MakeShell(Geom_Surface s, bool segment = false)
+        {
+            var sh = new TopoDS_Shell();
+            var b = new BRep_Builder();
+            b.MakeShell(ref sh);
+            TopoDS_Shape ss = sh;
+            b.Add(ref ss, StandIn_Make.NaturalFace(s));
+            StandIn_SetResult(sh);
+        }
+        public TopoDS_Shell Shell() => (TopoDS_Shell)Shape();
+    }
+
+    public partial class BRepBuilderAPI_MakeSolid : BRepBuilderAPI_MakeShape
+    {
+        public BRepBuilderAPI_MakeSolid()
+        {
+            var so = new TopoDS_Solid();
+            new BRep_Builder().MakeSolid(ref so);
+            StandIn_SetResult(so);
+        }
+        public BRepBuilderAPI_MakeSolid(TopoDS_Shell s) : this() { Add(s); }
+        public void Add(TopoDS_Shell s) { TopoDS_Shape so = myShape; new BRep_Builder().Add(ref so, s); }
+        public TopoDS_Solid Solid() => (TopoDS_Solid)Shape();
+    }
+
+    public partial class BRepBuilderAPI_ModifyShape : BRepBuilderAPI_MakeShape
+    {
+        protected TopoDS_Shape myInitial;
+        public virtual TopoDS_Shape ModifiedShape(TopoDS_Shape s) => s;
+    }
+
+    /// <summary>Places the shape by its location (the geometry stays as held; BRep_Tool applies the location).</summary>
+    public partial class BRepBuilderAPI_Transform : BRepBuilderAPI_ModifyShape
+    {
+        TopLoc_Location loc = new TopLoc_Location();
+        public BRepBuilderAPI_Transform(gp_Trsf t) { loc = new TopLoc_Location(t); }
+        public BRepBuilderAPI_Transform(TopoDS_Shape s, gp_Trsf t, bool copy = false) : this(t) { Perform(s, copy); }
+        public void Perform(TopoDS_Shape s, bool copy = false)
+        {
+            myInitial = s;
+            var src = copy ? StandIn_Make.Copy(s, true, false) : s;
+            StandIn_SetResult(src.Moved(loc));
+        }
+        public override TopoDS_Shape ModifiedShape(TopoDS_Shape s) => s.Moved(loc);
+        public override TopTools_ListOfShape Modified(TopoDS_Shape s) { var l = new TopTools_ListOfShape(); l.Append(s.Moved(loc)); return l; }
+    }
+
+    /// <summary>General (affine) transformation: not rebuilt, the result is the input shape.</summary>
+    public partial class BRepBuilderAPI_GTransform : BRepBuilderAPI_ModifyShape
+    {
+        public BRepBuilderAPI_GTransform(TopoDS_Shape s, gp_GTrsf t, bool copy = false) { myInitial = s; StandIn_SetResult(s); }
+    }
+
+    /// <summary>NURBS conversion: not rebuilt, the result is the input shape.</summary>
+    public partial class BRepBuilderAPI_NurbsConvert : BRepBuilderAPI_ModifyShape
+    {
+        public BRepBuilderAPI_NurbsConvert() { }
+        public BRepBuilderAPI_NurbsConvert(TopoDS_Shape s, bool copy = false) { Perform(s, copy); }
+        public void Perform(TopoDS_Shape s, bool copy = false) { myInitial = s; StandIn_SetResult(s); }
+    }
+
+    public partial class BRepBuilderAPI_Copy : BRepBuilderAPI_ModifyShape
+    {
+        public BRepBuilderAPI_Copy() { }
+        public BRepBuilderAPI_Copy(TopoDS_Shape s, bool copyGeom = true, bool copyMesh = false) { Perform(s, copyGeom, copyMesh); }
+        public void Perform(TopoDS_Shape s, bool copyGeom = true, bool copyMesh = false) { myInitial = s; StandIn_SetResult(StandIn_Make.Copy(s, copyGeom, copyMesh)); }
+    }
+}

@@ -1,0 +1,107 @@
+// Stand-in for OpenCASCADE's BRepGProp package (.NET binding): properties from held data only:
+// lengths along polylines through curve points, areas of the planar polygons of the outer wires,
+// volumes of the solids those polygons enclose.
+using System.Collections.Generic;
+using System.Linq;
+using BRep;
+using BRepTools;
+using GeomAbs;
+using GeomAdaptor;
+using gp;
+using GProp;
+using TopAbs;
+using TopExp;
+using TopoDS;
+
+namespace BRepGProp
+{
+    public static partial class BRepGProp
+    {
+        /// <summary>Points along the edge in its orientation: the curve sampled (its two ends for a line), else the vertices.</summary>
+        internal static List<gp_Pnt> StandIn_EdgePoints(TopoDS_Edge e)
+        {
+            var pts = new List<gp_Pnt>();
+            if (BRep_Tool.Degenerated(e)) return pts;
+            double f = 0, l = 0;
+            var c = BRep_Tool.Curve(e, ref f, ref l);
+            if (c != null)
+            {
+                int n = GeomAdaptor_Curve.StandIn_CurveType(c) == GeomAbs_CurveType.GeomAbs_Line ? 1 : 64;
+                for (int i = 0; i <= n; i++) pts.Add(c.Value(f + (l - f) * i / n));
+            }
+            else
+            {
+                var v1 = TopExp.TopExp.FirstVertex(e); var v2 = TopExp.TopExp.LastVertex(e);
+                if (!v1.IsNull()) pts.Add(BRep_Tool.Pnt(v1));
+                if (!v2.IsNull()) pts.Add(BRep_Tool.Pnt(v2));
+            }
+            if (e.Orientation() == TopAbs_Orientation.TopAbs_REVERSED) pts.Reverse();
+            return pts;
+        }
+
+        /// <summary>The closed polygon of the face's outer wire, in the face's orientation.</summary>
+        internal static List<gp_Pnt> StandIn_FacePolygon(TopoDS_Face f)
+        {
+            var pts = new List<gp_Pnt>();
+            var w = BRepTools.BRepTools.OuterWire(f);
+            for (var ex = new BRepTools_WireExplorer(w); ex.More(); ex.Next())
+            {
+                var ep = StandIn_EdgePoints(ex.Current());
+                pts.AddRange(ep.Take(ep.Count - 1));
+            }
+            if (f.Orientation() == TopAbs_Orientation.TopAbs_REVERSED) pts.Reverse();
+            return pts;
+        }
+
+        static IEnumerable<TopoDS_Shape> All(TopoDS_Shape s, TopAbs_ShapeEnum t)
+        {
+            for (var ex = new TopExp_Explorer(s, t); ex.More(); ex.Next()) yield return ex.Current();
+        }
+
+        public static void LinearProperties(TopoDS_Shape s, ref GProp_GProps props)
+        {
+            if (props == null) props = new GProp_GProps();
+            foreach (var e in All(s, TopAbs_ShapeEnum.TopAbs_EDGE))
+            {
+                var p = StandIn_EdgePoints(TopoDS.TopoDS.Edge(e));
+                for (int i = 1; i < p.Count; i++) props.StandIn_AddSimplex(p[i - 1].Distance(p[i]), p[i - 1], p[i]);
+            }
+        }
+
+        public static void SurfaceProperties(TopoDS_Shape s, ref GProp_GProps props)
+        {
+            if (props == null) props = new GProp_GProps();
+            foreach (var f in All(s, TopAbs_ShapeEnum.TopAbs_FACE))
+            {
+                var p = StandIn_FacePolygon(TopoDS.TopoDS.Face(f));
+                var n = BRepBuilderAPI.StandIn_Make.Newell(p);
+                double len = n.Modulus();
+                if (p.Count < 3 || len == 0) continue;
+                for (int i = 2; i < p.Count; i++)
+                {
+                    var cr = new gp_Vec(p[0], p[i - 1]).Crossed(new gp_Vec(p[0], p[i]));
+                    double signedArea = (cr.X() * n.X() + cr.Y() * n.Y() + cr.Z() * n.Z()) / len / 2;
+                    props.StandIn_AddSimplex(signedArea, p[0], p[i - 1], p[i]);
+                }
+            }
+        }
+
+        public static void VolumeProperties(TopoDS_Shape s, ref GProp_GProps props)
+        {
+            if (props == null) props = new GProp_GProps();
+            gp_Pnt o = null;
+            foreach (var f in All(s, TopAbs_ShapeEnum.TopAbs_FACE))
+            {
+                var p = StandIn_FacePolygon(TopoDS.TopoDS.Face(f));
+                if (p.Count < 3) continue;
+                if (o == null) o = p[0];
+                for (int i = 2; i < p.Count; i++)
+                {
+                    var a = new gp_Vec(o, p[0]); var b = new gp_Vec(o, p[i - 1]); var c = new gp_Vec(o, p[i]);
+                    var bc = b.Crossed(c);
+                    props.StandIn_AddSimplex((a.X() * bc.X() + a.Y() * bc.Y() + a.Z() * bc.Z()) / 6, o, p[0], p[i - 1], p[i]);
+                }
+            }
+        }
+    }
+}
