@@ -1026,6 +1026,7 @@ namespace TelneVex
                 if (clipPlane.AisObject != null)
                 {
                     objectManager.AisContext.Remove(clipPlane.AisObject, false);
+                    clipPlane.AisObject = null;
                 }
 
                 if (Active)

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using AIS;
 using Graphic3d;
-using Prs3d;
 using Quantity;
 using Standard;
 
@@ -39,7 +38,6 @@ namespace MeshVS
     {
         MeshVS_DataSource dataSource;
         readonly MeshVS_Drawer drawer = new MeshVS_Drawer();
-        readonly Prs3d_Drawer dynamicHilight = new Prs3d_Drawer();
         internal readonly List<MeshVS_MeshPrsBuilder> Builders = new List<MeshVS_MeshPrsBuilder>();
         internal MeshVS_MeshSelectionMethod SelectionMethod = MeshVS_MeshSelectionMethod.MeshVS_MSM_NODES;
         internal bool AutoHilight = true;
@@ -49,7 +47,6 @@ namespace MeshVS
         public MeshVS_DataSource GetDataSource() => dataSource;
         public void SetDataSource(MeshVS_DataSource ds) => dataSource = ds;
         public MeshVS_Drawer GetDrawer() => drawer;
-        public Prs3d_Drawer DynamicHilightAttributes() => dynamicHilight;
         public void AddBuilder(MeshVS_MeshPrsBuilder builder, bool treatAsHilighter = false) => Builders.Add(builder);
         public void SetMeshSelMethod(MeshVS_MeshSelectionMethod m) => SelectionMethod = m;
         public void SetAutoHilight(bool on) => AutoHilight = on;

@@ -1,6 +1,5 @@
 // Stand-in for OpenCASCADE's TopTools package (.NET binding): lists, sequences and maps of
 // shapes. Real; maps key shapes by IsSame (same node and location), as OCCT's shape hasher does.
-using System;
 using System.Collections.Generic;
 using Standard;
 using TColStd;

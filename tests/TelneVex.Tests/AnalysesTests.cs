@@ -1,0 +1,110 @@
+using System.Linq;
+using TelneVex.Analyses;
+using Xunit;
+
+namespace TelneVex.Tests
+{
+    /// <summary>Distances, extrema, face intersection checks and measures (jobs A1-A3) and their failure values.</summary>
+    public class AnalysesTests
+    {
+        private static Obj3D_Point P(double x, double y, double z = 0) => new Obj3D_Point(x, y, z);
+
+        private static Obj3D_Line Line(Obj3D_Point a, Obj3D_Point b)
+        {
+            var l = new Obj3D_Line();
+            l.SetData(a, b);
+            return l;
+        }
+
+        private static Obj3D_Face Rect(double w, double h)
+        {
+            var pts = new Obj3D_PointAr1();
+            foreach (var p in new[] { P(0, 0), P(w, 0), P(w, h), P(0, h) })
+                pts.AddPoint(p);
+            var plane = new Obj3D_BoundedPlane();
+            plane.SetData(pts);
+            return plane.Surface;
+        }
+
+        [Fact]
+        public void A1_MinDist_NearestPointsOfTwoObjects()
+        {
+            var md = new MinDist();
+            var a = P(0, 0, 0);
+            var b = P(3, 4, 0);
+
+            Assert.Equal(5, md.GetDistance(a, b), 9);
+            Assert.Equal(3, md.GetPointOn2(a, b).X, 9);
+            Assert.Equal(0, md.GetPointOn1(a, b).X, 9);
+        }
+
+        [Fact]
+        public void A1_ExtremaCC_ReportsSolutionsOfTwoEdges()
+        {
+            var ex = new Extrema_CC();
+            Assert.True(ex.SetData(Line(P(0, 0), P(2, 0)), Line(P(0, 3), P(2, 3))));
+
+            Assert.True(ex.GetNbSolutions() >= 1);
+            Assert.Equal(9, ex.GetMinSquareDistance(), 6);
+            Assert.Equal(1, ex.GetMinSquareDistanceSolution());
+            Assert.Equal(3, ex.GetPointOn2(1).Y, 9);
+        }
+
+        [Fact]
+        public void A2_BOPCheck_NoPairsReported_GivesFalseAndEmptyIndices()
+        {
+            var c = new Obj3DContainer();
+            c.AddComponent(Rect(1, 1));
+            c.AddComponent(Rect(2, 2));
+
+            Assert.False(new BOPCheck().CheckFaceIntersection(c, out var i1, out var i2));
+            Assert.Equal(0, i1.Length);
+            Assert.Equal(0, i2.Length);
+            Assert.False(new BOPCheck().CheckFaceIntersection(c, new Obj3DContainer(), out i1, out i2));
+        }
+
+        [Fact]
+        public void A3_Measures_LengthAndArea()
+        {
+            Assert.Equal(5, Line(P(0, 0), P(3, 4)).CalcLength(), 9);
+            Assert.Equal(6, Rect(2, 3).CalcArea(), 9);
+        }
+
+        [Fact]
+        public void A3_ContainsPoint_CountsBoundaryAsInside()
+        {
+            var sphere = new Obj3D_Sphere();
+            sphere.SetData(P(0, 0, 0), 1);
+
+            Assert.True(sphere.ContainsPoint(P(0, 0, 0), 1e-3));
+            Assert.True(sphere.ContainsPoint(P(1.0005, 0, 0), 1e-3));
+            Assert.False(sphere.ContainsPoint(P(5, 0, 0), 1e-3));
+        }
+
+        [Fact]
+        public void MinDist_ObjectWithoutShape_GivesMinusOneAndNull()
+        {
+            var md = new MinDist();
+            var empty = new Obj3D();
+
+            Assert.Equal(-1, md.GetDistance(P(0, 0), empty));
+            Assert.Null(md.GetPointOn1(P(0, 0), empty));
+            Assert.Equal(-1, md.GetParamOnEdge1(empty, P(0, 0)));
+            Assert.Null(md.GetParamOnFace2(P(0, 0), empty));
+        }
+
+        [Fact]
+        public void MinDist_ParamOnEdge_NearestAtLineEnd()
+        {
+            var line = Line(P(0, 0), P(4, 0));
+            double u = new MinDist().GetParamOnEdge1(line, P(10, 0));
+            Assert.Equal(line.GetPointNormalized(1).X, line.GetPoint(u).X, 6);
+        }
+
+        [Fact]
+        public void ExtremaCC_EdgeWithoutShape_ReturnsFalse()
+        {
+            Assert.False(new Extrema_CC().SetData(new Obj3D_Edge(), Line(P(0, 0), P(1, 0))));
+        }
+    }
+}

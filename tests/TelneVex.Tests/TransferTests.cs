@@ -1,0 +1,269 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using TelneVex.Transfer;
+using Xunit;
+
+namespace TelneVex.Tests
+{
+    /// <summary>Import, export and Netgen meshing (I1-I2, E1-E5, M1): what is written, how imports are named.</summary>
+    public class TransferTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "tvx_transfer_" + Guid.NewGuid().ToString("N"));
+
+        public TransferTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        private string F(string name) => Path.Combine(dir, name);
+
+        private static Obj3D_Face Square(double x0, string name)
+        {
+            var pts = new Obj3D_PointAr1();
+            foreach (var p in new[] { new Obj3D_Point(x0, 0, 0), new Obj3D_Point(x0 + 1, 0, 0), new Obj3D_Point(x0 + 1, 1, 0), new Obj3D_Point(x0, 1, 0) })
+                pts.AddPoint(p);
+            var plane = new Obj3D_BoundedPlane();
+            plane.SetData(pts);
+            plane.Surface.Name = name;
+            return plane.Surface;
+        }
+
+        private static Obj3D Group(params Obj3D[] parts)
+        {
+            var g = new Obj3D { Name = "Group" };
+            foreach (var o in parts) g.AddComponent(o);
+            return g;
+        }
+
+        private static Obj3D Meshed(params Obj3D[] parts)
+        {
+            var g = Group(parts);
+            g.UpdateTriangulation(DisplayQuality.Medium);
+            return g;
+        }
+
+        private static bool Export(Exporter e, string path, bool onlyVisible, Obj3DContainer objects)
+        {
+            e.Init(path, onlyVisible);
+            e.Add(objects);
+            return e.Export();
+        }
+
+        private static Obj3D Import(Importer i, string path, Obj3DContainer target = null)
+        {
+            i.Init(path, target);
+            Assert.True(i.Import());
+            return i.ImportedObjects;
+        }
+
+        private static int FaceCount(Obj3D o) =>
+            (o is Obj3D_Face ? 1 : 0) + o.ComponentsRecursive.Count(c => c is Obj3D_Face);
+
+        [Fact]
+        public void E1_Step_WritesActiveObjectsOnly()
+        {
+            var inactive = Square(1, "B");
+            inactive.SetActive(false, true);
+
+            Assert.True(Export(new STEPExporter(), F("a.step"), false, Group(Square(0, "A"), inactive)));
+            var imported = Import(new STEPImporter(), F("a.step"));
+
+            Assert.Equal(1, FaceCount(imported));
+            Assert.Equal(NameOfMaterial.CHROME, imported.GetMaterial());
+        }
+
+        [Fact]
+        public void Export_OnlyVisible_SkipsObjectsUnderHiddenParent()
+        {
+            var hidden = Group(Square(0, "A"));
+            hidden.SetVisible(false, false);
+            var all = Group(hidden, Square(1, "C"));
+
+            Export(new BRepExporter(), F("vis.brep"), true, all);
+            Export(new BRepExporter(), F("all.brep"), false, all);
+
+            Assert.Equal(1, FaceCount(Import(new BRepImporter(), F("vis.brep"))));
+            Assert.Equal(2, FaceCount(Import(new BRepImporter(), F("all.brep"))));
+        }
+
+        [Fact]
+        public void E2_IgesBrepParasolid_RoundTripWithFormatMaterial()
+        {
+            var objs = Group(Square(0, "A"), Square(2, "B"));
+            Assert.True(Export(new IGESExporter { UseBRepMode = true }, F("a.igs"), true, objs));
+            Assert.True(Export(new BRepExporter(), F("a.brep"), true, objs));
+            Assert.True(Export(new ParasolidExporter(), F("a.x_t"), true, objs));
+
+            var iges = Import(new IGESImporter(), F("a.igs"));
+            var brep = Import(new BRepImporter(), F("a.brep"));
+            var para = Import(new ParasolidImporter(), F("a.x_t"));
+
+            Assert.Equal(new[] { 2, 2, 2 }, new[] { FaceCount(iges), FaceCount(brep), FaceCount(para) });
+            Assert.Equal(new[] { NameOfMaterial.BRONZE, NameOfMaterial.JADE, NameOfMaterial.SILVER },
+                new[] { iges.GetMaterial(), brep.GetMaterial(), para.GetMaterial() });
+        }
+
+        [Fact]
+        public void I1_Import_RootNamedAfterFile_DuplicateSiblingsIndexed()
+        {
+            Export(new BRepExporter(), F("two.brep"), true, Group(Square(0, "A"), Square(2, "B")));
+            var scene = new Obj3DContainer();
+
+            var root = Import(new BRepImporter(), F("two.brep"), scene);
+
+            Assert.Same(root, scene[0]);
+            Assert.Equal("two.brep", root.Name);
+            Assert.Equal(F("two.brep"), root.Hint);
+            Assert.Equal(new[] { "Surface01", "Surface02" }, root.Components.Select(c => c.Name));
+        }
+
+        [Fact]
+        public void Import_SingleShape_IsWrappedInShapelessRoot()
+        {
+            Export(new BRepExporter(), F("one.brep"), true, Group(Square(0, "A")));
+            var root = Import(new BRepImporter(), F("one.brep"));
+
+            Assert.False(root.HasShape);
+            Assert.IsType<Obj3D_Face>(Assert.Single(root.Components));
+        }
+
+        [Fact]
+        public void Import_MissingFile_ReturnsFalse()
+        {
+            foreach (Importer i in new Importer[] { new BRepImporter(), new STEPImporter(), new ParasolidImporter() })
+            {
+                i.Init(F("missing.file"), null);
+                Assert.False(i.Import());
+            }
+        }
+
+        [Fact]
+        public void I2_StlImport_GivesMeshNamedAfterFile()
+        {
+            File.WriteAllText(F("tri.stl"), "solid t\n facet normal 0 0 1\n  outer loop\n   vertex 0 0 0\n   vertex 1 0 0\n   vertex 0 1 0\n  endloop\n endfacet\nendsolid t\n");
+            var scene = new Obj3DContainer();
+
+            var mesh = Import(new STLImporter(), F("tri.stl"), scene);
+
+            Assert.IsType<Obj3D_Mesh2D>(mesh);
+            Assert.Equal("tri.stl", mesh.Name);
+            Assert.Same(mesh, scene[0]);
+        }
+
+        [Fact]
+        public void E3_StlAscii_OneSolidPerAttribute_ScaledToUnit()
+        {
+            var a = Square(0, "A");
+            var objs = Meshed(a, Square(2, "B"));
+            var stl = new STLExporter { AsciiMode = true };
+            stl.SetLengthUnit(LengthUnit.Meter);
+            stl.SetAttribute(a, "partA", false);
+
+            Assert.True(Export(stl, F("a.stl"), true, objs));
+            var lines = File.ReadAllLines(F("a.stl"));
+
+            Assert.Equal(new[] { "solid ", "solid partA" }, lines.Where(l => l.StartsWith("solid")).OrderBy(l => l));
+            Assert.Equal(12, lines.Count(l => l.Trim().StartsWith("vertex")));
+            Assert.Contains(lines, l => l.Contains("3.000000e-03"));
+            Assert.DoesNotContain(lines, l => l.Contains(" 3.000000e+00"));
+        }
+
+        [Fact]
+        public void StlBinary_HeaderCountAndFiftyBytesPerTriangle()
+        {
+            Assert.True(Export(new STLExporter(), F("b.stl"), true, Meshed(Square(0, "A"))));
+            var bytes = File.ReadAllBytes(F("b.stl"));
+
+            Assert.Equal(2, BitConverter.ToInt32(bytes, 80));
+            Assert.Equal(84 + 2 * 50, bytes.Length);
+        }
+
+        [Fact]
+        public void Stl_DropsPointsCurvesAndUnmeshed_FalseWhenNothingLeft()
+        {
+            var line = new Obj3D_Line();
+            line.SetData(new Obj3D_Point(0, 0, 0), new Obj3D_Point(1, 0, 0));
+
+            Assert.False(Export(new STLExporter(), F("none.stl"), true, Group(new Obj3D_Point(1, 1, 1), line, Square(0, "unmeshed"))));
+            Assert.False(File.Exists(F("none.stl")));
+        }
+
+        [Fact]
+        public void E4_Pdf3d_WritesVisibleGeometryWithPreview()
+        {
+            var hidden = Square(2, "HiddenFace");
+            hidden.SetVisible(false, false);
+            using (var form = new Form())
+            using (var scene = new OCCScene())
+            {
+                scene.Viewer.InitViewer(form.Handle);
+
+                Assert.True(Export(new Pdf3dExporter(scene.Viewer), F("a.pdf"), true, Group(Square(0, "ShownFace"), hidden)));
+            }
+            string pdf = File.ReadAllText(F("a.pdf"));
+            Assert.Contains("Geometry ShownFace", pdf);
+            Assert.DoesNotContain("HiddenFace", pdf);
+        }
+
+        [Fact]
+        public void Pdf3d_WithoutViewer_ReturnsFalse()
+        {
+            Assert.False(Export(new Pdf3dExporter(null), F("b.pdf"), true, Group(Square(0, "A"))));
+        }
+
+        [Fact(Skip = "ACISExporter.Export shows a modal MessageBox, which blocks a headless test run.")]
+        public void E5_Acis_IsNotSupported()
+        {
+            Assert.False(Export(new ACISExporter(), F("a.sat"), true, Group(Square(0, "A"))));
+        }
+
+        [Fact]
+        public void M1_Netgen_MeshesVisibleFacesAndExports()
+        {
+            var mesher = new NetgenMesher();
+            mesher.Clear();
+            mesher.Add(Group(Square(0, "A"), Square(2, "B")));
+
+            var status = mesher.Mesh(out var notMeshed, out var critical, out var faulty, out int nbTri);
+
+            Assert.Equal(ReturnStatus.Done, status);
+            Assert.Equal(4, nbTri);
+            Assert.Equal(0, notMeshed.ComponentCount);
+            Assert.Null(faulty);
+            Assert.True(mesher.ExportVolumeMesh(ExportFormatVol.Abaqus, F("m.inp")));
+            mesher.Dispose();
+        }
+
+        [Fact]
+        public void Netgen_SkipsHiddenInactiveAndNonSolidsForVolume()
+        {
+            var hidden = Square(0, "H");
+            hidden.SetVisible(false, false);
+            var inactive = Square(2, "I");
+            inactive.SetActive(false, false);
+            var mesher = new NetgenMesher();
+            mesher.Add(Group(hidden, inactive));
+            mesher.Mesh(out _, out _, out _, out int nbTri);
+            Assert.Equal(0, nbTri);
+
+            mesher.Clear();
+            mesher.Add(Group(Square(4, "F")));
+            mesher.Mesh(out _, out _, out _, out nbTri, isVolumeMesh: true);
+            Assert.Equal(0, nbTri);
+        }
+
+        [Fact]
+        public void Netgen_Cancelled_ReturnsCancelledUntilReset()
+        {
+            var mesher = new NetgenMesher();
+            mesher.Add(Group(Square(0, "A")));
+            mesher.CancelMeshing();
+
+            Assert.Equal(ReturnStatus.Cancelled, mesher.Mesh(out _, out _, out _, out _));
+            mesher.ResetCancelMeshing();
+            Assert.False(mesher.IsCanceled());
+            Assert.Equal(ReturnStatus.Done, mesher.Mesh(out _, out _, out _, out _));
+        }
+    }
+}
