@@ -212,10 +212,16 @@ namespace TelneVex.Tests
             Assert.False(Export(new Pdf3dExporter(null), F("b.pdf"), true, Group(Square(0, "A"))));
         }
 
-        [Fact(Skip = "ACISExporter.Export shows a modal MessageBox, which blocks a headless test run.")]
+        [Fact]
         public void E5_Acis_IsNotSupported()
         {
-            Assert.False(Export(new ACISExporter(), F("a.sat"), true, Group(Square(0, "A"))));
+            // The exporter's message box is closed as soon as it shows.
+            using (var closer = new Timer { Interval = 100 })
+            {
+                closer.Tick += (o, e) => { foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
+                closer.Start();
+                Assert.False(Export(new ACISExporter(), F("a.sat"), true, Group(Square(0, "A"))));
+            }
         }
 
         [Fact]
