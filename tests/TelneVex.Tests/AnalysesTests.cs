@@ -68,6 +68,9 @@ namespace TelneVex.Tests
         {
             Assert.Equal(5, Line(P(0, 0), P(3, 4)).CalcLength(), 9);
             Assert.Equal(6, Rect(2, 3).CalcArea(), 9);
+            var surface = new Obj3D_Surface();
+            surface.CopyShape(Rect(2, 3));
+            Assert.Equal(6, surface.CalcArea(), 9);
         }
 
         [Fact]

@@ -247,6 +247,35 @@ namespace TelneVex.Tests
         }
 
         [Fact]
+        public void G10_LoftSurf_FromSections_SplitsOneSurfacePerSide()
+        {
+            var sections = new Obj3D_PointAr3();
+            sections.InsertPointAr2(0, Grid(3, 4));
+            sections.InsertPointAr2(1, Grid(3, 4));
+            var loft = new Obj3D_LoftSurf();
+
+            Assert.True(loft.SetData(sections));
+
+            Assert.Equal(2, loft.Surfaces.ComponentCount);
+            Assert.Equal(2, loft.Curves.ComponentCount);
+        }
+
+        [Fact]
+        public void G10_PatchSurf_SewsOneSurfacePerSection()
+        {
+            var sections = new Obj3D_PointAr3();
+            sections.InsertPointAr2(0, Grid(3, 4));
+            sections.InsertPointAr2(1, Grid(3, 4));
+            var patch = new Obj3D_PatchSurf();
+
+            patch.SetData(sections);
+
+            Assert.Equal(2, patch.Surfaces.ComponentCount);
+            Assert.NotNull(patch.Surface);
+            Assert.Equal(2, patch.Splitted(0, 1).Surfaces.ComponentCount);
+        }
+
+        [Fact]
         public void G11_Shell_FromFaces_KeepsFaceNames()
         {
             var faces = new Obj3D();
