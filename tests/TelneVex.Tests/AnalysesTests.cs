@@ -1,21 +1,13 @@
 using System.Linq;
 using TelneVex.Analyses;
 using Xunit;
+using static TelneVex.Tests.GeometryCreationTests;
 
 namespace TelneVex.Tests
 {
     /// <summary>Distances, extrema, face intersection checks and measures (jobs A1-A3) and their failure values.</summary>
     public class AnalysesTests
     {
-        private static Obj3D_Point P(double x, double y, double z = 0) => new Obj3D_Point(x, y, z);
-
-        private static Obj3D_Line Line(Obj3D_Point a, Obj3D_Point b)
-        {
-            var l = new Obj3D_Line();
-            l.SetData(a, b);
-            return l;
-        }
-
         private static Obj3D_Face Rect(double w, double h)
         {
             var pts = new Obj3D_PointAr1();

@@ -6,9 +6,9 @@ namespace TelneVex.Tests
     /// <summary>Jobs G1-G12: creating and evaluating geometry.</summary>
     public class GeometryCreationTests
     {
-        private static Obj3D_Point P(double x, double y, double z = 0) => new Obj3D_Point(x, y, z);
+        internal static Obj3D_Point P(double x, double y, double z = 0) => new Obj3D_Point(x, y, z);
 
-        private static Obj3D_PointAr1 Points(params Obj3D_Point[] pts)
+        internal static Obj3D_PointAr1 Points(params Obj3D_Point[] pts)
         {
             var ar = new Obj3D_PointAr1();
             foreach (var p in pts)
@@ -16,7 +16,7 @@ namespace TelneVex.Tests
             return ar;
         }
 
-        private static Obj3D_Line Line(Obj3D_Point a, Obj3D_Point b)
+        internal static Obj3D_Line Line(Obj3D_Point a, Obj3D_Point b)
         {
             var l = new Obj3D_Line();
             l.SetData(a, b);

@@ -1,28 +1,12 @@
 using System;
 using Xunit;
+using static TelneVex.Tests.GeometryCreationTests;
 
 namespace TelneVex.Tests
 {
     /// <summary>Error paths of the geometry classes: refusals that throw, return null or do nothing.</summary>
     public class GeometryErrorPathTests
     {
-        private static Obj3D_Point P(double x, double y, double z = 0) => new Obj3D_Point(x, y, z);
-
-        private static Obj3D_PointAr1 Points(params Obj3D_Point[] pts)
-        {
-            var ar = new Obj3D_PointAr1();
-            foreach (var p in pts)
-                ar.AddPoint(p);
-            return ar;
-        }
-
-        private static Obj3D_Line Line(Obj3D_Point a, Obj3D_Point b)
-        {
-            var l = new Obj3D_Line();
-            l.SetData(a, b);
-            return l;
-        }
-
         private static Obj3D_Face Plane()
         {
             var f = new Obj3D_Face();
