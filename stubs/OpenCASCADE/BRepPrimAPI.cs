@@ -24,11 +24,7 @@ namespace BRepPrimAPI
             TopoDS_Shape ss = sh;
             foreach (var f in faces) b.Add(ref ss, f);
             sh.Closed(BRep_Tool.IsClosed(sh));
-            var so = new TopoDS_Solid();
-            b.MakeSolid(ref so);
-            TopoDS_Shape sos = so;
-            b.Add(ref sos, sh);
-            return so;
+            return new ShapeFix.ShapeFix_Solid().SolidFromShell(sh);
         }
     }
 
