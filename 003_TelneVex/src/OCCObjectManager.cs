@@ -453,9 +453,14 @@ namespace TelneVex
                 AisContext.UpdateCurrentViewer();
         }
 
+        /// <summary>
+        /// The AIS context's selection follows, so the viewer's restyle reaches the selected objects.
+        /// </summary>
         internal void RegisterSelection(Obj3D o, bool selected)
         {
             Register(_selectedObjects, o, selected);
+            if (o.AisObject != null && AisContext.IsSelected(o.AisObject) != selected)
+                AisContext.AddOrRemoveSelected(o.AisObject, false);
         }
 
         internal void RegisterHighlighting(Obj3D o, bool highlighted)

@@ -294,11 +294,11 @@ namespace TelneVex
         }
 
         /// <summary>
-        /// Adds o as an owned component; null is ignored.
+        /// Adds o as an owned component; null and a component already held are ignored.
         /// </summary>
         public void AddComponent(Obj3D o)
         {
-            if (o != null)
+            if (o != null && !Components.Contains(o))
                 AddComponent2(o, true);
         }
 

@@ -31,10 +31,12 @@ namespace TelneVex
         public Obj3D_PointArray Points { get; private set; }
 
         /// <summary>
-        /// The curves the wire is built from. A closing segment added by BuildClosedWire is part of
-        /// the shape only, so further AddCurve calls extend the same chain.
+        /// The curves the wire is built from, with the closing segment added by BuildClosedWire.
         /// </summary>
         public Obj3D_CurveAr1 Curves { get; private set; } = new Obj3D_CurveAr1();
+
+        // The closing segment of the last BuildClosedWire; the next call replaces it.
+        private Obj3D_Line closingLine;
 
         public Obj3D_Wire()
         {
@@ -81,21 +83,23 @@ namespace TelneVex
 
         /// <summary>
         /// Builds Shape from the collected curves in order. If the chain does not end where it
-        /// starts, a straight segment from its end to its start closes the wire.
+        /// starts, a straight segment from its end to its start closes the wire and is appended to
+        /// Curves in place of an earlier closing segment.
         /// </summary>
         public void BuildClosedWire()
         {
-            List<TopoDS_Shape> shapes = CurveShapes(Curves).ToList();
-            Shape = Topology.MakeWire(shapes);
+            Curves.Components.Remove(closingLine);
+            closingLine = null;
+            Shape = Topology.MakeWire(CurveShapes(Curves));
 
             Obj3D_Point first, last;
             GetEndPoints(out first, out last);
             if (!last.IsEqual(first))
             {
-                Obj3D_Line closing = new Obj3D_Line();
-                closing.SetData(last, first);
-                shapes.Add(closing.Shape);
-                Shape = Topology.MakeWire(shapes);
+                closingLine = new Obj3D_Line();
+                closingLine.SetData(last, first);
+                Curves.AddCurve(closingLine);
+                Shape = Topology.MakeWire(CurveShapes(Curves));
             }
         }
 

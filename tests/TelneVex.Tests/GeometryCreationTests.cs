@@ -144,9 +144,18 @@ namespace TelneVex.Tests
             plane.SetData(corners);
 
             Assert.True(new Obj3D[] { corners, plane.Curves, plane.Surface }.SequenceEqual(plane.Components));
-            Assert.Equal(3, plane.Curves.ComponentCount);
+            Assert.Equal(4, plane.Curves.ComponentCount);
             Assert.Equal(100, plane.Surface.CalcArea(), 6);
             Assert.Equal(4, plane.Surface.GetBoundaryEdges().ComponentCount);
+
+            var byEdges = new Obj3D_BoundedPlane();
+            Assert.Contains("bounded plane", Assert.ThrowsAny<System.Exception>(() => byEdges.SetDataEdge(Line(P(0, 0, 1), P(4, 0, 1)))).Message);
+            byEdges.SetDataEdge(Line(P(4, 0, 1), P(4, 1, 1)));
+            byEdges.SetDataEdge(Line(P(4, 1, 1), P(0, 1, 1)));
+
+            Assert.True(new Obj3D[] { byEdges.Curves, byEdges.Surface }.SequenceEqual(byEdges.Components));
+            Assert.Equal(4, byEdges.Curves.ComponentCount);
+            Assert.Equal(4, byEdges.Surface.CalcArea(), 6);
         }
 
         [Fact]

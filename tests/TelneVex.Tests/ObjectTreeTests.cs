@@ -33,7 +33,10 @@ namespace TelneVex.Tests
                 var group = new Obj3D { Name = "group" };
                 var line = Line(2);
                 group.AddComponent(line);
+                group.AddComponent(line);
                 s.Show(group);
+
+                Assert.Equal(1, group.ComponentCount);
 
                 Assert.Contains(s.Manager.Geometry[0].Components, o => o == point);
                 Assert.Contains(s.Manager.Geometry[1].Components, o => o == line);

@@ -1,4 +1,7 @@
 using System.Linq;
+using System.Reflection;
+using AIS;
+using Graphic3d;
 using Xunit;
 
 namespace TelneVex.Tests
@@ -98,13 +101,18 @@ namespace TelneVex.Tests
                 s.Manager.PickAndSelect(CX, CY, out Obj3D hit, false);
 
                 s.Viewer.OnFaces();
-                s.Viewer.SetTransparency(5);
+                s.Viewer.SetTransparency(7);
                 s.Viewer.SetMaterial((int)NameOfMaterial.GOLD);
 
-                Assert.True(face.Selected);
-                Assert.False(s.Viewer.IsObjectSelected());
+                var ais = (AIS_InteractiveObject)typeof(Obj3D).GetProperty("AisObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(face);
+                Assert.True(s.Viewer.IsObjectSelected());
+                Assert.Equal(Graphic3d_NameOfMaterial.Graphic3d_NOM_GOLD, ais.Material().Name());
+                Assert.Equal(0.7, ais.Transparency(), 9);
                 Assert.Equal(0, face.GetTransparency());
                 Assert.Equal(NameOfMaterial.DEFAULT, face.GetMaterial());
+
+                s.Manager.ClearSelection();
+                Assert.False(s.Viewer.IsObjectSelected());
             }
         }
     }
