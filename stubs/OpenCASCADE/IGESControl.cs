@@ -1,5 +1,6 @@
-// Stand-in for OpenCASCADE's IGESControl package (.NET binding): no IGES model is built; the writer
-// keeps the shapes added and writes them as the stand-in shape text file, the reader reads such a file.
+// Stand-in for OpenCASCADE's IGESControl package (.NET binding): the writer keeps the shapes added,
+// records an IGES entity for each in its transfer process, and writes the shapes with the names given
+// to those entities as the stand-in shape text file; the reader reads such a file.
 using System.Collections.Generic;
 using IFSelect;
 using IGESData;
@@ -30,10 +31,11 @@ namespace IGESControl
         {
             if (shape == null || shape.IsNull()) return false;
             shapes.Add(shape);
+            finder.StandIn_Bind(shape, new IGESData_IGESEntity());
             return true;
         }
 
-        public bool Write(string path) => ShapeTextFile.Write(shapes, path);
+        public bool Write(string path) => ShapeTextFile.Write(shapes, path, finder.StandIn_Names());
     }
 
     public partial class IGESControl_Reader : Standard_Transient

@@ -319,11 +319,11 @@ namespace OCCExt
         }
     }
 
-    /// <summary>Parasolid files are the stand-in shape text file.</summary>
+    /// <summary>Parasolid files are the stand-in shape text file, with the names of the STEP writer's entities.</summary>
     public static partial class OCCExt_IOParasolid
     {
         public static bool Export(ref STEPControl_Writer writer, string path, int version) =>
-            writer != null && ShapeTextFile.Write(writer.StandIn_Shapes, path);
+            writer != null && writer.StandIn_Write(path);
 
         public static bool Import(ref TopoDS_Shape shape, string path)
         {

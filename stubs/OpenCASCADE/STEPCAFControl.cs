@@ -1,10 +1,12 @@
 // Stand-in for OpenCASCADE's STEPCAFControl package (.NET binding): transfers the shapes held on a
-// document's shape labels and writes them as the stand-in shape text file.
+// document's shape labels through a STEP writer, names each one's product after its label, and writes
+// them as the stand-in shape text file with the layers of the document (in layer mode).
+using System;
 using System.Collections.Generic;
-using System.Linq;
 using IFSelect;
 using Standard;
 using STEPControl;
+using TCollection;
 using TDocStd;
 using TopoDS;
 using XCAFDoc;
@@ -14,7 +16,8 @@ namespace STEPCAFControl
     public partial class STEPCAFControl_Writer : Standard_Transient
     {
         bool layerMode = true;
-        readonly List<TopoDS_Shape> shapes = new List<TopoDS_Shape>();
+        readonly STEPControl_Writer writer = new STEPControl_Writer();
+        readonly List<Tuple<TopoDS_Shape, string>> layers = new List<Tuple<TopoDS_Shape, string>>();
 
         public STEPCAFControl_Writer() { }
         public void SetLayerMode(bool mode) => layerMode = mode;
@@ -22,12 +25,21 @@ namespace STEPCAFControl
         public bool Transfer(TDocStd_Document doc, STEPControl_StepModelType mode = STEPControl_StepModelType.STEPControl_AsIs)
         {
             if (doc == null) return false;
-            var found = XCAFDoc_DocumentTool.ShapeTool(doc.Main()).StandIn_ShapeLabels.Select(l => l.Shape).Where(s => !s.IsNull()).ToList();
-            shapes.AddRange(found);
-            return found.Count > 0;
+            int done = 0;
+            foreach (var label in XCAFDoc_DocumentTool.ShapeTool(doc.Main()).StandIn_ShapeLabels)
+            {
+                var product = writer.StandIn_Transfer(label.Shape);
+                if (product == null) continue;
+                done++;
+                var name = label.Name == null ? null : new TCollection_HAsciiString(label.Name);
+                product.SetId(name);
+                product.SetName(name);
+            }
+            if (layerMode) layers.AddRange(XCAFDoc_DocumentTool.LayerTool(doc.Main()).StandIn_Layers);
+            return done > 0;
         }
 
         public IFSelect_ReturnStatus Write(string path) =>
-            ShapeTextFile.Write(shapes, path) ? IFSelect_ReturnStatus.IFSelect_RetDone : IFSelect_ReturnStatus.IFSelect_RetFail;
+            writer.StandIn_Write(path, layers) ? IFSelect_ReturnStatus.IFSelect_RetDone : IFSelect_ReturnStatus.IFSelect_RetFail;
     }
 }

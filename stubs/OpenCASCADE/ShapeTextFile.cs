@@ -1,5 +1,6 @@
 // Stand-in file format shared by the STEP, IGES, BRep and Parasolid writers and readers: a plain
-// text file with one line per distinct sub-shape (id, type, child ids, vertex coordinates).
+// text file with one line per distinct sub-shape (id, type, child ids, vertex coordinates), then
+// one line per name given to a shape's entities ("NAME id KIND text").
 // Reading rebuilds vertices, straight edges, wires, planar faces, shells, solids and compounds.
 using System;
 using System.Collections.Generic;
@@ -21,25 +22,27 @@ namespace Standard
         const string Header = "# TelneVex stand-in shape text file: id TYPE child-ids | x y z ...";
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-        internal static bool Write(TopoDS_Shape shape, string path)
+        /// <summary>Writes the shape and the names given to its sub-shapes (those of other shapes are left out).</summary>
+        internal static bool Write(TopoDS_Shape shape, string path, IEnumerable<Tuple<TopoDS_Shape, string>> names = null)
         {
             if (shape == null || shape.IsNull() || string.IsNullOrEmpty(path)) return false;
             var w = new Writer();
             w.Visit(shape);
-            try { File.WriteAllLines(path, new[] { Header }.Concat(w.Lines)); return true; }
+            var nameLines = (from n in names ?? Enumerable.Empty<Tuple<TopoDS_Shape, string>>() let id = w.Id(n.Item1) where id > 0 select "NAME " + id + " " + n.Item2).ToList();
+            try { File.WriteAllLines(path, new[] { Header }.Concat(w.Lines).Concat(nameLines)); return true; }
             catch (Exception) { return false; }
         }
 
-        internal static bool Write(IEnumerable<TopoDS_Shape> shapes, string path)
+        internal static bool Write(IEnumerable<TopoDS_Shape> shapes, string path, IEnumerable<Tuple<TopoDS_Shape, string>> names = null)
         {
             var list = shapes.Where(s => s != null && !s.IsNull()).ToList();
-            if (list.Count == 1) return Write(list[0], path);
+            if (list.Count == 1) return Write(list[0], path, names);
             var comp = new TopoDS_Compound();
             var b = new BRep_Builder();
             b.MakeCompound(ref comp);
             TopoDS_Shape c = comp;
             foreach (var s in list) b.Add(ref c, s);
-            return Write(c, path);
+            return Write(c, path, names);
         }
 
         sealed class Writer
@@ -54,6 +57,9 @@ namespace Standard
                 if (seen.TryGetValue(key, out var l)) foreach (var t in l) if (t.Item1.IsSame(s)) return t.Item2;
                 return 0;
             }
+
+            /// <summary>The id of a shape already written, 0 if it was not.</summary>
+            internal int Id(TopoDS_Shape s) => seen.Values.SelectMany(l => l).FirstOrDefault(t => t.Item1.IsSame(s))?.Item2 ?? 0;
 
             int Add(string key, TopoDS_Shape s)
             {
@@ -120,7 +126,7 @@ namespace Standard
             TopoDS_Shape last = null;
             foreach (var line in lines.Skip(1))
             {
-                if (line.Trim().Length == 0) continue;
+                if (line.Trim().Length == 0 || line.StartsWith("NAME ")) continue;
                 int bar = line.IndexOf('|');
                 if (bar < 0) return null;
                 var head = line.Substring(0, bar).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);

@@ -1,7 +1,10 @@
 // Stand-in for OpenCASCADE's Standard package (.NET binding): the common base of the
-// stand-in's classes, run-time type descriptors and the version. Nothing of the real kernel is
-// rebuilt here; types are described by their .NET types.
+// stand-in's classes (a handle that a lookup can fill with another object), run-time type
+// descriptors and the version. Nothing of the real kernel is rebuilt here; types are described by
+// their .NET types.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Standard
 {
@@ -14,6 +17,19 @@ namespace Standard
         public virtual bool IsNull() { return false; }
 
         public virtual void Dispose() { }
+
+        /// <summary>The object a lookup filled this handle with (a binding handle passed by value is filled in place); null while it holds itself.</summary>
+        internal Standard_Transient StandIn_Held;
+
+        /// <summary>The object this handle holds, as T; null if it is not one.</summary>
+        internal T StandIn_As<T>() where T : class => (StandIn_Held ?? this) as T;
+
+        /// <summary>The names an exchange entity carries, each as "KIND text" for the stand-in shape text file.</summary>
+        internal virtual IEnumerable<string> StandIn_Names() => Enumerable.Empty<string>();
+
+        /// <summary>"KIND text" when a name is set, else nothing.</summary>
+        internal static IEnumerable<string> StandIn_Name(string kind, object text) =>
+            text == null ? Enumerable.Empty<string>() : new[] { kind + " " + text };
 
         public virtual Standard_Type DynamicType() => new Standard_Type(GetType());
         /// <summary>True if this object is of the given type or of a type derived from it.</summary>

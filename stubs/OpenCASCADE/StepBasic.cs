@@ -1,4 +1,6 @@
 // Stand-in for OpenCASCADE's StepBasic package (.NET binding): product entities holding what they are given.
+using System.Collections.Generic;
+using System.Linq;
 using Standard;
 using TCollection;
 
@@ -9,17 +11,18 @@ namespace StepBasic
         TCollection_HAsciiString id, name;
         public void SetId(TCollection_HAsciiString v) => id = v;
         public void SetName(TCollection_HAsciiString v) => name = v;
+        internal override IEnumerable<string> StandIn_Names() => StandIn_Name("PRODUCT-ID", id).Concat(StandIn_Name("PRODUCT", name));
     }
 
     public partial class StepBasic_ProductDefinitionFormation : Standard_Transient
     {
-        StepBasic_Product ofProduct;
-        public StepBasic_Product OfProduct() => ofProduct;
+        internal StepBasic_Product Value;
+        public StepBasic_Product OfProduct() => Value;
     }
 
     public partial class StepBasic_ProductDefinition : Standard_Transient
     {
-        StepBasic_ProductDefinitionFormation formation;
-        public StepBasic_ProductDefinitionFormation Formation() => formation;
+        internal StepBasic_ProductDefinitionFormation Value;
+        public StepBasic_ProductDefinitionFormation Formation() => Value;
     }
 }

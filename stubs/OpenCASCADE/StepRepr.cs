@@ -1,5 +1,7 @@
-// Stand-in for OpenCASCADE's StepRepr package (.NET binding): representation entities holding what they are given.
+// Stand-in for OpenCASCADE's StepRepr package (.NET binding): representation entities holding what they are given;
+// a definition representation handle filled by a finder process reaches the entity found.
 using System.Collections.Generic;
+using System.Linq;
 using Standard;
 using StepBasic;
 using TCollection;
@@ -10,6 +12,7 @@ namespace StepRepr
     {
         TCollection_HAsciiString name;
         public void SetName(TCollection_HAsciiString v) => name = v;
+        internal override IEnumerable<string> StandIn_Names() => StandIn_Name(IsKind("StepShape_Face") ? "FACE" : "ITEM", name);
 
         /// <summary>True if this entity's type, or one of its bases, has that name.</summary>
         public bool IsKind(string typeName)
@@ -48,7 +51,12 @@ namespace StepRepr
     {
         internal StepRepr_RepresentedDefinition DefinitionValue;
         internal StepRepr_Representation UsedRepresentationValue;
-        public StepRepr_RepresentedDefinition Definition() => DefinitionValue;
-        public StepRepr_Representation UsedRepresentation() => UsedRepresentationValue;
+        public StepRepr_RepresentedDefinition Definition() => StandIn_As<StepRepr_PropertyDefinitionRepresentation>()?.DefinitionValue;
+        public StepRepr_Representation UsedRepresentation() => StandIn_As<StepRepr_PropertyDefinitionRepresentation>()?.UsedRepresentationValue;
+
+        /// <summary>The product's names, then the names of the representation's items.</summary>
+        internal override IEnumerable<string> StandIn_Names() =>
+            (Definition()?.PropertyDefinition()?.Definition()?.ProductDefinition()?.Formation()?.OfProduct()?.StandIn_Names() ?? Enumerable.Empty<string>())
+            .Concat(UsedRepresentation()?.Items.SelectMany(i => i.StandIn_Names()) ?? Enumerable.Empty<string>());
     }
 }

@@ -42,5 +42,9 @@ namespace XCAFDoc
             var shapes = l.StandIn_Attribute(() => new List<TopoDS_Shape>());
             if (shape != null && !shapes.Any(s => s.IsSame(shape))) shapes.Add(shape);
         }
+
+        /// <summary>Each shape set on a layer, with "LAYER name".</summary>
+        internal IEnumerable<System.Tuple<TopoDS_Shape, string>> StandIn_Layers =>
+            label.Children.SelectMany(l => l.StandIn_Attribute(() => new List<TopoDS_Shape>()).Select(s => System.Tuple.Create(s, "LAYER " + l.Name)));
     }
 }

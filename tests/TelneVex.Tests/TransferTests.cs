@@ -36,6 +36,33 @@ namespace TelneVex.Tests
             return g;
         }
 
+        /// <summary>Assembly holds Part1, which holds the bounded plane PlateA (face caption TopFace) and the spline CurveB.</summary>
+        private static Obj3DContainer Assembly()
+        {
+            var face = Square(0, "Face");
+            face.Caption = "TopFace";
+            face.Parent.Name = "PlateA";
+            var pts = new Obj3D_PointAr1();
+            foreach (var x in new[] { 0.0, 1, 2 }) pts.AddPoint(new Obj3D_Point(x, x % 2, 1));
+            var curve = new Obj3D_Spline { Name = "CurveB" };
+            curve.SetDataInterpolation(pts);
+            var part = Group((Obj3D)face.Parent, curve);
+            part.Name = "Part1";
+            var root = Group(part);
+            root.Name = "Assembly";
+            var scene = new Obj3DContainer();
+            scene.AddComponent(root);
+            return scene;
+        }
+
+        /// <summary>The names ("KIND text") the exported file gives the shape that carries the given name; none if no shape does.</summary>
+        private static string[] NamesBeside(string path, string name)
+        {
+            var names = File.ReadLines(path).Where(l => l.StartsWith("NAME ")).Select(l => l.Split(new[] { ' ' }, 3)).ToList();
+            string id = names.FirstOrDefault(n => n[2] == name)?[1];
+            return names.Where(n => n[1] == id).Select(n => n[2]).ToArray();
+        }
+
         private static Obj3D Meshed(params Obj3D[] parts)
         {
             var g = Group(parts);
@@ -61,16 +88,27 @@ namespace TelneVex.Tests
             (o is Obj3D_Face ? 1 : 0) + o.ComponentsRecursive.Count(c => c is Obj3D_Face);
 
         [Fact]
-        public void E1_Step_WritesActiveObjectsOnly()
+        public void E1_Step_WritesActiveObjectsOnly_WithProductFaceAndLayerNames()
         {
             var inactive = Square(1, "B");
             inactive.SetActive(false, true);
+            var ball = new Obj3D_Sphere { Name = "Ball" };
+            ball.SetData(new Obj3D_Point(5, 0, 0), 1);
+            ball.Faces.Components[0].Caption = "Skin";
 
             Assert.True(Export(new STEPExporter(), F("a.step"), false, Group(Square(0, "A"), inactive)));
+            Assert.True(Export(new STEPExporter(), F("b.step"), false, Group(ball)));
+            Assert.True(Export(new STEPExporter(), F("n.step"), false, Assembly()));
+            Assert.True(Export(new STEPExporter { UseLayers = true }, F("l.step"), false, Assembly()));
             var imported = Import(new STEPImporter(), F("a.step"));
 
             Assert.Equal(1, FaceCount(imported));
             Assert.Equal(NameOfMaterial.CHROME, imported.GetMaterial());
+            Assert.Equal(new[] { "FACE Skin" }, NamesBeside(F("b.step"), "FACE Skin"));
+            Assert.Equal(new[] { "PRODUCT-ID Assembly.Part1.PlateA.TopFace", "PRODUCT Assembly.Part1.PlateA.TopFace", "ITEM Assembly.Part1.PlateA.TopFace" },
+                NamesBeside(F("n.step"), "PRODUCT Assembly.Part1.PlateA.TopFace"));
+            Assert.Contains("LAYER Part1", NamesBeside(F("l.step"), "PRODUCT Assembly.Part1.PlateA.Face"));
+            Assert.Contains("LAYER Part1", NamesBeside(F("l.step"), "PRODUCT Assembly.Part1.CurveB"));
         }
 
         [Fact]
@@ -88,10 +126,11 @@ namespace TelneVex.Tests
         }
 
         [Fact]
-        public void E2_IgesBrepParasolid_RoundTripWithFormatMaterial()
+        public void E2_IgesBrepParasolid_RoundTripWithFormatMaterial_IgesNamed()
         {
             var objs = Group(Square(0, "A"), Square(2, "B"));
             Assert.True(Export(new IGESExporter { UseBRepMode = true }, F("a.igs"), true, objs));
+            Assert.True(Export(new IGESExporter(), F("n.igs"), true, Assembly()));
             Assert.True(Export(new BRepExporter(), F("a.brep"), true, objs));
             Assert.True(Export(new ParasolidExporter(), F("a.x_t"), true, objs));
 
@@ -102,6 +141,8 @@ namespace TelneVex.Tests
             Assert.Equal(new[] { 2, 2, 2 }, new[] { FaceCount(iges), FaceCount(brep), FaceCount(para) });
             Assert.Equal(new[] { NameOfMaterial.BRONZE, NameOfMaterial.JADE, NameOfMaterial.SILVER },
                 new[] { iges.GetMaterial(), brep.GetMaterial(), para.GetMaterial() });
+            Assert.Single(NamesBeside(F("n.igs"), "IGES-NAME Assembly.Part1.PlateA.TopFace"));
+            Assert.Single(NamesBeside(F("n.igs"), "IGES-NAME Assembly.Part1.CurveB"));
         }
 
         [Fact]
