@@ -1,6 +1,8 @@
 // Stand-in for OpenCASCADE's Geom package (.NET binding): curves and surfaces hold the data they were
 // built from and give it back. Evaluation is exact for points, lines, circles and the elementary
 // surfaces; B-splines and Béziers interpolate straight between their poles (bilinear on a pole grid).
+// Extending adds an end pole (or pole row), knot insertion cuts the poles (Boehm), Segment keeps the
+// part of the held polygon over the range.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -147,6 +149,53 @@ namespace Geom
         }
         internal static StandIn_Spline Sampled(Func<double, double[]> f, double[] prm) => Linear(prm.Select(f).ToArray(), prm, false);
 
+        /// <summary>Adds p as a new last pole (first when !after), its knot beyond the end at the pace of the last leg;
+        /// the end stays clamped (an unclamped or periodic spline is first taken as its degree-1 polygon).</summary>
+        internal void Extend(double[] p, bool after)
+        {
+            if (!after) Reverse();
+            if (periodic || StandIn_Geom.Flat(knots, mults).Length != poles.Length + degree + 1 || mults[mults.Length - 1] != degree + 1)
+            { var nd = Nodes(); poles = Polygon(); knots = nd; mults = StandIn_Geom.Mults1(nd.Length, false); degree = 1; periodic = false; weights = null; }
+            int n = poles.Length; double d = StandIn_Geom.Dist(poles[n - 1], p);
+            if (d > 1e-12)
+            {
+                var nodes = Nodes(); double leg = n > 1 ? StandIn_Geom.Dist(poles[n - 2], poles[n - 1]) : 0, pace = leg > 0 ? (nodes[n - 1] - nodes[n - 2]) / leg : 0;
+                knots = knots.Concat(new[] { knots[knots.Length - 1] + d * (pace > 0 ? pace : 1) }).ToArray();
+                mults = mults.Take(mults.Length - 1).Concat(new[] { 1, degree + 1 }).ToArray();
+                poles = poles.Concat(new[] { p }).ToArray();
+                if (weights != null) weights = weights.Concat(new[] { 1.0 }).ToArray();
+            }
+            if (!after) Reverse();
+        }
+        /// <summary>The part over [a, b]: the knots inside kept, the ends clamped, the poles on the held polygon at the new pole parameters.</summary>
+        internal void Segment(double a, double b)
+        {
+            var k = StandIn_Geom.Restrict(knots, Math.Min(a, b), Math.Max(a, b));
+            var m = k.Select((x, i) => i == 0 || i == k.Length - 1 ? degree + 1 : Math.Min(degree, mults[Array.IndexOf(knots, x)])).ToArray();
+            poles = StandIn_Geom.Nodes(k, m, degree, m.Sum() - degree - 1, false).Select(Eval).ToArray();
+            knots = k; mults = m; weights = null; periodic = false;
+        }
+        /// <summary>Boehm's knot insertion of u, m times (up to the degree): the poles are cut so the spline stays as it is.</summary>
+        internal void InsertKnot(double u, int m, double tol)
+        {
+            for (int r = 0; r < m; r++)
+            {
+                var f = StandIn_Geom.Flat(knots, mults); int n = poles.Length, d = degree, at = Array.FindIndex(knots, x => Math.Abs(x - u) <= tol);
+                if (periodic || weights != null || f.Length != n + d + 1 || u <= f[d] || u >= f[n] || at >= 0 && mults[at] >= d) return;
+                if (at >= 0) u = knots[at];
+                int k = Array.FindLastIndex(f, x => x <= u);
+                poles = Enumerable.Range(0, n + 1).Select(i => i <= k - d ? poles[i] : i > k ? poles[i - 1]
+                    : StandIn_Geom.Lerp(poles[i - 1], poles[i], (u - f[i]) / (f[i + d] - f[i]))).ToArray();
+                if (at >= 0) mults[at]++;
+                else
+                {
+                    int j = Array.FindIndex(knots, x => x > u);
+                    knots = knots.Take(j).Concat(new[] { u }).Concat(knots.Skip(j)).ToArray();
+                    mults = mults.Take(j).Concat(new[] { 1 }).Concat(mults.Skip(j)).ToArray();
+                }
+            }
+        }
+
         internal static double[] Reals(TColStd_Array1OfReal a) { int lo = a.Upper() - a.Length() + 1; return Enumerable.Range(lo, a.Length()).Select(a.Value).ToArray(); }
         internal static int[] Ints(TColStd_Array1OfInteger a, int n) => Enumerable.Range(a.Upper() - n + 1, n).Select(a.Value).ToArray();
         internal static TColStd_Array1OfReal Reals(double[] v) { var a = new TColStd_Array1OfReal(1, v.Length); for (int i = 0; i < v.Length; i++) a.SetValue(i + 1, v[i]); return a; }
@@ -280,6 +329,8 @@ namespace Geom
     {
         public gp_Pnt StartPoint() => Value(FirstParameter());
         public gp_Pnt EndPoint() => Value(LastParameter());
+        /// <summary>Extends the curve to p after its end (before its start when !after); kept as it is where not overridden.</summary>
+        internal virtual void StandIn_Extend(double[] p, bool after) { }
     }
 
     public partial class Geom_TrimmedCurve : Geom_BoundedCurve
@@ -307,6 +358,12 @@ namespace Geom
         public override double ReversedParameter(double u) => basis.ReversedParameter(u);
         internal override void StandIn_CloneData() => basis = (Geom_Curve)basis.Copy();
         public override void Transform(gp_Trsf t) => basis.Transform(t);
+        /// <summary>The trimmed part becomes a B-spline basis (the basis itself when it is one, trimmed at its ends), which is extended.</summary>
+        internal override void StandIn_Extend(double[] p, bool after)
+        {
+            var b = basis is Geom_BSplineCurve bs && bs.FirstParameter() == u1 && bs.LastParameter() == u2 ? bs : GeomConvert.GeomConvert.CurveToBSplineCurve(this);
+            b.StandIn_Extend(p, after); basis = b; u1 = b.FirstParameter(); u2 = b.LastParameter();
+        }
     }
 
     public partial class Geom_BSplineCurve : Geom_BoundedCurve
@@ -338,7 +395,8 @@ namespace Geom
         public void SetKnots(TColStd_Array1OfReal k) => s.knots = StandIn_Spline.Reals(k);
         /// <summary>Not rebuilt: the held data stay as they are.</summary>
         public void IncreaseDegree(int degree) { }
-        public void Segment(double u1, double u2) { }
+        public void Segment(double u1, double u2) => s.Segment(u1, u2);
+        internal override void StandIn_Extend(double[] p, bool after) => s.Extend(p, after);
         public bool RemoveKnot(int index, int mult, double tol) => false;
         public override double FirstParameter() => s.First();
         public override double LastParameter() => s.Last();
@@ -360,8 +418,7 @@ namespace Geom
         public gp_Pnt Pole(int i) => StandIn_Geom.Pnt(poles[i - 1]);
         public void SetPole(int i, gp_Pnt p) => poles[i - 1] = StandIn_Geom.P(p);
         internal StandIn_Spline StandIn_Data() => new StandIn_Spline { poles = poles.Select(p => (double[])p.Clone()).ToArray(), knots = new double[] { 0, 1 }, mults = new[] { poles.Length, poles.Length }, degree = poles.Length - 1 };
-        /// <summary>Not rebuilt: the poles stay as they are.</summary>
-        public void Segment(double u1, double u2) { }
+        public void Segment(double u1, double u2) { var d = StandIn_Data(); d.Segment(u1, u2); poles = d.poles; }
         public override double FirstParameter() => 0;
         public override double LastParameter() => 1;
         internal override gp_XYZ StandIn_Eval(double u) => StandIn_Geom.X(StandIn_Geom.Polyline(poles, StandIn_Geom.Uniform(0, 1, poles.Length), u));
@@ -596,12 +653,41 @@ namespace Geom
         public double Weight(int i, int j) => weights?[i - 1, j - 1] ?? 1.0;
         public override bool IsUPeriodic() => up;
         public override bool IsVPeriodic() => vp;
-        /// <summary>Not rebuilt: knot insertion and removal leave the held data as they are.</summary>
-        public void InsertUKnot(double u, int m, double tol) { }
-        public void InsertVKnot(double v, int m, double tol) { }
+        public void InsertUKnot(double u, int m, double tol) { var s = StandIn_URows(); s.InsertKnot(u, m, tol); StandIn_SetURows(s); }
+        public void InsertVKnot(double v, int m, double tol) { ExchangeUV(); InsertUKnot(v, m, tol); ExchangeUV(); }
+        /// <summary>Not rebuilt: knot removal leaves the held data as they are.</summary>
         public bool RemoveUKnot(int i, int m, double tol) => false;
         public bool RemoveVKnot(int i, int m, double tol) => false;
 
+        /// <summary>The pole rows along u as one spline whose poles are the rows' coordinates end to end.</summary>
+        internal StandIn_Spline StandIn_URows() => new StandIn_Spline
+        { poles = Enumerable.Range(0, NbUPoles()).Select(i => Enumerable.Range(0, NbVPoles()).SelectMany(j => poles[i, j]).ToArray()).ToArray(), knots = uk, mults = um, degree = ud, periodic = up };
+        internal void StandIn_SetURows(StandIn_Spline s)
+        {
+            int nu = s.poles.Length, nv = NbVPoles(); var g = new double[nu, nv][];
+            for (int i = 0; i < nu; i++) for (int j = 0; j < nv; j++) g[i, j] = s.poles[i].Skip(3 * j).Take(3).ToArray();
+            if (nu != NbUPoles()) weights = null;
+            poles = g; uk = s.knots; um = s.mults; ud = s.degree; up = s.periodic;
+        }
+        /// <summary>Adds a pole row beyond the last u row (first when !after; v when !inU): each pole of the end row moved by length along its last leg.</summary>
+        internal void StandIn_Extend(double length, bool inU, bool after)
+        {
+            if (!inU) ExchangeUV();
+            if (!after) UReverse();
+            var s = StandIn_URows(); int n = s.poles.Length;
+            if (n > 1)
+            {
+                double[] a = s.poles[n - 2], b = s.poles[n - 1], p = (double[])b.Clone();
+                for (int j = 0; j < p.Length; j += 3)
+                {
+                    double[] pa = a.Skip(j).Take(3).ToArray(), pb = b.Skip(j).Take(3).ToArray(); double l = StandIn_Geom.Dist(pa, pb);
+                    for (int c = 0; l > 0 && c < 3; c++) p[j + c] += (pb[c] - pa[c]) / l * length;
+                }
+                s.Extend(p, true); StandIn_SetURows(s);
+            }
+            if (!after) UReverse();
+            if (!inU) ExchangeUV();
+        }
         internal double[] StandIn_UNodes() => StandIn_Geom.Nodes(uk, um, ud, NbUPoles(), up);
         internal double[] StandIn_VNodes() => StandIn_Geom.Nodes(vk, vm, vd, NbVPoles(), vp);
         static double[] Range(double[] k, int[] m, int d, int n, bool per) { var s = new StandIn_Spline { poles = new double[n][], knots = k, mults = m, degree = d, periodic = per }; return new[] { s.First(), s.Last() }; }

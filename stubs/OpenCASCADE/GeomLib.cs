@@ -1,5 +1,6 @@
-// Stand-in for OpenCASCADE's GeomLib package (.NET binding): extensions are not rebuilt (the input
-// stays as it is); point parameters on a surface come from the projection of the held data.
+// Stand-in for OpenCASCADE's GeomLib package (.NET binding): extensions keep the held data and add to
+// it (a new end pole, or a new pole row of a B-spline surface); point parameters on a surface come
+// from the projection of the held data.
 using Geom;
 using gp;
 
@@ -7,8 +8,10 @@ namespace GeomLib
 {
     public static partial class GeomLib
     {
-        public static void ExtendCurveToPoint(Geom_BoundedCurve curve, gp_Pnt p, int cont, bool after) { }
-        public static void ExtendSurfByLength(Geom_BoundedSurface surf, double length, int cont, bool inU, bool after) { }
+        /// <summary>The curve gets p as a new end pole (as a B-spline, see Geom_TrimmedCurve); the continuity is not used.</summary>
+        public static void ExtendCurveToPoint(Geom_BoundedCurve curve, gp_Pnt p, int cont, bool after) => curve.StandIn_Extend(StandIn_Geom.P(p), after);
+        /// <summary>A B-spline surface gets a pole row length beyond its end row; other surfaces stay as they are.</summary>
+        public static void ExtendSurfByLength(Geom_BoundedSurface surf, double length, int cont, bool inU, bool after) => (surf as Geom_BSplineSurface)?.StandIn_Extend(length, inU, after);
     }
 
     public static partial class GeomLib_Tool

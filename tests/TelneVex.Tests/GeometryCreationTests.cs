@@ -51,6 +51,17 @@ namespace TelneVex.Tests
             return grid;
         }
 
+        /// <summary>A flat 2 x 2 B-spline face through the corners of a 2 by 2 square.</summary>
+        private static Obj3D_BSplineSurface TwoByTwo()
+        {
+            var grid = new Obj3D_PointAr2();
+            grid.AddPointAr1(Points(P(0, 0), P(2, 0)));
+            grid.AddPointAr1(Points(P(0, 2), P(2, 2)));
+            var s = new Obj3D_BSplineSurface();
+            s.SetDataInterpolate(grid, ParametrizationType.ChordLength);
+            return s;
+        }
+
         [Fact]
         public void G1_Point_CoordinatesDistancesAndEquality()
         {
@@ -134,6 +145,13 @@ namespace TelneVex.Tests
 
             spline.Reparametrize(0, 1);
             Assert.Equal(new[] { 0.0, 0.25, 1 }, spline.Knots().Values);
+
+            var through = new Obj3D_Spline();
+            through.SetDataInterpolation(Points(P(0, 0), P(1, 0), P(2, 0)));
+            through.ExtendToPoint(P(5, 0), 1, true);
+            through.GetEndPoints(out _, out Obj3D_Point end);
+            Assert.Equal(5, end.X, 9);
+            Assert.Equal(5, through.CalcLength(), 6);
         }
 
         [Fact]
@@ -177,7 +195,7 @@ namespace TelneVex.Tests
         }
 
         [Fact]
-        public void G7_ExtendTriangulation_RepeatsMesh_ExtendByLengthIgnoresPlane()
+        public void G7_ExtendTriangulation_RepeatsMesh_ExtendGrowsBSplineFaceOnly()
         {
             var face = ObjectTreeTests.Square(10);
             var holder = new Obj3D();
@@ -192,6 +210,13 @@ namespace TelneVex.Tests
 
             Assert.Equal(3 * triangles, face.GetNbTriangles());
             Assert.Equal(100, face.CalcArea(), 6);
+
+            var byLength = TwoByTwo();
+            byLength.ExtendByLength(1, 1, true, true);
+            var byParam = TwoByTwo();
+            byParam.ExtendByParam(0.5, true, true);
+            Assert.Equal(6, byLength.CalcArea(), 6);
+            Assert.Equal(6, byParam.CalcArea(), 6);
         }
 
         [Fact]
@@ -209,6 +234,13 @@ namespace TelneVex.Tests
             Assert.Equal(surface.NbVPoles, view[0].ComponentCount);
             Assert.Equal(surface.NbUPoles, view[2].ComponentCount);
             Assert.Equal(surface.UKnots.Length, view[3].ComponentCount);
+
+            var square = TwoByTwo();
+            var before = square.GetPointIso(0.3, 0.7);
+            Assert.True(square.InsertUKnotAt(0.5, 1));
+            Assert.Equal(new[] { 0.0, 0.5, 1 }, square.UKnots.Values);
+            Assert.Equal(3, square.NbUPoles);
+            Assert.Equal(0, before.Distance(square.GetPointIso(0.3, 0.7)), 9);
         }
 
         [Fact]
