@@ -1,8 +1,10 @@
 // Stand-in for OpenCASCADE's BRepPrimAPI package (.NET binding): the box and the sphere are real
 // solids assembled from their faces; the prism sweep is not rebuilt and hands back the input shape; a
-// revolved edge is the face of a surface of revolution holding its curve and axis.
+// revolved edge is the face of a surface of revolution holding its curve and axis, trimmed to the angle;
+// a revolved wire is the shell of those faces, a revolved face the solid they close with its end faces.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BRep;
 using BRepBuilderAPI;
 using Geom;
@@ -85,33 +87,56 @@ namespace BRepPrimAPI
         public BRepPrimAPI_MakePrism(TopoDS_Shape s, gp_Vec v, bool copy = false, bool canonize = true) { StandIn_SetResult(s); }
     }
 
-    /// <summary>Rotational sweep: not rebuilt, the result is the input shape.</summary>
+    /// <summary>Rotational sweep about an axis through the given angle (2π when none is given).</summary>
     public partial class BRepPrimAPI_MakeRevol : BRepBuilderAPI_MakeShape
     {
-        public BRepPrimAPI_MakeRevol(TopoDS_Shape s, gp_Ax1 axis, double angle, bool copy = false) { StandIn_SetResult(Revolved(s, axis)); }
-        public BRepPrimAPI_MakeRevol(TopoDS_Shape s, gp_Ax1 axis, bool copy = false) { StandIn_SetResult(Revolved(s, axis)); }
+        public BRepPrimAPI_MakeRevol(TopoDS_Shape s, gp_Ax1 axis, double angle, bool copy = false) { StandIn_SetResult(Revolved(s, axis, angle)); }
+        public BRepPrimAPI_MakeRevol(TopoDS_Shape s, gp_Ax1 axis, bool copy = false) : this(s, axis, 2 * Math.PI, copy) { }
 
         /// <summary>
-        /// An edge gives the natural face of a surface of revolution holding its curve and the axis,
-        /// a wire the shell of its edges' faces; any other shape is handed back.
+        /// An edge gives the face of a surface of revolution holding its curve and the axis (trimmed to the
+        /// angle below a full turn), a wire the shell of its edges' faces, a face the solid closed by those
+        /// faces and, below a full turn, the face at both ends; edges on the axis add nothing. Any other shape is handed back.
         /// </summary>
-        static TopoDS_Shape Revolved(TopoDS_Shape s, gp_Ax1 axis)
+        static TopoDS_Shape Revolved(TopoDS_Shape s, gp_Ax1 axis, double angle)
         {
-            if (s.ShapeType() == TopAbs.TopAbs_ShapeEnum.TopAbs_EDGE)
+            bool full = Math.Abs(angle) >= 2 * Math.PI - 1e-9;
+            var type = s.ShapeType();
+            if (type == TopAbs.TopAbs_ShapeEnum.TopAbs_EDGE)
             {
                 double first = 0, last = 0;
-                var curve = BRep_Tool.Curve((TopoDS_Edge)s, ref first, ref last);
-                return new BRepBuilderAPI_MakeFace(new Geom_SurfaceOfRevolution(new Geom_TrimmedCurve(curve, first, last), axis), 1e-6).Face();
+                Geom_Surface rev = new Geom_SurfaceOfRevolution(new Geom_TrimmedCurve(BRep_Tool.Curve((TopoDS_Edge)s, ref first, ref last), first, last), axis);
+                return StandIn_Make.NaturalFace(full ? rev : new Geom_RectangularTrimmedSurface(rev, 0, angle, first, last));
             }
-            if (s.ShapeType() != TopAbs.TopAbs_ShapeEnum.TopAbs_WIRE)
+            if (type != TopAbs.TopAbs_ShapeEnum.TopAbs_WIRE && type != TopAbs.TopAbs_ShapeEnum.TopAbs_FACE)
                 return s;
-            var shell = new TopoDS_Shell();
-            var builder = new TopoDS_Builder();
-            builder.MakeShell(ref shell);
-            TopoDS_Shape shellShape = shell;
+            var faces = new List<TopoDS_Face>();
             for (var exp = new TopExp.TopExp_Explorer(s, TopAbs.TopAbs_ShapeEnum.TopAbs_EDGE); exp.More(); exp.Next())
-                builder.Add(ref shellShape, Revolved(exp.Current(), axis));
-            return shell;
+                if (!OnAxis(TopoDS.TopoDS.Edge(exp.Current()), axis)) faces.Add((TopoDS_Face)Revolved(exp.Current(), axis, angle));
+            if (type == TopAbs.TopAbs_ShapeEnum.TopAbs_WIRE)
+            {
+                var shell = new TopoDS_Shell();
+                var builder = new TopoDS_Builder();
+                builder.MakeShell(ref shell);
+                TopoDS_Shape shellShape = shell;
+                foreach (var f in faces) builder.Add(ref shellShape, f);
+                return shell;
+            }
+            if (!full)
+            {
+                var t = new gp_Trsf(); t.SetRotation(axis, angle);
+                faces.Add((TopoDS_Face)s.Reversed()); faces.Add((TopoDS_Face)s.Moved(new TopLoc.TopLoc_Location(t)));
+            }
+            return StandIn_Prim.Solid(faces);
+        }
+
+        /// <summary>True when the edge's ends and middle lie on the axis.</summary>
+        static bool OnAxis(TopoDS_Edge e, gp_Ax1 axis)
+        {
+            double f = 0, l = 0;
+            var c = BRep_Tool.Curve(e, ref f, ref l);
+            gp_XYZ o = axis.Location().XYZ(), d = axis.Direction().XYZ();
+            return c != null && new[] { f, (f + l) / 2, l }.All(u => c.Value(u).XYZ().Subtracted(o).Crossed(d).Modulus() <= StandIn_Make.Tol);
         }
     }
 }
