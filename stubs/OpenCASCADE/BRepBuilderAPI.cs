@@ -1,6 +1,7 @@
 // Stand-in for OpenCASCADE's BRepBuilderAPI package (.NET binding): builders assemble real shapes
 // from their inputs (a vertex holds its point, an edge its curve and end vertices, a wire its
-// edges, a face its surface and wires). Conversions that would need the kernel hand back the input.
+// edges, a face its surface and wires). A general transformation moves the held points and poles;
+// conversions that would need the kernel hand back the input.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -425,10 +426,62 @@ namespace BRepBuilderAPI
         public override TopTools_ListOfShape Modified(TopoDS_Shape s) { var l = new TopTools_ListOfShape(); l.Append(s.Moved(loc)); return l; }
     }
 
-    /// <summary>General (affine) transformation: not rebuilt, the result is the input shape.</summary>
+    /// <summary>
+    /// General (affine) transformation of a copy: vertex points move, curves become B-splines whose poles move,
+    /// planes are carried through their held point and axes, other surfaces become B-splines whose poles move
+    /// (an unbounded one stays as it is).
+    /// </summary>
     public partial class BRepBuilderAPI_GTransform : BRepBuilderAPI_ModifyShape
     {
-        public BRepBuilderAPI_GTransform(TopoDS_Shape s, gp_GTrsf t, bool copy = false) { myInitial = s; StandIn_SetResult(s); }
+        public BRepBuilderAPI_GTransform(TopoDS_Shape s, gp_GTrsf t, bool copy = false)
+        {
+            myInitial = s;
+            var c = StandIn_Make.Copy(s, true, false);
+            var locs = new Dictionary<TopoDS_TShape, gp_Trsf>(); var surfaces = new Dictionary<Geom_Surface, Geom_Surface>();
+            void Walk(TopoDS_Shape v, gp_Trsf acc)
+            {   // each node's geometry is mapped in its own placement: location, transformation, location undone
+                var l = v.Location().IsIdentity() ? acc : acc.Multiplied(v.Location().Transformation());
+                if (locs.ContainsKey(v.Node)) return;
+                locs[v.Node] = l;
+                foreach (var ch in v.Node.Children) Walk(ch, l);
+            }
+            if (c != null && !c.IsNull()) Walk(c, new gp_Trsf());
+            foreach (var kv in locs)
+            {
+                var n = kv.Key; var l = kv.Value; var back = l.Inverted();
+                gp_XYZ Map(gp_XYZ p) { var q = l.Apply(p); t.Transforms(q); return back.Apply(q); }
+                double[] MapP(double[] p) => StandIn_Geom.P(Map(StandIn_Geom.X(p)));
+                if (n.Pnt != null) n.Pnt = new gp_Pnt(Map(n.Pnt.XYZ()));
+                if (n.Curve != null)
+                {
+                    var b = GeomConvert.GeomConvert.CurveToBSplineCurve(new Geom_TrimmedCurve(n.Curve, n.First, n.Last));
+                    b.s.poles = b.s.poles.Select(MapP).ToArray();
+                    n.Curve = b; n.First = b.FirstParameter(); n.Last = b.LastParameter();
+                }
+                if (n.Surface != null && !surfaces.ContainsKey(n.Surface)) surfaces[n.Surface] = StandIn_Map(n.Surface, Map, MapP);
+            }
+            foreach (var n in locs.Keys)
+            {
+                if (n.Surface != null) n.Surface = surfaces[n.Surface];
+                for (int i = 0; i < n.PCurves.Count; i++)
+                    if (surfaces.TryGetValue(n.PCurves[i].Key, out var m)) n.PCurves[i] = new KeyValuePair<Geom_Surface, Geom2d_Curve>(m, n.PCurves[i].Value);
+            }
+            StandIn_SetResult(c);
+        }
+
+        static Geom_Surface StandIn_Map(Geom_Surface g, Func<gp_XYZ, gp_XYZ> map, Func<double[], double[]> mapP)
+        {
+            if (g is Geom_Plane pl)
+            {
+                gp_XYZ o = map(pl.o), x = map(pl.o.Added(pl.x)).Subtracted(o), y = map(pl.o.Added(pl.y)).Subtracted(o);
+                return new Geom_Plane(new gp_Ax3(new gp_Pnt(o), new gp_Dir(x.Crossed(y)), new gp_Dir(x)));
+            }
+            double u1 = 0, u2 = 0, v1 = 0, v2 = 0; g.Bounds(ref u1, ref u2, ref v1, ref v2);
+            if (new[] { u1, u2, v1, v2 }.Any(b => Math.Abs(b) >= StandIn_Geom.Inf)) return g;
+            var bs = GeomConvert.GeomConvert.SurfaceToBSplineSurface(g);
+            for (int i = 0; i < bs.NbUPoles(); i++) for (int j = 0; j < bs.NbVPoles(); j++) bs.poles[i, j] = mapP(bs.poles[i, j]);
+            return bs;
+        }
     }
 
     /// <summary>NURBS conversion: not rebuilt, the result is the input shape.</summary>

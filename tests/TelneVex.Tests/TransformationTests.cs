@@ -126,9 +126,9 @@ namespace TelneVex.Tests
         {
             var g = new GeneralTransformation();
             g.SetScaleAxis(0, 0, 0, 0, 0, 1, 2);
-            var a = P(1, 0, 0);
+            var a = P(1, 2, 3);
             a.TransformGeometry(g, false);
-            Assert.True(a.HasShape);
+            Assert.Equal(new[] { 2.0, 4, 3 }, new[] { Math.Round(a.X, 9), Math.Round(a.Y, 9), Math.Round(a.Z, 9) });
             Assert.NotNull(RotationZ90().ToGeneralTransformation());
         }
     }
