@@ -1,11 +1,18 @@
-// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): no offset, pipe, filling or
-// projection is computed. Each reports done and hands back its input shapes (the one shape, or a compound).
+// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): the pipe shell joins copies of a
+// profile wire along the spine's points. No offset, filling or projection is computed: each reports
+// done and hands back its input shapes (the one shape, or a compound).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using BOPAlgo;
+using BRep;
+using BRepTools;
+using Geom;
 using BRepBuilderAPI;
 using BRepFill;
 using GeomAbs;
 using gp;
+using TopAbs;
 using TopoDS;
 
 namespace BRepOffsetAPI
@@ -26,6 +33,11 @@ namespace BRepOffsetAPI
         public override void Build() => StandIn_SetResult(StandIn_Result.Compound(wires));
     }
 
+    /// <summary>
+    /// Sweeps the first profile wire along the spine's points: at each point a copy of the profile, turned as the spine
+    /// turns from its start and moved there; each profile edge gives one ruled face through its copies. Other profiles
+    /// (a vertex) give the compound of the profiles.
+    /// </summary>
     public partial class BRepOffsetAPI_MakePipeShell : BRepBuilderAPI_MakeShape
     {
         readonly TopoDS_Wire spine;
@@ -33,15 +45,69 @@ namespace BRepOffsetAPI
         TopoDS_Wire auxSpine;
         bool curvilinearEquivalence;
         BRepFill_TypeOfContact contact;
+        readonly List<TopoDS_Face> faces = new List<TopoDS_Face>();
+        gp_Trsf last;
 
         public BRepOffsetAPI_MakePipeShell(TopoDS_Wire spine) { this.spine = spine; }
         public void SetMode(TopoDS_Wire aux, bool curvilinear, BRepFill_TypeOfContact keepContact) { auxSpine = aux; curvilinearEquivalence = curvilinear; contact = keepContact; }
         public void Add(TopoDS_Shape profile, bool withContact, bool withCorrection) => profiles.Add(profile);
         public bool IsReady() => profiles.Count > 0;
-        public override void Build() => StandIn_SetResult(StandIn_Result.Compound(profiles));
+        public override void Build()
+        {
+            faces.Clear();
+            var path = StandIn_Path(spine);
+            if (profiles.Count == 0 || profiles[0].ShapeType() != TopAbs_ShapeEnum.TopAbs_WIRE || path.Count < 2) { StandIn_SetResult(StandIn_Result.Compound(profiles)); return; }
+            var frames = StandIn_Frames(path);
+            last = frames[frames.Count - 1];
+            var u = StandIn_Geom.Normalized(StandIn_Geom.Params(path.Select(StandIn_Geom.P).ToArray(), 0));
+            for (var ex = new BRepTools_WireExplorer((TopoDS_Wire)profiles[0]); ex.More(); ex.Next())
+            {
+                var q = BRepGProp.BRepGProp.StandIn_EdgePoints(ex.Current());
+                if (q.Count < 2) continue;
+                var g = new double[frames.Count, q.Count][];
+                for (int i = 0; i < frames.Count; i++) for (int j = 0; j < q.Count; j++) g[i, j] = StandIn_Geom.P(frames[i].Apply(q[j].XYZ()));
+                faces.Add(StandIn_Make.NaturalFace(Geom_BSplineSurface.StandIn_Linear(g, u, StandIn_Geom.Uniform(0, 1, q.Count))));
+            }
+            StandIn_SetResult(BRepPrimAPI.StandIn_Prim.Shell(faces));
+        }
+
+        /// <summary>The spine's points in walking order (its vertices, and points along its curved edges).</summary>
+        static List<gp_Pnt> StandIn_Path(TopoDS_Wire w)
+        {
+            var pts = new List<gp_Pnt>();
+            for (var ex = new BRepTools_WireExplorer(w); ex.More(); ex.Next())
+                foreach (var p in BRepGProp.BRepGProp.StandIn_EdgePoints(ex.Current()))
+                    if (pts.Count == 0 || pts[pts.Count - 1].Distance(p) > StandIn_Make.Tol) pts.Add(p);
+            return pts;
+        }
+
+        /// <summary>At each point: the rotation from the spine's first direction to its direction there (the mean of the
+        /// legs around it), about the start point, then the move from the start point to it.</summary>
+        static List<gp_Trsf> StandIn_Frames(List<gp_Pnt> p)
+        {
+            gp_XYZ Leg(int i) { var d = p[i + 1].XYZ().Subtracted(p[i].XYZ()); return d.Divided(d.Modulus()); }
+            int n = p.Count; var t0 = Leg(0); var r = new List<gp_Trsf>();
+            for (int i = 0; i < n; i++)
+            {
+                var t = i == 0 ? t0 : i == n - 1 ? Leg(n - 2) : Leg(i - 1).Added(Leg(i));
+                gp_XYZ axis = t0.Crossed(t); var rot = new gp_Trsf(); var move = new gp_Trsf();
+                if (axis.Modulus() > 1e-12) rot.SetRotation(new gp_Ax1(p[0], new gp_Dir(axis)), Math.Atan2(axis.Modulus(), t0.Dot(t)));
+                move.SetTranslation(p[0], p[i]);
+                r.Add(move.Multiplied(rot));
+            }
+            return r;
+        }
+
         public BRepBuilderAPI_PipeError GetStatus() => IsDone() ? BRepBuilderAPI_PipeError.BRepBuilderAPI_PipeDone : BRepBuilderAPI_PipeError.BRepBuilderAPI_PipeNotDone;
-        /// <summary>Reports done; the result is left as it is.</summary>
-        public bool MakeSolid() => IsDone();
+        /// <summary>Closes the swept shell of a closed planar profile with the profile's face at both ends; false otherwise.</summary>
+        public bool MakeSolid()
+        {
+            if (!IsDone() || faces.Count == 0 || !BRep_Tool.IsClosed(profiles[0])) return false;
+            var cap = new BRepBuilderAPI_MakeFace((TopoDS_Wire)profiles[0]);
+            if (!cap.IsDone()) return false;
+            StandIn_SetResult(BRepPrimAPI.StandIn_Prim.Solid(faces.Concat(new[] { (TopoDS_Face)cap.Face().Reversed(), (TopoDS_Face)cap.Face().Moved(new TopLoc.TopLoc_Location(last)) })));
+            return true;
+        }
     }
 
     public partial class BRepOffsetAPI_MakeFilling : BRepBuilderAPI_MakeShape

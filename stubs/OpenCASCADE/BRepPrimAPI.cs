@@ -15,10 +15,10 @@ namespace BRepPrimAPI
 {
     public partial class BRepPrimAPI_MakeOneAxis : BRepBuilderAPI_MakeShape { }
 
-    /// <summary>A solid of one closed shell of the given faces.</summary>
+    /// <summary>A shell of the given faces, and a solid of that shell.</summary>
     internal static class StandIn_Prim
     {
-        internal static TopoDS_Solid Solid(IEnumerable<TopoDS_Face> faces)
+        internal static TopoDS_Shell Shell(IEnumerable<TopoDS_Face> faces)
         {
             var b = new BRep_Builder();
             var sh = new TopoDS_Shell();
@@ -26,8 +26,9 @@ namespace BRepPrimAPI
             TopoDS_Shape ss = sh;
             foreach (var f in faces) b.Add(ref ss, f);
             sh.Closed(BRep_Tool.IsClosed(sh));
-            return new ShapeFix.ShapeFix_Solid().SolidFromShell(sh);
+            return sh;
         }
+        internal static TopoDS_Solid Solid(IEnumerable<TopoDS_Face> faces) => new ShapeFix.ShapeFix_Solid().SolidFromShell(Shell(faces));
     }
 
     /// <summary>Axis-parallel box between two corners: 8 vertices, 12 edges, 6 planar faces.</summary>
@@ -114,14 +115,7 @@ namespace BRepPrimAPI
             for (var exp = new TopExp.TopExp_Explorer(s, TopAbs.TopAbs_ShapeEnum.TopAbs_EDGE); exp.More(); exp.Next())
                 if (!OnAxis(TopoDS.TopoDS.Edge(exp.Current()), axis)) faces.Add((TopoDS_Face)Revolved(exp.Current(), axis, angle));
             if (type == TopAbs.TopAbs_ShapeEnum.TopAbs_WIRE)
-            {
-                var shell = new TopoDS_Shell();
-                var builder = new TopoDS_Builder();
-                builder.MakeShell(ref shell);
-                TopoDS_Shape shellShape = shell;
-                foreach (var f in faces) builder.Add(ref shellShape, f);
-                return shell;
-            }
+                return StandIn_Prim.Shell(faces);
             if (!full)
             {
                 var t = new gp_Trsf(); t.SetRotation(axis, angle);
