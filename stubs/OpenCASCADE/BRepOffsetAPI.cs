@@ -1,6 +1,7 @@
-// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): the pipe shell joins copies of a
-// profile wire along the spine's points. No offset, filling or projection is computed: each reports
-// done and hands back its input shapes (the one shape, or a compound).
+// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): the offset of a closed planar
+// polygon of straight edges moves each edge in the plane and joins them (arcs or crossing points); the
+// pipe shell joins copies of a profile wire along the spine's points. Other offsets, filling and
+// projection are not computed: each reports done and hands back its input shapes (the one shape, or a compound).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +15,7 @@ using GeomAbs;
 using gp;
 using TopAbs;
 using TopoDS;
+using TopTools;
 
 namespace BRepOffsetAPI
 {
@@ -28,9 +30,56 @@ namespace BRepOffsetAPI
         public BRepOffsetAPI_MakeOffset() { }
         public void Init(GeomAbs_JoinType j, bool open) { join = j; isOpen = open; }
         public void Init(TopoDS_Face f, GeomAbs_JoinType j, bool open) { face = f; Init(j, open); }
+        readonly List<KeyValuePair<TopoDS_Shape, TopoDS_Shape>> generated = new List<KeyValuePair<TopoDS_Shape, TopoDS_Shape>>();
         public void AddWire(TopoDS_Wire w) => wires.Add(w);
         public void Perform(double off) { offset = off; Build(); }
-        public override void Build() => StandIn_SetResult(StandIn_Result.Compound(wires));
+        public override void Build()
+        {
+            generated.Clear();
+            StandIn_SetResult((wires.Count == 1 ? StandIn_Offset((TopoDS_Wire)wires[0]) : null) ?? StandIn_Result.Compound(wires));
+        }
+        /// <summary>An input edge generates its offset edge, an input vertex the arc joining there.</summary>
+        public override TopTools_ListOfShape Generated(TopoDS_Shape s) => StandIn_Result.ToListOfShape(generated.Where(g => g.Key.IsSame(s)).Select(g => g.Value));
+
+        /// <summary>
+        /// A closed planar polygon of straight edges: each edge moved by the offset along its normal in the plane
+        /// (outwards when positive); where the moved edges part, an arc about the vertex joins them (arc join),
+        /// elsewhere they meet where their lines cross. Null for any other wire.
+        /// </summary>
+        TopoDS_Wire StandIn_Offset(TopoDS_Wire w)
+        {
+            var edges = new List<TopoDS_Edge>(); var verts = new List<TopoDS_Vertex>();
+            for (var ex = new BRepTools_WireExplorer(w); ex.More(); ex.Next()) { edges.Add(ex.Current()); verts.Add(ex.CurrentVertex()); }
+            double f = 0, l = 0; int n = edges.Count;
+            if (n < 3 || !BRep_Tool.IsClosed(w) || edges.Any(e => GeomAdaptor.GeomAdaptor_Curve.StandIn_CurveType(BRep_Tool.Curve(e, ref f, ref l)) != GeomAbs_CurveType.GeomAbs_Line)
+                || new BRepBuilderAPI_MakeFace(w).Error() != BRepBuilderAPI_FaceError.BRepBuilderAPI_FaceDone) return null;
+            var p = verts.Select(v => BRep_Tool.Pnt(v).XYZ()).ToArray();
+            var nrm = StandIn_Make.Newell(verts.Select(BRep_Tool.Pnt).ToList()); nrm = nrm.Divided(nrm.Modulus());
+            var dir = Enumerable.Range(0, n).Select(i => { var d = p[(i + 1) % n].Subtracted(p[i]); return d.Divided(d.Modulus()); }).ToArray();
+            var side = dir.Select(d => d.Crossed(nrm)).ToArray();
+            gp_XYZ At(int i, int e) => p[i].Added(side[e].Multiplied(offset));
+            var start = new gp_XYZ[n]; var end = new gp_XYZ[n]; var arc = new bool[n];
+            for (int i = 0; i < n; i++)
+            {
+                int h = (i + n - 1) % n; double cos = dir[h].Dot(dir[i]);
+                arc[i] = join == GeomAbs_JoinType.GeomAbs_Arc && offset * dir[h].Crossed(dir[i]).Dot(nrm) > 1e-12 || 1 + cos <= 1e-9;
+                if (arc[i]) { end[h] = At(i, h); start[i] = At(i, i); }
+                else end[h] = start[i] = p[i].Added(side[h].Added(side[i]).Multiplied(offset / (1 + cos)));
+            }
+            var vs = start.Select(x => StandIn_Make.Vertex(new gp_Pnt(x))).ToArray();
+            var ve = Enumerable.Range(0, n).Select(i => arc[(i + 1) % n] ? StandIn_Make.Vertex(new gp_Pnt(end[i])) : vs[(i + 1) % n]).ToArray();
+            var result = new List<TopoDS_Edge>();
+            for (int i = 0, j = 1; i < n; i++, j = (i + 1) % n)
+            {
+                var e = StandIn_Make.Edge(new Geom_Line(new gp_Pnt(start[i]), new gp_Dir(dir[i])), 0, end[i].Subtracted(start[i]).Dot(dir[i]), vs[i], ve[i]);
+                result.Add(e); generated.Add(new KeyValuePair<TopoDS_Shape, TopoDS_Shape>(edges[i], e));
+                if (!arc[j]) continue;
+                double sign = Math.Sign(offset), angle = Math.Acos(Math.Max(-1, Math.Min(1, side[i].Dot(side[j]))));
+                var a = StandIn_Make.Edge(new Geom_Circle(new gp_Ax2(new gp_Pnt(p[j]), new gp_Dir(nrm.Multiplied(sign)), new gp_Dir(side[i].Multiplied(sign))), Math.Abs(offset)), 0, angle, ve[i], vs[j]);
+                result.Add(a); generated.Add(new KeyValuePair<TopoDS_Shape, TopoDS_Shape>(verts[j], a));
+            }
+            return StandIn_Make.Wire(result);
+        }
     }
 
     /// <summary>
