@@ -1,12 +1,21 @@
-// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): no offset, pipe, filling or
-// projection is computed. Each reports done and hands back its input shapes (the one shape, or a compound).
+// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): the offset of a closed planar
+// polygon of straight edges moves each edge in the plane and joins them (arcs or crossing points); the
+// pipe shell joins copies of a profile wire along the spine's points. Other offsets, filling and
+// projection are not computed: each reports done and hands back its input shapes (the one shape, or a compound).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using BOPAlgo;
+using BRep;
+using BRepTools;
+using Geom;
 using BRepBuilderAPI;
 using BRepFill;
 using GeomAbs;
 using gp;
+using TopAbs;
 using TopoDS;
+using TopTools;
 
 namespace BRepOffsetAPI
 {
@@ -21,11 +30,63 @@ namespace BRepOffsetAPI
         public BRepOffsetAPI_MakeOffset() { }
         public void Init(GeomAbs_JoinType j, bool open) { join = j; isOpen = open; }
         public void Init(TopoDS_Face f, GeomAbs_JoinType j, bool open) { face = f; Init(j, open); }
+        readonly List<KeyValuePair<TopoDS_Shape, TopoDS_Shape>> generated = new List<KeyValuePair<TopoDS_Shape, TopoDS_Shape>>();
         public void AddWire(TopoDS_Wire w) => wires.Add(w);
         public void Perform(double off) { offset = off; Build(); }
-        public override void Build() => StandIn_SetResult(StandIn_Result.Compound(wires));
+        public override void Build()
+        {
+            generated.Clear();
+            StandIn_SetResult((wires.Count == 1 ? StandIn_Offset((TopoDS_Wire)wires[0]) : null) ?? StandIn_Result.Compound(wires));
+        }
+        /// <summary>An input edge generates its offset edge, an input vertex the arc joining there.</summary>
+        public override TopTools_ListOfShape Generated(TopoDS_Shape s) => StandIn_Result.ToListOfShape(generated.Where(g => g.Key.IsSame(s)).Select(g => g.Value));
+
+        /// <summary>
+        /// A closed planar polygon of straight edges: each edge moved by the offset along its normal in the plane
+        /// (outwards when positive); where the moved edges part, an arc about the vertex joins them (arc join),
+        /// elsewhere they meet where their lines cross. Null for any other wire.
+        /// </summary>
+        TopoDS_Wire StandIn_Offset(TopoDS_Wire w)
+        {
+            var edges = new List<TopoDS_Edge>(); var verts = new List<TopoDS_Vertex>();
+            for (var ex = new BRepTools_WireExplorer(w); ex.More(); ex.Next()) { edges.Add(ex.Current()); verts.Add(ex.CurrentVertex()); }
+            double f = 0, l = 0; int n = edges.Count;
+            if (n < 3 || !BRep_Tool.IsClosed(w) || edges.Any(e => GeomAdaptor.GeomAdaptor_Curve.StandIn_CurveType(BRep_Tool.Curve(e, ref f, ref l)) != GeomAbs_CurveType.GeomAbs_Line)
+                || new BRepBuilderAPI_MakeFace(w).Error() != BRepBuilderAPI_FaceError.BRepBuilderAPI_FaceDone) return null;
+            var p = verts.Select(v => BRep_Tool.Pnt(v).XYZ()).ToArray();
+            var nrm = StandIn_Make.Newell(verts.Select(BRep_Tool.Pnt).ToList()); nrm = nrm.Divided(nrm.Modulus());
+            var dir = Enumerable.Range(0, n).Select(i => { var d = p[(i + 1) % n].Subtracted(p[i]); return d.Divided(d.Modulus()); }).ToArray();
+            var side = dir.Select(d => d.Crossed(nrm)).ToArray();
+            gp_XYZ At(int i, int e) => p[i].Added(side[e].Multiplied(offset));
+            var start = new gp_XYZ[n]; var end = new gp_XYZ[n]; var arc = new bool[n];
+            for (int i = 0; i < n; i++)
+            {
+                int h = (i + n - 1) % n; double cos = dir[h].Dot(dir[i]);
+                arc[i] = join == GeomAbs_JoinType.GeomAbs_Arc && offset * dir[h].Crossed(dir[i]).Dot(nrm) > 1e-12 || 1 + cos <= 1e-9;
+                if (arc[i]) { end[h] = At(i, h); start[i] = At(i, i); }
+                else end[h] = start[i] = p[i].Added(side[h].Added(side[i]).Multiplied(offset / (1 + cos)));
+            }
+            var vs = start.Select(x => StandIn_Make.Vertex(new gp_Pnt(x))).ToArray();
+            var ve = Enumerable.Range(0, n).Select(i => arc[(i + 1) % n] ? StandIn_Make.Vertex(new gp_Pnt(end[i])) : vs[(i + 1) % n]).ToArray();
+            var result = new List<TopoDS_Edge>();
+            for (int i = 0, j = 1; i < n; i++, j = (i + 1) % n)
+            {
+                var e = StandIn_Make.Edge(new Geom_Line(new gp_Pnt(start[i]), new gp_Dir(dir[i])), 0, end[i].Subtracted(start[i]).Dot(dir[i]), vs[i], ve[i]);
+                result.Add(e); generated.Add(new KeyValuePair<TopoDS_Shape, TopoDS_Shape>(edges[i], e));
+                if (!arc[j]) continue;
+                double sign = Math.Sign(offset), angle = Math.Acos(Math.Max(-1, Math.Min(1, side[i].Dot(side[j]))));
+                var a = StandIn_Make.Edge(new Geom_Circle(new gp_Ax2(new gp_Pnt(p[j]), new gp_Dir(nrm.Multiplied(sign)), new gp_Dir(side[i].Multiplied(sign))), Math.Abs(offset)), 0, angle, ve[i], vs[j]);
+                result.Add(a); generated.Add(new KeyValuePair<TopoDS_Shape, TopoDS_Shape>(verts[j], a));
+            }
+            return StandIn_Make.Wire(result);
+        }
     }
 
+    /// <summary>
+    /// Sweeps the first profile wire along the spine's points: at each point a copy of the profile, turned as the spine
+    /// turns from its start and moved there; each profile edge gives one ruled face through its copies. Other profiles
+    /// (a vertex) give the compound of the profiles.
+    /// </summary>
     public partial class BRepOffsetAPI_MakePipeShell : BRepBuilderAPI_MakeShape
     {
         readonly TopoDS_Wire spine;
@@ -33,15 +94,69 @@ namespace BRepOffsetAPI
         TopoDS_Wire auxSpine;
         bool curvilinearEquivalence;
         BRepFill_TypeOfContact contact;
+        readonly List<TopoDS_Face> faces = new List<TopoDS_Face>();
+        gp_Trsf last;
 
         public BRepOffsetAPI_MakePipeShell(TopoDS_Wire spine) { this.spine = spine; }
         public void SetMode(TopoDS_Wire aux, bool curvilinear, BRepFill_TypeOfContact keepContact) { auxSpine = aux; curvilinearEquivalence = curvilinear; contact = keepContact; }
         public void Add(TopoDS_Shape profile, bool withContact, bool withCorrection) => profiles.Add(profile);
         public bool IsReady() => profiles.Count > 0;
-        public override void Build() => StandIn_SetResult(StandIn_Result.Compound(profiles));
+        public override void Build()
+        {
+            faces.Clear();
+            var path = StandIn_Path(spine);
+            if (profiles.Count == 0 || profiles[0].ShapeType() != TopAbs_ShapeEnum.TopAbs_WIRE || path.Count < 2) { StandIn_SetResult(StandIn_Result.Compound(profiles)); return; }
+            var frames = StandIn_Frames(path);
+            last = frames[frames.Count - 1];
+            var u = StandIn_Geom.Normalized(StandIn_Geom.Params(path.Select(StandIn_Geom.P).ToArray(), 0));
+            for (var ex = new BRepTools_WireExplorer((TopoDS_Wire)profiles[0]); ex.More(); ex.Next())
+            {
+                var q = BRepGProp.BRepGProp.StandIn_EdgePoints(ex.Current());
+                if (q.Count < 2) continue;
+                var g = new double[frames.Count, q.Count][];
+                for (int i = 0; i < frames.Count; i++) for (int j = 0; j < q.Count; j++) g[i, j] = StandIn_Geom.P(frames[i].Apply(q[j].XYZ()));
+                faces.Add(StandIn_Make.NaturalFace(Geom_BSplineSurface.StandIn_Linear(g, u, StandIn_Geom.Uniform(0, 1, q.Count))));
+            }
+            StandIn_SetResult(BRepPrimAPI.StandIn_Prim.Shell(faces));
+        }
+
+        /// <summary>The spine's points in walking order (its vertices, and points along its curved edges).</summary>
+        static List<gp_Pnt> StandIn_Path(TopoDS_Wire w)
+        {
+            var pts = new List<gp_Pnt>();
+            for (var ex = new BRepTools_WireExplorer(w); ex.More(); ex.Next())
+                foreach (var p in BRepGProp.BRepGProp.StandIn_EdgePoints(ex.Current()))
+                    if (pts.Count == 0 || pts[pts.Count - 1].Distance(p) > StandIn_Make.Tol) pts.Add(p);
+            return pts;
+        }
+
+        /// <summary>At each point: the rotation from the spine's first direction to its direction there (the mean of the
+        /// legs around it), about the start point, then the move from the start point to it.</summary>
+        static List<gp_Trsf> StandIn_Frames(List<gp_Pnt> p)
+        {
+            gp_XYZ Leg(int i) { var d = p[i + 1].XYZ().Subtracted(p[i].XYZ()); return d.Divided(d.Modulus()); }
+            int n = p.Count; var t0 = Leg(0); var r = new List<gp_Trsf>();
+            for (int i = 0; i < n; i++)
+            {
+                var t = i == 0 ? t0 : i == n - 1 ? Leg(n - 2) : Leg(i - 1).Added(Leg(i));
+                gp_XYZ axis = t0.Crossed(t); var rot = new gp_Trsf(); var move = new gp_Trsf();
+                if (axis.Modulus() > 1e-12) rot.SetRotation(new gp_Ax1(p[0], new gp_Dir(axis)), Math.Atan2(axis.Modulus(), t0.Dot(t)));
+                move.SetTranslation(p[0], p[i]);
+                r.Add(move.Multiplied(rot));
+            }
+            return r;
+        }
+
         public BRepBuilderAPI_PipeError GetStatus() => IsDone() ? BRepBuilderAPI_PipeError.BRepBuilderAPI_PipeDone : BRepBuilderAPI_PipeError.BRepBuilderAPI_PipeNotDone;
-        /// <summary>Reports done; the result is left as it is.</summary>
-        public bool MakeSolid() => IsDone();
+        /// <summary>Closes the swept shell of a closed planar profile with the profile's face at both ends; false otherwise.</summary>
+        public bool MakeSolid()
+        {
+            if (!IsDone() || faces.Count == 0 || !BRep_Tool.IsClosed(profiles[0])) return false;
+            var cap = new BRepBuilderAPI_MakeFace((TopoDS_Wire)profiles[0]);
+            if (!cap.IsDone()) return false;
+            StandIn_SetResult(BRepPrimAPI.StandIn_Prim.Solid(faces.Concat(new[] { (TopoDS_Face)cap.Face().Reversed(), (TopoDS_Face)cap.Face().Moved(new TopLoc.TopLoc_Location(last)) })));
+            return true;
+        }
     }
 
     public partial class BRepOffsetAPI_MakeFilling : BRepBuilderAPI_MakeShape
