@@ -139,6 +139,21 @@ namespace BRepBuilderAPI
             return f;
         }
 
+        /// <summary>The edge with its first/last vertex (in its own direction) put on the given vertex (null: kept);
+        /// a copy when a vertex changes.</summary>
+        internal static TopoDS_Edge ReplaceVertices(TopoDS_Edge e, TopoDS_Vertex first, TopoDS_Vertex last)
+        {
+            if ((first == null || first.IsSame(TopExp.TopExp.FirstVertex(e))) && (last == null || last.IsSame(TopExp.TopExp.LastVertex(e)))) return e;
+            var copy = (TopoDS_Edge)e.EmptyCopied();
+            var cs = copy.Oriented(TopAbs_Orientation.TopAbs_FORWARD);
+            foreach (var c in e.StandIn_Children(false))
+            {
+                var to = c.Orientation() == TopAbs_Orientation.TopAbs_FORWARD ? first : c.Orientation() == TopAbs_Orientation.TopAbs_REVERSED ? last : null;
+                B.Add(ref cs, to != null ? to.Oriented(c.Orientation()) : c);
+            }
+            return copy;
+        }
+
         /// <summary>Vertex points of a wire in walking order.</summary>
         internal static List<gp_Pnt> WirePoints(TopoDS_Wire w)
         {
@@ -294,8 +309,7 @@ namespace BRepBuilderAPI
                     }
                 }
                 if (!connected) { error = BRepBuilderAPI_WireError.BRepBuilderAPI_DisconnectedWire; NotDone(); return; }
-                if ((mapped[0] != null && !mapped[0].IsSame(ends[0])) || (mapped[1] != null && !mapped[1].IsSame(ends[1])))
-                    e = Replace(e, ends, mapped);
+                e = StandIn_Make.ReplaceVertices(e, mapped[0], mapped[1]);
             }
             if (edges.Count > 0)
             {   // orient the edge to continue the chain from its free end (or to lead into its start)
@@ -307,23 +321,6 @@ namespace BRepBuilderAPI
             lastEdge = e;
             error = BRepBuilderAPI_WireError.BRepBuilderAPI_WireDone;
             StandIn_SetResult(StandIn_Make.Wire(edges));
-        }
-
-        /// <summary>A copy of the edge whose end vertices are replaced by the wire's vertices they meet.</summary>
-        static TopoDS_Edge Replace(TopoDS_Edge e, TopoDS_Vertex[] ends, TopoDS_Vertex[] mapped)
-        {
-            var copy = (TopoDS_Edge)e.EmptyCopied();
-            var b = new BRep_Builder();
-            TopoDS_Shape cs = copy;
-            copy.Location(new TopLoc_Location());
-            foreach (var c in e.StandIn_Children(false))
-            {
-                int k = c.IsSame(ends[0]) && c.Orientation() == TopAbs_Orientation.TopAbs_FORWARD ? 0
-                      : c.IsSame(ends[1]) && c.Orientation() == TopAbs_Orientation.TopAbs_REVERSED ? 1 : -1;
-                b.Add(ref cs, k >= 0 && mapped[k] != null ? mapped[k].Oriented(c.Orientation()) : c);
-            }
-            copy.Location(e.Location());
-            return copy;
         }
 
         public void Add(TopoDS_Wire w)

@@ -39,7 +39,7 @@ namespace BRepGProp
             return pts;
         }
 
-        /// <summary>The closed polygon of the face's outer wire, in the face's orientation.</summary>
+        /// <summary>The closed polygon of the face's outer wire, in the face's orientation (the wire is seen through the face).</summary>
         internal static List<gp_Pnt> StandIn_FacePolygon(TopoDS_Face f)
         {
             var pts = new List<gp_Pnt>();
@@ -49,7 +49,6 @@ namespace BRepGProp
                 var ep = StandIn_EdgePoints(ex.Current());
                 pts.AddRange(ep.Take(ep.Count - 1));
             }
-            if (f.Orientation() == TopAbs_Orientation.TopAbs_REVERSED) pts.Reverse();
             return pts;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for OpenCASCADE's ShapeFix package (.NET binding): nothing is repaired. Each fixer hands
-// back its input and reports no fix done; LimitTolerance does clamp the held tolerances.
+// back its input and reports no fix done; LimitTolerance does clamp the held tolerances; a solid made
+// from a shell is turned to enclose a positive volume.
 using BRep;
 using ShapeBuild;
 using TopAbs;
@@ -41,14 +42,16 @@ namespace ShapeFix
     public partial class ShapeFix_Solid : ShapeFix_Root
     {
         public ShapeFix_Solid() { }
-        /// <summary>A solid holding the shell as it is.</summary>
+        /// <summary>A solid holding the shell, turned over when its faces enclose a negative volume.</summary>
         public TopoDS_Solid SolidFromShell(TopoDS_Shell shell)
         {
             var solid = new TopoDS_Solid();
             var b = new TopoDS_Builder();
             b.MakeSolid(ref solid);
             TopoDS_Shape s = solid;
-            b.Add(ref s, shell);
+            GProp.GProp_GProps props = null;
+            BRepGProp.BRepGProp.VolumeProperties(shell, ref props);
+            b.Add(ref s, props.Mass() < 0 ? shell.Reversed() : shell);
             return solid;
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -276,23 +277,39 @@ namespace TelneVex.Tests
         }
 
         [Fact]
-        public void G11_Shell_FromFaces_KeepsFaceNames()
+        public void G11_Shell_FromFacesSewnFacesAndWires_KeepsFaceNames()
         {
             var faces = new Obj3D();
             faces.AddComponent(ObjectTreeTests.Square(1, "Bottom"));
             faces.AddComponent(ObjectTreeTests.Square(2, "Top"));
             var shell = new Obj3D_Shell();
+            var sewn = new Obj3D_Shell();
+            var ruled = new Obj3D_Shell();
 
             shell.SetData(faces);
+            sewn.SetData(OperationsTests.Group(OperationsTests.Quad(P(0, 0), P(2, 0), P(2, 3), P(0, 3)), OperationsTests.Quad(P(2, 0), P(3, 0), P(3, 3), P(2, 3))), 1e-3);
+            ruled.SetDataWires(OperationsTests.Wire(P(0, 0), P(1, 0), P(2, 0)), OperationsTests.Wire(P(0, 0, 1), P(1, 0, 1), P(2, 0, 1)));
 
             Assert.Equal(new[] { "Bottom", "Top" }, shell.Faces.Components.Select(f => f.Name));
             Assert.Equal(5, shell.CalcArea(), 6);
             Assert.Same(shell.Faces, shell.GetFaces());
+            Assert.Equal(new[] { 2, 7 }, new[] { sewn.Faces.ComponentCount, sewn.GetBoundaryEdges().ComponentCount });
+            Assert.Equal(9, sewn.CalcArea(), 6);
+            Assert.Equal(new[] { 2, 7 }, new[] { ruled.Faces.ComponentCount, ruled.GetBoundaryEdges().ComponentCount });
+            Assert.Equal(2, ruled.CalcArea(), 6);
         }
 
         [Fact]
-        public void G12_Sphere_SolidWithFacesAndCreateSphere()
+        public void G12_Solid_FromCubeFaces_SphereWithFacesAndCreateSphere()
         {
+            var cube = new Obj3D_Solid();
+            cube.SetData(OperationsTests.Group(OperationsTests.Box(2)), 1e-3);
+            double volume = 0, ix = 0, iy = 0, iz = 0;
+            cube.CalcGeomProps(ref volume, out var centre, ref ix, ref iy, ref iz);
+            Assert.Equal(6, cube.Faces.ComponentCount);
+            Assert.Equal(8, volume, 9);
+            Assert.Equal(new[] { 1.0, 1, 1 }, new[] { centre.X, centre.Y, centre.Z }.Select(c => Math.Round(c, 9)));
+
             var sphere = new Obj3D_Sphere();
             sphere.SetData(P(1, 2, 3), 2);
             Assert.True(sphere.HasShape);
