@@ -1,11 +1,16 @@
-// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): no offset, pipe, filling or
-// projection is computed. Each reports done and hands back its input shapes (the one shape, or a compound).
+// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): no offset, pipe or projection is
+// computed. Each reports done and hands back its input shapes (the one shape, or a compound); a filling
+// bounded by a closed planar chain of edges is the planar face they bound.
 using System.Collections.Generic;
+using System.Linq;
 using BOPAlgo;
+using BRep;
 using BRepBuilderAPI;
 using BRepFill;
+using Geom;
 using GeomAbs;
 using gp;
+using ShapeAnalysis;
 using TopoDS;
 
 namespace BRepOffsetAPI
@@ -44,19 +49,32 @@ namespace BRepOffsetAPI
         public bool MakeSolid() => IsDone();
     }
 
+    /// <summary>Bound edges that chain into a closed planar wire give the planar face they bound (G0Error: the
+    /// farthest point constraint from its plane); otherwise the inputs as they are.</summary>
     public partial class BRepOffsetAPI_MakeFilling : BRepBuilderAPI_MakeShape
     {
         readonly List<TopoDS_Shape> inputs = new List<TopoDS_Shape>();
+        readonly List<TopoDS_Edge> bounds = new List<TopoDS_Edge>();
         readonly List<gp_Pnt> points = new List<gp_Pnt>();
+        readonly double tol3d;
+        double g0;
 
         public BRepOffsetAPI_MakeFilling(int degree = 3, double nbPtsOnCur = 15, int nbIter = 2, bool anisotropie = false,
-            double tol2d = 1e-5, double tol3d = 1e-4, double tolAng = 1e-2, double tolCurv = 0.1, int maxDeg = 8, int maxSegments = 9) { }
+            double tol2d = 1e-5, double tol3d = 1e-4, double tolAng = 1e-2, double tolCurv = 0.1, int maxDeg = 8, int maxSegments = 9) { this.tol3d = tol3d; }
         public void LoadInitSurface(TopoDS_Face f) => inputs.Insert(0, f);
-        public int Add(TopoDS_Edge e, GeomAbs_Shape order, bool isBound) { inputs.Add(e); return inputs.Count; }
-        public int Add(TopoDS_Edge e, TopoDS_Face support, GeomAbs_Shape order, bool isBound) { inputs.Add(e); return inputs.Count; }
+        public int Add(TopoDS_Edge e, GeomAbs_Shape order, bool isBound) { if (isBound) bounds.Add(e); inputs.Add(e); return inputs.Count; }
+        public int Add(TopoDS_Edge e, TopoDS_Face support, GeomAbs_Shape order, bool isBound) => Add(e, order, isBound);
         public int Add(gp_Pnt p) { points.Add(p); return points.Count; }
-        public override void Build() => StandIn_SetResult(StandIn_Result.Compound(inputs));
-        public double G0Error() => 0;
+        public override void Build()
+        {
+            var wire = ShapeAnalysis_FreeBounds.StandIn_Chain(bounds, tol3d).FirstOrDefault();
+            var face = wire != null && wire.Closed() ? new BRepBuilderAPI_MakeFace(wire, true) : null;
+            if (face == null || !face.IsDone()) { StandIn_SetResult(StandIn_Result.Compound(inputs)); return; }
+            var plane = ((Geom_Plane)BRep_Tool.Surface(face.Face())).Pln();
+            g0 = points.Select(plane.Distance).DefaultIfEmpty(0).Max();
+            StandIn_SetResult(face.Face());
+        }
+        public double G0Error() => g0;
     }
 
     public partial class BRepOffsetAPI_NormalProjection : BRepBuilderAPI_MakeShape

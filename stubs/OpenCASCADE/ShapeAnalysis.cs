@@ -1,7 +1,9 @@
 // Stand-in for OpenCASCADE's ShapeAnalysis package (.NET binding): tolerances are read from the held
-// data; edges are not chained by the kernel: ConnectEdgesToWires puts all given edges, in order, into one wire.
+// data; ConnectEdgesToWires chains the edges into wires by their end points within the tolerance.
 using System.Collections.Generic;
+using System.Linq;
 using BRep;
+using BRepBuilderAPI;
 using TopAbs;
 using TopExp;
 using TopoDS;
@@ -14,13 +16,41 @@ namespace ShapeAnalysis
         public static void ConnectEdgesToWires(TopTools_HSequenceOfShape edges, double toler, bool shared, TopTools_HSequenceOfShape wires)
         {
             wires.Clear();
-            if (edges == null || edges.Length() == 0) return;
-            var w = new TopoDS_Wire();
-            var b = new TopoDS_Builder();
-            b.MakeWire(ref w);
-            TopoDS_Shape ws = w;
-            foreach (var e in edges) b.Add(ref ws, e);
-            wires.Append(w);
+            if (edges != null) foreach (var w in StandIn_Chain(edges.Select(TopoDS.TopoDS.Edge), toler)) wires.Append(w);
+        }
+
+        /// <summary>Edges chained into wires: a wire grows at either end by an edge with an end within the tolerance
+        /// (turned to continue it, that end put on the wire's vertex) and closes when its two ends meet.</summary>
+        internal static List<TopoDS_Wire> StandIn_Chain(IEnumerable<TopoDS_Edge> edges, double tol)
+        {
+            var left = edges.Where(e => e != null && !e.IsNull()).ToList();
+            var wires = new List<TopoDS_Wire>();
+            TopoDS_Vertex Start(TopoDS_Edge e) => TopExp.TopExp.FirstVertex(e, true);
+            TopoDS_Vertex End(TopoDS_Edge e) => TopExp.TopExp.LastVertex(e, true);
+            bool Near(TopoDS_Vertex a, TopoDS_Vertex b) => !a.IsNull() && !b.IsNull() && (a.IsSame(b) || BRep_Tool.Pnt(a).Distance(BRep_Tool.Pnt(b)) <= tol);
+            // the edge with its start and end (as walked) put on the given vertices (null: kept)
+            TopoDS_Edge Walk(TopoDS_Edge e, TopoDS_Vertex start, TopoDS_Vertex end) => e.Orientation() == TopAbs_Orientation.TopAbs_REVERSED
+                ? StandIn_Make.ReplaceVertices(e, end, start) : StandIn_Make.ReplaceVertices(e, start, end);
+            while (left.Count > 0)
+            {
+                var chain = new List<TopoDS_Edge> { left[0] };
+                left.RemoveAt(0);
+                for (int k = 0; k < left.Count; k++)
+                {
+                    TopoDS_Vertex first = Start(chain[0]), last = End(chain[chain.Count - 1]);
+                    var turns = new[] { left[k], TopoDS.TopoDS.Edge(left[k].Reversed()) };
+                    var after = turns.FirstOrDefault(c => Near(Start(c), last));
+                    var before = turns.FirstOrDefault(c => Near(End(c), first));
+                    if (after != null) chain.Add(Walk(after, last, null));
+                    else if (before != null) chain.Insert(0, Walk(before, null, first));
+                    else continue;
+                    left.RemoveAt(k);
+                    k = -1;
+                }
+                if (Near(End(chain[chain.Count - 1]), Start(chain[0]))) chain[chain.Count - 1] = Walk(chain[chain.Count - 1], null, Start(chain[0]));
+                wires.Add(StandIn_Make.Wire(chain));
+            }
+            return wires;
         }
     }
 

@@ -228,6 +228,24 @@ namespace TelneVex.Tests
             Assert.Equal(4, surf[1].ComponentCount);
             Assert.Same(surf.Surface, surf[2]);
             Assert.True(surf.Surface.HasShape);
+
+            Obj3D_BoundedSurf Rectangle()
+            {
+                var lines = new Obj3D_CurveAr1();
+                foreach (var (a, b) in new[] { (P(0, 0), P(2, 0)), (P(2, 0), P(2, 3)), (P(2, 3), P(0, 3)), (P(0, 3), P(0, 0)) })
+                    lines.AddCurve(Line(a, b));
+                var bounded = new Obj3D_BoundedSurf();
+                bounded.AddCurveConstraints(lines, true);
+                return bounded;
+            }
+            var geomFilled = Rectangle();
+            var brepFilled = Rectangle();
+            Assert.True(geomFilled.IsClosedBoundary_GeomFilling(1e-3));
+            geomFilled.Build_GeomFilling(1e-3);
+            brepFilled.Build_BrepFilling(1e-3);
+            Assert.Equal(6, geomFilled.Surface.CalcArea(), 6);
+            Assert.Equal(6, brepFilled.Surface.CalcArea(), 6);
+            Assert.Equal(4, brepFilled.Surface.GetBoundaryEdges().ComponentCount);
         }
 
         [Fact]
