@@ -1,8 +1,12 @@
 // Stand-in for OpenCASCADE's BOPAlgo package (.NET binding): no boolean kernel. Each algorithm
-// reports done without errors; its result is a compound of the input shapes (or the one shape), its history empty.
+// reports done without errors; its result is a compound of the input shapes (or the one shape), its history
+// empty; the volume maker turns faces that sew into a closed shell into a solid.
 using System.Collections.Generic;
+using BRepBuilderAPI;
 using BRepTools;
 using Message;
+using ShapeFix;
+using TopAbs;
 using TopoDS;
 using TopTools;
 
@@ -68,6 +72,7 @@ namespace BOPAlgo
     {
         protected readonly List<TopoDS_Shape> arguments = new List<TopoDS_Shape>();
         protected TopoDS_Shape shape;
+        protected BRepTools_History history = new BRepTools_History();
         bool nonDestructive;
         readonly BOPAlgo_PaveFiller filler = new BOPAlgo_PaveFiller();
 
@@ -86,13 +91,26 @@ namespace BOPAlgo
 
         public TopoDS_Shape Shape() => shape ?? new TopoDS_Shape();
         public BOPAlgo_PaveFiller PPaveFiller() => filler;
-        public BRepTools_History History() => new BRepTools_History();
-        public override void Clear() { arguments.Clear(); shape = null; filler.Clear(); }
+        public BRepTools_History History() => history;
+        public override void Clear() { arguments.Clear(); shape = null; history = new BRepTools_History(); filler.Clear(); }
     }
 
+    /// <summary>The arguments' faces sewn: a closed shell gives its solid (the history holds the faces rebuilt on
+    /// shared edges); otherwise the inputs as they are.</summary>
     public partial class BOPAlgo_MakerVolume : BOPAlgo_Builder
     {
         public BOPAlgo_MakerVolume() { }
+        public override void Perform()
+        {
+            base.Perform();
+            var sewing = new BRepBuilderAPI_Sewing(Precision.Precision.Confusion());
+            foreach (var s in arguments) sewing.Add(s);
+            sewing.Perform();
+            var sewn = sewing.SewedShape();
+            if (sewn.ShapeType() != TopAbs_ShapeEnum.TopAbs_SHELL || !BRep.BRep_Tool.IsClosed(sewn)) return;
+            shape = new ShapeFix_Solid().SolidFromShell(TopoDS.TopoDS.Shell(sewn));
+            history = sewing.GetContext().History();
+        }
     }
 
     public partial class BOPAlgo_Splitter : BOPAlgo_Builder

@@ -39,14 +39,14 @@ namespace TelneVex.Tests
             return s;
         }
 
-        private static Obj3D_PointAr2 Grid(int rows, int cols)
+        internal static Obj3D_PointAr2 Grid(int rows, int cols, double x0 = 0)
         {
             var grid = new Obj3D_PointAr2();
             for (int i = 0; i < rows; i++)
             {
                 var row = new Obj3D_PointAr1();
                 for (int j = 0; j < cols; j++)
-                    row.AddPoint(P(j, i, (i + j) % 2));
+                    row.AddPoint(P(x0 + j, i, (i + j) % 2));
                 grid.AddPointAr1(row);
             }
             return grid;
@@ -283,14 +283,15 @@ namespace TelneVex.Tests
         public void G10_PatchSurf_SewsOneSurfacePerSection()
         {
             var sections = new Obj3D_PointAr3();
-            sections.InsertPointAr2(0, Grid(3, 4));
-            sections.InsertPointAr2(1, Grid(3, 4));
+            sections.InsertPointAr2(0, Grid(3, 3));
+            sections.InsertPointAr2(1, Grid(3, 3, 2));
             var patch = new Obj3D_PatchSurf();
 
             patch.SetData(sections);
 
             Assert.Equal(2, patch.Surfaces.ComponentCount);
-            Assert.NotNull(patch.Surface);
+            var sewn = Assert.IsType<Obj3D_Shell>(patch.Surface);
+            Assert.Equal(new[] { 2, 7 }, new[] { sewn.Faces.ComponentCount, sewn.GetBoundaryEdges().ComponentCount });
             Assert.Equal(2, patch.Splitted(0, 1).Surfaces.ComponentCount);
         }
 
