@@ -8,9 +8,9 @@ using System.Linq;
 using BOPAlgo;
 using BRep;
 using BRepTools;
+using static BRepGProp.BRepGProp;
 using gp;
 using TopAbs;
-using TopExp;
 using TopoDS;
 
 namespace BRepBuilderAPI
@@ -33,8 +33,7 @@ namespace BRepBuilderAPI
         public void Perform()
         {
             context.History().Clear();
-            var faces = shapes.Where(s => s != null && !s.IsNull())
-                .SelectMany(s => { var l = new List<TopoDS_Face>(); for (var x = new TopExp_Explorer(s, TopAbs_ShapeEnum.TopAbs_FACE); x.More(); x.Next()) l.Add(TopoDS.TopoDS.Face(x.Current())); return l; }).ToList();
+            var faces = shapes.Where(s => s != null && !s.IsNull()).SelectMany(s => StandIn_All(s, TopAbs_ShapeEnum.TopAbs_FACE)).Select(TopoDS.TopoDS.Face).ToList();
             if (faces.Count < 2) { sewed = StandIn_Result.Compound(faces.Count == 1 ? faces.Cast<TopoDS_Shape>() : shapes); return; }
             var vertices = new List<TopoDS_Vertex>();
             TopoDS_Vertex Merged(TopoDS_Vertex v)
@@ -54,7 +53,7 @@ namespace BRepBuilderAPI
                 if (k < 0)
                 {
                     TopoDS_Vertex v1 = Merged(TopExp.TopExp.FirstVertex(f)), v2 = Merged(TopExp.TopExp.LastVertex(f));
-                    var pts = BRepGProp.BRepGProp.StandIn_EdgePoints(f);
+                    var pts = StandIn_EdgePoints(f);
                     var mid = new gp_Pnt(pts.Aggregate(new gp_XYZ(), (a, p) => a.Added(p.XYZ())).Divided(System.Math.Max(pts.Count, 1)));
                     var m = BRep_Tool.Degenerated(f) ? null : shared.Find(x => (x.V1.IsSame(v1) && x.V2.IsSame(v2) || x.V1.IsSame(v2) && x.V2.IsSame(v1)) && x.Mid.Distance(mid) <= tolerance);
                     if (m == null) shared.Add(m = new StandIn_Shared { Edge = StandIn_Make.ReplaceVertices(f, v1, v2), V1 = v1, V2 = v2, Mid = mid });
@@ -64,7 +63,7 @@ namespace BRepBuilderAPI
                 return (seen[k].Item2, seen[k].Item3 != (e.Orientation() == TopAbs_Orientation.TopAbs_REVERSED));
             }
             // each face's uses of shared edges: +1 along the edge, -1 against it (seen through the face's orientation)
-            var uses = faces.Select(f => { var l = new List<(StandIn_Shared, int)>(); for (var x = new TopExp_Explorer(f, TopAbs_ShapeEnum.TopAbs_EDGE); x.More(); x.Next()) { var (s, rev) = Share(TopoDS.TopoDS.Edge(x.Current())); l.Add((s, rev ? -1 : 1)); } return l; }).ToList();
+            var uses = faces.Select(f => StandIn_All(f, TopAbs_ShapeEnum.TopAbs_EDGE).Select(e => Share(TopoDS.TopoDS.Edge(e))).Select(u => (u.Item1, u.Item2 ? -1 : 1)).ToList()).ToList();
             // turn the faces so that a shared edge runs one way in one face and the other way in the next
             var turn = new int[faces.Count];
             for (int start = 0; start < faces.Count; start++)

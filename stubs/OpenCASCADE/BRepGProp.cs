@@ -52,7 +52,8 @@ namespace BRepGProp
             return pts;
         }
 
-        static IEnumerable<TopoDS_Shape> All(TopoDS_Shape s, TopAbs_ShapeEnum t)
+        /// <summary>The sub-shapes of the type, as the explorer finds them.</summary>
+        internal static IEnumerable<TopoDS_Shape> StandIn_All(TopoDS_Shape s, TopAbs_ShapeEnum t)
         {
             for (var ex = new TopExp_Explorer(s, t); ex.More(); ex.Next()) yield return ex.Current();
         }
@@ -60,7 +61,7 @@ namespace BRepGProp
         public static void LinearProperties(TopoDS_Shape s, ref GProp_GProps props)
         {
             if (props == null) props = new GProp_GProps();
-            foreach (var e in All(s, TopAbs_ShapeEnum.TopAbs_EDGE))
+            foreach (var e in StandIn_All(s, TopAbs_ShapeEnum.TopAbs_EDGE))
             {
                 var p = StandIn_EdgePoints(TopoDS.TopoDS.Edge(e));
                 for (int i = 1; i < p.Count; i++) props.StandIn_AddSimplex(p[i - 1].Distance(p[i]), p[i - 1], p[i]);
@@ -70,7 +71,7 @@ namespace BRepGProp
         public static void SurfaceProperties(TopoDS_Shape s, ref GProp_GProps props)
         {
             if (props == null) props = new GProp_GProps();
-            foreach (var f in All(s, TopAbs_ShapeEnum.TopAbs_FACE))
+            foreach (var f in StandIn_All(s, TopAbs_ShapeEnum.TopAbs_FACE))
             {
                 var p = StandIn_FacePolygon(TopoDS.TopoDS.Face(f));
                 var n = BRepBuilderAPI.StandIn_Make.Newell(p);
@@ -89,7 +90,7 @@ namespace BRepGProp
         {
             if (props == null) props = new GProp_GProps();
             gp_Pnt o = null;
-            foreach (var f in All(s, TopAbs_ShapeEnum.TopAbs_FACE))
+            foreach (var f in StandIn_All(s, TopAbs_ShapeEnum.TopAbs_FACE))
             {
                 var p = StandIn_FacePolygon(TopoDS.TopoDS.Face(f));
                 if (p.Count < 3) continue;
