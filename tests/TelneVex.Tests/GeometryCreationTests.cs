@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -38,14 +39,14 @@ namespace TelneVex.Tests
             return s;
         }
 
-        private static Obj3D_PointAr2 Grid(int rows, int cols)
+        internal static Obj3D_PointAr2 Grid(int rows, int cols, double x0 = 0)
         {
             var grid = new Obj3D_PointAr2();
             for (int i = 0; i < rows; i++)
             {
                 var row = new Obj3D_PointAr1();
                 for (int j = 0; j < cols; j++)
-                    row.AddPoint(P(j, i, (i + j) % 2));
+                    row.AddPoint(P(x0 + j, i, (i + j) % 2));
                 grid.AddPointAr1(row);
             }
             return grid;
@@ -268,6 +269,24 @@ namespace TelneVex.Tests
             Assert.Equal(4, surf[1].ComponentCount);
             Assert.Same(surf.Surface, surf[2]);
             Assert.True(surf.Surface.HasShape);
+
+            Obj3D_BoundedSurf Rectangle()
+            {
+                var lines = new Obj3D_CurveAr1();
+                foreach (var (a, b) in new[] { (P(0, 0), P(2, 0)), (P(2, 0), P(2, 3)), (P(2, 3), P(0, 3)), (P(0, 3), P(0, 0)) })
+                    lines.AddCurve(Line(a, b));
+                var bounded = new Obj3D_BoundedSurf();
+                bounded.AddCurveConstraints(lines, true);
+                return bounded;
+            }
+            var geomFilled = Rectangle();
+            var brepFilled = Rectangle();
+            Assert.True(geomFilled.IsClosedBoundary_GeomFilling(1e-3));
+            geomFilled.Build_GeomFilling(1e-3);
+            brepFilled.Build_BrepFilling(1e-3);
+            Assert.Equal(6, geomFilled.Surface.CalcArea(), 6);
+            Assert.Equal(6, brepFilled.Surface.CalcArea(), 6);
+            Assert.Equal(4, brepFilled.Surface.GetBoundaryEdges().ComponentCount);
         }
 
         [Fact]
@@ -305,35 +324,52 @@ namespace TelneVex.Tests
         public void G10_PatchSurf_SewsOneSurfacePerSection()
         {
             var sections = new Obj3D_PointAr3();
-            sections.InsertPointAr2(0, Grid(3, 4));
-            sections.InsertPointAr2(1, Grid(3, 4));
+            sections.InsertPointAr2(0, Grid(3, 3));
+            sections.InsertPointAr2(1, Grid(3, 3, 2));
             var patch = new Obj3D_PatchSurf();
 
             patch.SetData(sections);
 
             Assert.Equal(2, patch.Surfaces.ComponentCount);
-            Assert.NotNull(patch.Surface);
+            var sewn = Assert.IsType<Obj3D_Shell>(patch.Surface);
+            Assert.Equal(new[] { 2, 7 }, new[] { sewn.Faces.ComponentCount, sewn.GetBoundaryEdges().ComponentCount });
             Assert.Equal(2, patch.Splitted(0, 1).Surfaces.ComponentCount);
         }
 
         [Fact]
-        public void G11_Shell_FromFaces_KeepsFaceNames()
+        public void G11_Shell_FromFacesSewnFacesAndWires_KeepsFaceNames()
         {
             var faces = new Obj3D();
             faces.AddComponent(ObjectTreeTests.Square(1, "Bottom"));
             faces.AddComponent(ObjectTreeTests.Square(2, "Top"));
             var shell = new Obj3D_Shell();
+            var sewn = new Obj3D_Shell();
+            var ruled = new Obj3D_Shell();
 
             shell.SetData(faces);
+            sewn.SetData(OperationsTests.Group(OperationsTests.Quad(P(0, 0), P(2, 0), P(2, 3), P(0, 3)), OperationsTests.Quad(P(2, 0), P(3, 0), P(3, 3), P(2, 3))), 1e-3);
+            ruled.SetDataWires(OperationsTests.Wire(P(0, 0), P(1, 0), P(2, 0)), OperationsTests.Wire(P(0, 0, 1), P(1, 0, 1), P(2, 0, 1)));
 
             Assert.Equal(new[] { "Bottom", "Top" }, shell.Faces.Components.Select(f => f.Name));
             Assert.Equal(5, shell.CalcArea(), 6);
             Assert.Same(shell.Faces, shell.GetFaces());
+            Assert.Equal(new[] { 2, 7 }, new[] { sewn.Faces.ComponentCount, sewn.GetBoundaryEdges().ComponentCount });
+            Assert.Equal(9, sewn.CalcArea(), 6);
+            Assert.Equal(new[] { 2, 7 }, new[] { ruled.Faces.ComponentCount, ruled.GetBoundaryEdges().ComponentCount });
+            Assert.Equal(2, ruled.CalcArea(), 6);
         }
 
         [Fact]
-        public void G12_Sphere_SolidWithFacesAndCreateSphere()
+        public void G12_Solid_FromCubeFaces_SphereWithFacesAndCreateSphere()
         {
+            var cube = new Obj3D_Solid();
+            cube.SetData(OperationsTests.Group(OperationsTests.Box(2)), 1e-3);
+            double volume = 0, ix = 0, iy = 0, iz = 0;
+            cube.CalcGeomProps(ref volume, out var centre, ref ix, ref iy, ref iz);
+            Assert.Equal(6, cube.Faces.ComponentCount);
+            Assert.Equal(8, volume, 9);
+            Assert.Equal(new[] { 1.0, 1, 1 }, new[] { centre.X, centre.Y, centre.Z }.Select(c => Math.Round(c, 9)));
+
             var sphere = new Obj3D_Sphere();
             sphere.SetData(P(1, 2, 3), 2);
             Assert.True(sphere.HasShape);
