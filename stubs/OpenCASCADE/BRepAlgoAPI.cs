@@ -1,6 +1,10 @@
 // Stand-in for OpenCASCADE's BRepAlgoAPI package (.NET binding): no boolean kernel. Build reports
-// done; the result is a compound of arguments and tools (a section gives an empty compound); histories are empty.
+// done; the result is a compound of arguments and tools; histories are empty. The section edges are
+// computed for planar faces of straight edges: where the planes of an argument's face and a tool's
+// face meet, clipped to both faces; a section's result is these edges.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using BOPAlgo;
 using BRepBuilderAPI;
 using Message;
@@ -15,6 +19,8 @@ namespace BRepAlgoAPI
         protected BOPAlgo_Operation operation = BOPAlgo_Operation.BOPAlgo_UNKNOWN;
         readonly BOPAlgo_PaveFiller filler;
         bool runParallel, nonDestructive;
+        /// <summary>The section edges made by Build, each with its argument face and its tool face.</summary>
+        protected readonly List<KeyValuePair<TopoDS_Edge, TopoDS_Face[]>> sections = new List<KeyValuePair<TopoDS_Edge, TopoDS_Face[]>>();
 
         public BRepAlgoAPI_BooleanOperation() { }
         public BRepAlgoAPI_BooleanOperation(BOPAlgo_PaveFiller pf) { filler = pf; }
@@ -31,14 +37,36 @@ namespace BRepAlgoAPI
 
         public override void Build()
         {
+            StandIn_Section();
             var all = new List<TopoDS_Shape>(arguments);
             all.AddRange(tools);
-            StandIn_SetResult(operation == BOPAlgo_Operation.BOPAlgo_SECTION ? StandIn_Result.Compound() : StandIn_Result.Compound(all));
+            StandIn_SetResult(StandIn_Result.Compound(operation == BOPAlgo_Operation.BOPAlgo_SECTION ? sections.Select(s => (TopoDS_Shape)s.Key) : all));
+        }
+
+        /// <summary>Intersects each planar face of the arguments with each of the tools: the line where their planes
+        /// meet, clipped to both faces; ends that meet share a vertex.</summary>
+        void StandIn_Section()
+        {
+            sections.Clear();
+            var shared = new List<TopoDS_Vertex>();
+            foreach (var p in StandIn_Planar.Faces(arguments))
+                foreach (var q in StandIn_Planar.Faces(tools))
+                {
+                    var d = p.N.Crossed(q.N);
+                    double dd = d.SquareModulus();
+                    if (dd < 1e-18) continue;
+                    var o = q.N.Crossed(d).Multiplied(p.O.Dot(p.N)).Added(d.Crossed(p.N).Multiplied(q.O.Dot(q.N))).Divided(dd);
+                    d = d.Divided(Math.Sqrt(dd));
+                    var ts = p.Crossings(o, d).Concat(q.Crossings(o, d)).ToList();
+                    if (ts.Count == 0) continue;
+                    foreach (var t in StandIn_Planar.Clip(new[] { p, q }, o, d, ts.Min(), ts.Max()))
+                        sections.Add(new KeyValuePair<TopoDS_Edge, TopoDS_Face[]>(StandIn_Make.Segment(o.Added(d.Multiplied(t[0])), o.Added(d.Multiplied(t[1])), shared), new[] { p.Face, q.Face }));
+                }
         }
 
         public TopoDS_Shape Shape1() => arguments.Count > 0 ? arguments[0] : new TopoDS_Shape();
         public TopoDS_Shape Shape2() => tools.Count > 0 ? tools[0] : new TopoDS_Shape();
-        public TopTools_ListOfShape SectionEdges() => new TopTools_ListOfShape();
+        public TopTools_ListOfShape SectionEdges() => StandIn_Result.ToListOfShape(sections.Select(s => (TopoDS_Shape)s.Key));
         public bool HasModified() => false;
         public bool HasGenerated() => false;
         public bool HasDeleted() => false;
@@ -70,8 +98,13 @@ namespace BRepAlgoAPI
         public void Approximation(bool b) => approximation = b;
         public void ComputePCurveOn1(bool b) => pcurveOn1 = b;
         public void ComputePCurveOn2(bool b) => pcurveOn2 = b;
-        // no section edges are made, so none has an ancestor face
-        public bool HasAncestorFaceOn1(TopoDS_Shape e, ref TopoDS_Shape f) => false;
-        public bool HasAncestorFaceOn2(TopoDS_Shape e, ref TopoDS_Shape f) => false;
+        public bool HasAncestorFaceOn1(TopoDS_Shape e, ref TopoDS_Shape f) => StandIn_Ancestor(e, 0, ref f);
+        public bool HasAncestorFaceOn2(TopoDS_Shape e, ref TopoDS_Shape f) => StandIn_Ancestor(e, 1, ref f);
+        /// <summary>The face of the arguments (0) or tools (1) that a section edge was made from.</summary>
+        bool StandIn_Ancestor(TopoDS_Shape e, int side, ref TopoDS_Shape f)
+        {
+            foreach (var s in sections) if (s.Key.IsSame(e)) { f = s.Value[side]; return true; }
+            return false;
+        }
     }
 }

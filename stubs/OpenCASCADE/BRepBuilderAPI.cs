@@ -139,6 +139,26 @@ namespace BRepBuilderAPI
             return f;
         }
 
+        /// <summary>A straight edge from a to b whose ends reuse the listed vertices they meet (new ones are listed).</summary>
+        internal static TopoDS_Edge Segment(gp_XYZ a, gp_XYZ b, List<TopoDS_Vertex> shared)
+        {
+            TopoDS_Vertex V(gp_XYZ p)
+            {
+                var v = shared.Find(x => BRep_Tool.Pnt(x).XYZ().Subtracted(p).Modulus() <= Tol);
+                if (v == null) shared.Add(v = Vertex(new gp_Pnt(p)));
+                return v;
+            }
+            var e = b.Subtracted(a);
+            return Edge(new Geom_Line(new gp_Pnt(a), new gp_Dir(e)), 0, e.Modulus(), V(a), V(b));
+        }
+
+        /// <summary>A closed wire of straight edges through the corners.</summary>
+        internal static TopoDS_Wire Polygon(IList<gp_XYZ> c)
+        {
+            var shared = new List<TopoDS_Vertex>();
+            return Wire(c.Select((p, i) => Segment(p, c[(i + 1) % c.Count], shared)).ToList());
+        }
+
         /// <summary>Vertex points of a wire in walking order.</summary>
         internal static List<gp_Pnt> WirePoints(TopoDS_Wire w)
         {
@@ -195,6 +215,105 @@ namespace BRepBuilderAPI
                 return c;
             }
             return TopoDS_Shape.StandIn_View(CopyNode(s.Node), s.Location(), s.Orientation());
+        }
+    }
+
+    /// <summary>A face on a plane whose wires are polygons of straight edges (without wires it covers its whole
+    /// plane): the plane's origin and axes, the normal turned with the face, one closed polygon per wire.</summary>
+    internal class StandIn_Planar
+    {
+        internal TopoDS_Face Face; internal gp_XYZ O, X, Y, N;
+        internal readonly List<List<gp_XYZ>> Loops = new List<List<gp_XYZ>>();
+
+        /// <summary>The data of a planar face of straight edges; null for any other shape.</summary>
+        internal static StandIn_Planar Of(TopoDS_Shape s)
+        {
+            if (s == null || s.IsNull() || s.ShapeType() != TopAbs_ShapeEnum.TopAbs_FACE || !(BRep_Tool.Surface(TopoDS.TopoDS.Face(s)) is Geom_Plane pl)) return null;
+            var a = pl.Position();
+            var r = new StandIn_Planar { Face = TopoDS.TopoDS.Face(s), O = a.Location().XYZ(), X = a.XDirection().XYZ(), Y = a.YDirection().XYZ(), N = a.Direction().XYZ() };
+            if (s.Orientation() == TopAbs_Orientation.TopAbs_REVERSED) r.N = r.N.Multiplied(-1);
+            for (var w = new TopExp_Explorer(s, TopAbs_ShapeEnum.TopAbs_WIRE); w.More(); w.Next())
+            {
+                var loop = Corners(w.Current(), out bool closed);
+                if (loop == null) return null;
+                if (closed) r.Loops.Add(loop);
+            }
+            return r;
+        }
+
+        /// <summary>The planar faces of straight edges among the shapes' faces.</summary>
+        internal static List<StandIn_Planar> Faces(IEnumerable<TopoDS_Shape> shapes) =>
+            shapes.Where(s => s != null && !s.IsNull()).SelectMany(s => { var r = new List<StandIn_Planar>(); for (var x = new TopExp_Explorer(s, TopAbs_ShapeEnum.TopAbs_FACE); x.More(); x.Next()) r.Add(Of(x.Current())); return r; })
+                  .Where(f => f != null).ToList();
+
+        /// <summary>Corner points of an edge, or of a wire in walking order (the closing point not repeated);
+        /// null when an edge is curved.</summary>
+        internal static List<gp_XYZ> Corners(TopoDS_Shape s, out bool closed)
+        {
+            var pts = new List<gp_XYZ>();
+            closed = false;
+            var ex = new BRepTools.BRepTools_WireExplorer(s.ShapeType() == TopAbs_ShapeEnum.TopAbs_WIRE ? TopoDS.TopoDS.Wire(s) : StandIn_Make.Wire(new[] { TopoDS.TopoDS.Edge(s) }));
+            gp_XYZ end = null;
+            for (; ex.More(); ex.Next())
+            {
+                var p = BRepGProp.BRepGProp.StandIn_EdgePoints(ex.Current());
+                if (p.Count > 2) return null;
+                if (p.Count < 2) continue;
+                var start = BRep_Tool.Pnt(ex.CurrentVertex()).XYZ();
+                pts.Add(start);
+                end = (p[0].XYZ().Subtracted(start).Modulus() < p[1].XYZ().Subtracted(start).Modulus() ? p[1] : p[0]).XYZ();
+            }
+            if (end == null) return pts;
+            closed = pts.Count > 2 && end.Subtracted(pts[0]).Modulus() <= StandIn_Make.Tol;
+            if (!closed) pts.Add(end);
+            return pts;
+        }
+
+        internal double[] UV(gp_XYZ p) { var d = p.Subtracted(O); return new[] { d.Dot(X), d.Dot(Y) }; }
+        /// <summary>The point of the plane nearest to p.</summary>
+        internal gp_XYZ Foot(gp_XYZ p) => p.Subtracted(N.Multiplied(p.Subtracted(O).Dot(N)));
+
+        /// <summary>Whether a point of the plane lies inside the polygons (even-odd rule); always inside without any.</summary>
+        internal bool Inside(gp_XYZ p)
+        {
+            if (Loops.Count == 0) return true;
+            var q = UV(p);
+            bool inside = false;
+            foreach (var loop in Loops)
+                for (int i = 0, j = loop.Count - 1; i < loop.Count; j = i++)
+                {
+                    double[] a = UV(loop[i]), b = UV(loop[j]);
+                    if ((a[1] > q[1]) != (b[1] > q[1]) && q[0] < a[0] + (q[1] - a[1]) * (b[0] - a[0]) / (b[1] - a[1])) inside = !inside;
+                }
+            return inside;
+        }
+
+        /// <summary>Parameters t at which the line o + t d of the plane crosses the polygons' sides.</summary>
+        internal IEnumerable<double> Crossings(gp_XYZ o, gp_XYZ d)
+        {
+            foreach (var loop in Loops)
+                for (int i = 0; i < loop.Count; i++)
+                {
+                    gp_XYZ a = loop[i], e = loop[(i + 1) % loop.Count].Subtracted(a), ao = a.Subtracted(o);
+                    double den = d.Crossed(e).Dot(N);
+                    if (Math.Abs(den) <= 1e-12 * e.Modulus() * d.Modulus()) continue;
+                    double t = ao.Crossed(e).Dot(N) / den, u = ao.Crossed(d).Dot(N) / den;
+                    if (u >= -1e-9 && u <= 1 + 1e-9) yield return t;
+                }
+        }
+
+        /// <summary>The stretches of [t0, t1] where the line o + t d (lying in the faces' planes) is inside all the faces.</summary>
+        internal static List<double[]> Clip(IList<StandIn_Planar> faces, gp_XYZ o, gp_XYZ d, double t0, double t1)
+        {
+            var ts = faces.SelectMany(f => f.Crossings(o, d)).Where(t => t > t0 && t < t1).Concat(new[] { t0, t1 }).OrderBy(t => t).ToList();
+            var r = new List<double[]>();
+            for (int i = 0; i + 1 < ts.Count; i++)
+            {
+                if (ts[i + 1] - ts[i] <= 1e-9 || !faces.All(f => f.Inside(o.Added(d.Multiplied((ts[i] + ts[i + 1]) / 2))))) continue;
+                if (r.Count > 0 && ts[i] - r[r.Count - 1][1] <= 1e-9) r[r.Count - 1][1] = ts[i + 1];
+                else r.Add(new[] { ts[i], ts[i + 1] });
+            }
+            return r;
         }
     }
 
