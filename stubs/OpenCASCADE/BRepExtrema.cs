@@ -1,7 +1,11 @@
 // Stand-in for OpenCASCADE's BRepExtrema package (.NET binding): no extrema algorithm; the one
-// solution is the nearest pair among the shapes' vertices and points sampled on their edge curves.
+// solution is the nearest pair among the shapes' vertices, points sampled on their edge curves and,
+// inside their planar faces of straight edges, the feet of the other shape's points. Two straight
+// edges are parallel when their directions are.
 using System.Collections.Generic;
+using System.Linq;
 using BRep;
+using BRepBuilderAPI;
 using gp;
 using TopAbs;
 using TopExp;
@@ -14,7 +18,7 @@ namespace BRepExtrema
     /// <summary>A candidate point held by a shape: where it is and what it lies on.</summary>
     internal class StandIn_Sample
     {
-        internal gp_Pnt P; internal BRepExtrema_SupportType Type; internal TopoDS_Shape Support; internal double Param;
+        internal gp_Pnt P; internal BRepExtrema_SupportType Type; internal TopoDS_Shape Support; internal double Param, V;
         const int N = 32;
 
         /// <summary>The params/points of an edge's curve at N+1 even steps (none when it holds no curve).</summary>
@@ -40,6 +44,21 @@ namespace BRepExtrema
                 r.Add(new StandIn_Sample { P = BRep_Tool.Pnt(TopoDS.TopoDS.Vertex(x.Current())), Type = BRepExtrema_SupportType.BRepExtrema_IsVertex, Support = x.Current() });
             for (var x = new TopExp_Explorer(s, TopAbs_ShapeEnum.TopAbs_EDGE); x.More(); x.Next())
                 r.AddRange(OnEdge(TopoDS.TopoDS.Edge(x.Current()), false));
+            return r;
+        }
+
+        /// <summary>The feet of the points on the shape's planar faces that fall inside them (Param, V: the plane's u, v).</summary>
+        internal static List<StandIn_Sample> InFaces(TopoDS_Shape s, List<StandIn_Sample> points)
+        {
+            var r = new List<StandIn_Sample>();
+            foreach (var f in StandIn_Planar.Faces(new[] { s }))
+                foreach (var q in points)
+                {
+                    var foot = f.Foot(q.P.XYZ());
+                    if (!f.Inside(foot)) continue;
+                    var uv = f.UV(foot);
+                    r.Add(new StandIn_Sample { P = new gp_Pnt(foot), Type = BRepExtrema_SupportType.BRepExtrema_IsInFace, Support = f.Face, Param = uv[0], V = uv[1] });
+                }
             return r;
         }
 
@@ -73,7 +92,8 @@ namespace BRepExtrema
 
         public bool Perform()
         {
-            sol = StandIn_Sample.Nearest(StandIn_Sample.Of(s1), StandIn_Sample.Of(s2));
+            List<StandIn_Sample> a = StandIn_Sample.Of(s1), b = StandIn_Sample.Of(s2);
+            sol = StandIn_Sample.Nearest(a.Concat(StandIn_Sample.InFaces(s1, b)).ToList(), b.Concat(StandIn_Sample.InFaces(s2, a)).ToList());
             return IsDone();
         }
 
@@ -87,20 +107,28 @@ namespace BRepExtrema
         public TopoDS_Shape SupportOnShape2(int n) => sol[1].Support;
         public void ParOnEdgeS1(int n, ref double t) => t = sol[0].Param;
         public void ParOnEdgeS2(int n, ref double t) => t = sol[1].Param;
-        // solutions never lie inside a face here: u, v are left as given
-        public void ParOnFaceS1(int n, ref double u, ref double v) { }
-        public void ParOnFaceS2(int n, ref double u, ref double v) { }
+        public void ParOnFaceS1(int n, ref double u, ref double v) { u = sol[0].Param; v = sol[0].V; }
+        public void ParOnFaceS2(int n, ref double u, ref double v) { u = sol[1].Param; v = sol[1].V; }
     }
 
     public partial class BRepExtrema_ExtCC : Standard.Standard_Transient
     {
         readonly StandIn_Sample[] sol;
+        readonly TopoDS_Edge e1, e2;
 
-        public BRepExtrema_ExtCC(TopoDS_Edge e1, TopoDS_Edge e2) =>
+        public BRepExtrema_ExtCC(TopoDS_Edge e1, TopoDS_Edge e2)
+        {
+            this.e1 = e1; this.e2 = e2;
             sol = StandIn_Sample.Nearest(StandIn_Sample.OnEdge(e1, true), StandIn_Sample.OnEdge(e2, true));
+        }
 
         public bool IsDone() => sol != null;
-        public bool IsParallel() => false;
+        /// <summary>True for two straight edges whose directions are parallel.</summary>
+        public bool IsParallel()
+        {
+            var d = new[] { e1, e2 }.Select(BRepGProp.BRepGProp.StandIn_EdgePoints).Where(p => p.Count == 2).Select(p => p[1].XYZ().Subtracted(p[0].XYZ())).ToList();
+            return d.Count == 2 && d[0].Crossed(d[1]).Modulus() <= 1e-9 * d[0].Modulus() * d[1].Modulus();
+        }
         public int NbExt() => sol == null ? 0 : 1;
         public double SquareDistance(int n) => sol[0].P.SquareDistance(sol[1].P);
         public gp_Pnt PointOnE1(int n) => sol[0].P;

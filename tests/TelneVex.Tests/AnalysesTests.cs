@@ -19,27 +19,29 @@ namespace TelneVex.Tests
         }
 
         [Fact]
-        public void A1_MinDist_NearestPointsOfTwoObjects()
+        public void A1_MinDist_NearestPointsOfTwoObjects_ReachesInsideFace()
         {
             var md = new MinDist();
-            var a = P(0, 0, 0);
-            var b = P(3, 4, 0);
+            var a = P(1, 1, 5);
+            var square = Rect(2, 2);
 
-            Assert.Equal(5, md.GetDistance(a, b), 9);
-            Assert.Equal(3, md.GetPointOn2(a, b).X, 9);
-            Assert.Equal(0, md.GetPointOn1(a, b).X, 9);
+            Assert.Equal(5, md.GetDistance(a, square), 9);
+            Assert.True(md.GetPointOn2(a, square).IsEqual(P(1, 1, 0)));
+            Assert.Equal(1, md.GetPointOn1(a, square).X, 9);
+            Assert.Equal(new[] { 1.0, 1 }, new[] { md.GetParamOnFace2(a, square).X, md.GetParamOnFace2(a, square).Y });
         }
 
         [Fact]
         public void A1_ExtremaCC_ReportsSolutionsOfTwoEdges()
         {
             var ex = new Extrema_CC();
-            Assert.True(ex.SetData(Line(P(0, 0), P(2, 0)), Line(P(0, 3), P(2, 3))));
+            Assert.True(ex.SetData(Line(P(0, 0), P(2, 0)), Line(P(0, 2), P(2, 2))));
 
+            Assert.True(ex.IsParallel());
             Assert.True(ex.GetNbSolutions() >= 1);
-            Assert.Equal(9, ex.GetMinSquareDistance(), 6);
+            Assert.Equal(4, ex.GetMinSquareDistance(), 6);
             Assert.Equal(1, ex.GetMinSquareDistanceSolution());
-            Assert.Equal(3, ex.GetPointOn2(1).Y, 9);
+            Assert.Equal(2, ex.GetPointOn2(1).Y, 9);
         }
 
         [Fact]
