@@ -2,7 +2,6 @@
 // done; the result is a compound of arguments and tools; histories are empty. The section edges are
 // computed for planar faces of straight edges: where the planes of an argument's face and a tool's
 // face meet, clipped to both faces; a section's result is these edges.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using BOPAlgo;
@@ -51,17 +50,8 @@ namespace BRepAlgoAPI
             var shared = new List<TopoDS_Vertex>();
             foreach (var p in StandIn_Planar.Faces(arguments))
                 foreach (var q in StandIn_Planar.Faces(tools))
-                {
-                    var d = p.N.Crossed(q.N);
-                    double dd = d.SquareModulus();
-                    if (dd < 1e-18) continue;
-                    var o = q.N.Crossed(d).Multiplied(p.O.Dot(p.N)).Added(d.Crossed(p.N).Multiplied(q.O.Dot(q.N))).Divided(dd);
-                    d = d.Divided(Math.Sqrt(dd));
-                    var ts = p.Crossings(o, d).Concat(q.Crossings(o, d)).ToList();
-                    if (ts.Count == 0) continue;
-                    foreach (var t in StandIn_Planar.Clip(new[] { p, q }, o, d, ts.Min(), ts.Max()))
-                        sections.Add(new KeyValuePair<TopoDS_Edge, TopoDS_Face[]>(StandIn_Make.Segment(o.Added(d.Multiplied(t[0])), o.Added(d.Multiplied(t[1])), shared), new[] { p.Face, q.Face }));
-                }
+                    foreach (var m in StandIn_Planar.Meet(p, q))
+                        sections.Add(new KeyValuePair<TopoDS_Edge, TopoDS_Face[]>(StandIn_Make.Segment(m[0], m[1], shared), new[] { p.Face, q.Face }));
         }
 
         public TopoDS_Shape Shape1() => arguments.Count > 0 ? arguments[0] : new TopoDS_Shape();

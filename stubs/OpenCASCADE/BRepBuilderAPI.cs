@@ -302,6 +302,18 @@ namespace BRepBuilderAPI
                 }
         }
 
+        /// <summary>Where the planes of two faces meet, clipped to both faces: the ends of each stretch (none for parallel planes).</summary>
+        internal static List<gp_XYZ[]> Meet(StandIn_Planar p, StandIn_Planar q)
+        {
+            var d = p.N.Crossed(q.N);
+            double dd = d.SquareModulus();
+            if (dd < 1e-18) return new List<gp_XYZ[]>();
+            var o = q.N.Crossed(d).Multiplied(p.O.Dot(p.N)).Added(d.Crossed(p.N).Multiplied(q.O.Dot(q.N))).Divided(dd);
+            d = d.Divided(Math.Sqrt(dd));
+            var ts = p.Crossings(o, d).Concat(q.Crossings(o, d)).DefaultIfEmpty().ToList();
+            return Clip(new[] { p, q }, o, d, ts.Min(), ts.Max()).Select(t => new[] { o.Added(d.Multiplied(t[0])), o.Added(d.Multiplied(t[1])) }).ToList();
+        }
+
         /// <summary>The stretches of [t0, t1] where the line o + t d (lying in the faces' planes) is inside all the faces.</summary>
         internal static List<double[]> Clip(IList<StandIn_Planar> faces, gp_XYZ o, gp_XYZ d, double t0, double t1)
         {

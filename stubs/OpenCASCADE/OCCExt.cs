@@ -1,6 +1,7 @@
 // Stand-in for the OCCExt layer over OpenCASCADE's .NET binding: casts are real, curve lengths are
 // measured by sampling the curve, meshing fans each face's outer boundary into triangles, the
-// Netgen mesher reports done with those triangles, and the rest keeps what it is given.
+// Netgen mesher reports done with those triangles, the face intersection check sections planar faces,
+// and the rest keeps what it is given.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -291,10 +292,21 @@ namespace OCCExt
         public void RedirectErrorStream(string path) => ErrorStreamPath = path;
     }
 
-    /// <summary>No intersection check is run: reports done with no intersecting pairs.</summary>
+    /// <summary>Pairs of the compound's sub-shapes whose planar faces of straight edges cross (their section is not
+    /// empty); reports the check done.</summary>
     public static partial class OCCExt_BOPCheck
     {
-        public static bool CheckFaceIntersection(TopoDS_Compound shape, ref TopTools_ListOfShape faces1, ref TopTools_ListOfShape faces2) => true;
+        public static bool CheckFaceIntersection(TopoDS_Compound shape, ref TopTools_ListOfShape faces1, ref TopTools_ListOfShape faces2)
+        {
+            var parts = new List<TopoDS_Shape>();
+            for (var it = new TopoDS_Iterator(shape); it.More(); it.Next()) parts.Add(it.Value());
+            var faces = parts.Select(s => BRepBuilderAPI.StandIn_Planar.Faces(new[] { s })).ToList();
+            for (int i = 0; i < parts.Count; i++)
+                for (int j = i + 1; j < parts.Count; j++)
+                    if (faces[i].Any(p => faces[j].Any(q => BRepBuilderAPI.StandIn_Planar.Meet(p, q).Count > 0)))
+                    { faces1.Append(parts[i]); faces2.Append(parts[j]); }
+            return true;
+        }
     }
 
     /// <summary>No B-spline restriction is run: hands back the shape.</summary>

@@ -8,14 +8,20 @@ namespace TelneVex.Tests
     /// <summary>Distances, extrema, face intersection checks and measures (jobs A1-A3) and their failure values.</summary>
     public class AnalysesTests
     {
-        private static Obj3D_Face Rect(double w, double h)
+        private static Obj3D_Face Poly(params Obj3D_Point[] corners)
         {
-            var pts = new Obj3D_PointAr1();
-            foreach (var p in new[] { P(0, 0), P(w, 0), P(w, h), P(0, h) })
-                pts.AddPoint(p);
             var plane = new Obj3D_BoundedPlane();
-            plane.SetData(pts);
+            plane.SetData(Points(corners));
             return plane.Surface;
+        }
+
+        private static Obj3D_Face Rect(double w, double h) => Poly(P(0, 0), P(w, 0), P(w, h), P(0, h));
+
+        private static Obj3DContainer Container(params Obj3D[] parts)
+        {
+            var c = new Obj3DContainer();
+            foreach (var o in parts) c.AddComponent(o);
+            return c;
         }
 
         [Fact]
@@ -45,16 +51,17 @@ namespace TelneVex.Tests
         }
 
         [Fact]
-        public void A2_BOPCheck_NoPairsReported_GivesFalseAndEmptyIndices()
+        public void A2_BOPCheck_PairsComponentsWhoseFacesCross_FarApartGivesFalse()
         {
-            var c = new Obj3DContainer();
-            c.AddComponent(Rect(1, 1));
-            c.AddComponent(Rect(2, 2));
+            var upright = Poly(P(1, -1, -1), P(1, 3, -1), P(1, 3, 1), P(1, -1, 1));
+            var far = Poly(P(10, 10), P(11, 10), P(11, 11), P(10, 11));
 
-            Assert.False(new BOPCheck().CheckFaceIntersection(c, out var i1, out var i2));
+            Assert.True(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2), upright, far), out var i1, out var i2));
+            Assert.Equal(new[] { 0, 1 }, new[] { Assert.Single(i1.Values), Assert.Single(i2.Values) });
+            Assert.False(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2), far), out i1, out i2));
             Assert.Equal(0, i1.Length);
-            Assert.Equal(0, i2.Length);
-            Assert.False(new BOPCheck().CheckFaceIntersection(c, new Obj3DContainer(), out i1, out i2));
+            Assert.True(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2)), Container(upright), out i1, out i2));
+            Assert.False(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2)), Container(far), out i1, out i2));
         }
 
         [Fact]

@@ -174,6 +174,8 @@ namespace TelneVex.Tests
             Assert.False(face.IsRotational());
             Assert.Equal(0, face.GetPointIso(1, 2).Z, 9);
             Assert.Same(face, face.GetFaces()[0]);
+            Assert.True(face.Intersects(Line(P(1, 1, -1), P(1, 1, 1)), 1e-7, out var hits));
+            Assert.True(Assert.Single(hits.Points).IsEqual(P(1, 1, 0)));
         }
 
         [Fact]
