@@ -1,11 +1,15 @@
-// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): no offset, pipe, filling or
-// projection is computed. Each reports done and hands back its input shapes (the one shape, or a compound).
+// Stand-in for OpenCASCADE's BRepOffsetAPI package (.NET binding): no offset, pipe or filling is
+// computed. Each reports done and hands back its input shapes (the one shape, or a compound). The
+// projection onto a planar face of straight edges drops the ends of straight edges onto its plane
+// and clips the segments to the face; other edges, and other supports, are handed back as given.
 using System.Collections.Generic;
 using BOPAlgo;
 using BRepBuilderAPI;
 using BRepFill;
 using GeomAbs;
 using gp;
+using TopAbs;
+using TopExp;
 using TopoDS;
 
 namespace BRepOffsetAPI
@@ -69,7 +73,25 @@ namespace BRepOffsetAPI
         public void Add(TopoDS_Shape s) => projected.Add(s);
         public void SetMaxDistance(double d) => maxDistance = d;
         public void SetParams(double tol3d, double tol2d, GeomAbs_Shape continuity, int maxDegree, int maxSeg) { }
-        public override void Build() => StandIn_SetResult(StandIn_Result.Compound(projected));
         public TopoDS_Shape Projection() => Shape();
+
+        public override void Build()
+        {
+            var p = StandIn_Planar.Of(support);
+            if (p == null) { StandIn_SetResult(StandIn_Result.Compound(projected)); return; }
+            var shared = new List<TopoDS_Vertex>();
+            var edges = new List<TopoDS_Shape>();
+            foreach (var s in projected)
+                for (var x = new TopExp_Explorer(s, TopAbs_ShapeEnum.TopAbs_EDGE); x.More(); x.Next())
+                {
+                    var ends = BRepGProp.BRepGProp.StandIn_EdgePoints(TopoDS.TopoDS.Edge(x.Current()));
+                    if (ends.Count != 2) { edges.Add(x.Current()); continue; }
+                    gp_XYZ a = p.Foot(ends[0].XYZ()), d = p.Foot(ends[1].XYZ()).Subtracted(a);
+                    if (d.Modulus() <= StandIn_Make.Tol || maxDistance >= 0 && (ends[0].XYZ().Subtracted(a).Modulus() > maxDistance || ends[1].XYZ().Subtracted(a.Added(d)).Modulus() > maxDistance)) continue;
+                    foreach (var t in StandIn_Planar.Clip(new[] { p }, a, d, 0, 1))
+                        edges.Add(StandIn_Make.Segment(a.Added(d.Multiplied(t[0])), a.Added(d.Multiplied(t[1])), shared));
+                }
+            StandIn_SetResult(StandIn_Result.Compound(edges));
+        }
     }
 }
