@@ -36,7 +36,7 @@ namespace TelneVex.Tests
         }
 
         [Fact]
-        public void D2_Line_SamplesAndSplitsOverNormalizedRange()
+        public void D2_Line_SamplesSplitsAndReportsOverlap()
         {
             var line = Line(0, 0, 2, 0);
 
@@ -47,6 +47,14 @@ namespace TelneVex.Tests
             Assert.Equal(1, pts[1].X, 9);
             Assert.Equal(2, pts[2].X, 9);
             Assert.Equal(1, half.GetPointNormalized(0).X, 9);
+
+            Assert.True(Line(0, 0, 4, 0).IntersectionAndTangentialSegments(Line(1, 0, 6, 0), out var crossings, out var onThis, out var onOther, 1e-7));
+            Assert.Equal(0, crossings.PointCount);
+            foreach (var segment in new[] { onThis[0], onOther[0] })
+            {
+                Assert.True(segment.GetPointNormalized(0).IsEqual(new Obj2D_Point(1, 0)));
+                Assert.True(segment.GetPointNormalized(1).IsEqual(new Obj2D_Point(4, 0)));
+            }
         }
 
         [Fact]
