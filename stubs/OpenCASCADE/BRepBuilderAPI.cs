@@ -1,6 +1,8 @@
 // Stand-in for OpenCASCADE's BRepBuilderAPI package (.NET binding): builders assemble real shapes
 // from their inputs (a vertex holds its point, an edge its curve and end vertices, a wire its
 // edges, a face its surface and wires). Conversions that would need the kernel hand back the input.
+// StandIn_Planar reads a planar face of straight edges (plane, polygons, inside test, line clipping)
+// for the algorithms that compute with such faces.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -235,8 +237,8 @@ namespace BRepBuilderAPI
             for (var w = new TopExp_Explorer(s, TopAbs_ShapeEnum.TopAbs_WIRE); w.More(); w.Next())
             {
                 var loop = Corners(w.Current(), out bool closed);
-                if (loop == null) return null;
-                if (closed) r.Loops.Add(loop);
+                if (loop == null || !closed) return null;
+                r.Loops.Add(loop);
             }
             return r;
         }

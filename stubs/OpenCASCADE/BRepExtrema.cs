@@ -47,19 +47,17 @@ namespace BRepExtrema
             return r;
         }
 
-        /// <summary>The feet of the points on the shape's planar faces that fall inside them (Param, V: the plane's u, v).</summary>
-        internal static List<StandIn_Sample> InFaces(TopoDS_Shape s, List<StandIn_Sample> points)
+        /// <summary>Pairs (foot, point): the feet of the points on the shape's planar faces that fall inside them (Param, V: the plane's u, v).</summary>
+        internal static IEnumerable<StandIn_Sample[]> InFaces(TopoDS_Shape s, List<StandIn_Sample> points)
         {
-            var r = new List<StandIn_Sample>();
             foreach (var f in StandIn_Planar.Faces(new[] { s }))
                 foreach (var q in points)
                 {
                     var foot = f.Foot(q.P.XYZ());
                     if (!f.Inside(foot)) continue;
                     var uv = f.UV(foot);
-                    r.Add(new StandIn_Sample { P = new gp_Pnt(foot), Type = BRepExtrema_SupportType.BRepExtrema_IsInFace, Support = f.Face, Param = uv[0], V = uv[1] });
+                    yield return new[] { new StandIn_Sample { P = new gp_Pnt(foot), Type = BRepExtrema_SupportType.BRepExtrema_IsInFace, Support = f.Face, Param = uv[0], V = uv[1] }, q };
                 }
-            return r;
         }
 
         /// <summary>The nearest pair (null when either side holds no point).</summary>
@@ -93,7 +91,8 @@ namespace BRepExtrema
         public bool Perform()
         {
             List<StandIn_Sample> a = StandIn_Sample.Of(s1), b = StandIn_Sample.Of(s2);
-            sol = StandIn_Sample.Nearest(a.Concat(StandIn_Sample.InFaces(s1, b)).ToList(), b.Concat(StandIn_Sample.InFaces(s2, a)).ToList());
+            sol = new[] { StandIn_Sample.Nearest(a, b) }.Concat(StandIn_Sample.InFaces(s1, b)).Concat(StandIn_Sample.InFaces(s2, a).Select(x => new[] { x[1], x[0] }))
+                .Where(x => x != null).OrderBy(x => x[0].P.SquareDistance(x[1].P)).FirstOrDefault();
             return IsDone();
         }
 
