@@ -8,51 +8,60 @@ namespace TelneVex.Tests
     /// <summary>Distances, extrema, face intersection checks and measures (jobs A1-A3) and their failure values.</summary>
     public class AnalysesTests
     {
-        private static Obj3D_Face Rect(double w, double h)
+        private static Obj3D_Face Poly(params Obj3D_Point[] corners)
         {
-            var pts = new Obj3D_PointAr1();
-            foreach (var p in new[] { P(0, 0), P(w, 0), P(w, h), P(0, h) })
-                pts.AddPoint(p);
             var plane = new Obj3D_BoundedPlane();
-            plane.SetData(pts);
+            plane.SetData(Points(corners));
             return plane.Surface;
         }
 
+        private static Obj3D_Face Rect(double w, double h) => Poly(P(0, 0), P(w, 0), P(w, h), P(0, h));
+
+        private static Obj3DContainer Container(params Obj3D[] parts)
+        {
+            var c = new Obj3DContainer();
+            foreach (var o in parts) c.AddComponent(o);
+            return c;
+        }
+
         [Fact]
-        public void A1_MinDist_NearestPointsOfTwoObjects()
+        public void A1_MinDist_NearestPointsOfTwoObjects_ReachesInsideFace()
         {
             var md = new MinDist();
-            var a = P(0, 0, 0);
-            var b = P(3, 4, 0);
+            var a = P(1, 1, 5);
+            var square = Rect(2, 2);
 
-            Assert.Equal(5, md.GetDistance(a, b), 9);
-            Assert.Equal(3, md.GetPointOn2(a, b).X, 9);
-            Assert.Equal(0, md.GetPointOn1(a, b).X, 9);
+            Assert.Equal(5, md.GetDistance(a, square), 9);
+            Assert.True(md.GetPointOn2(a, square).IsEqual(P(1, 1, 0)));
+            Assert.Equal(1, md.GetPointOn1(a, square).X, 9);
+            Assert.Equal(new[] { 1.0, 1 }, new[] { md.GetParamOnFace2(a, square).X, md.GetParamOnFace2(a, square).Y });
         }
 
         [Fact]
         public void A1_ExtremaCC_ReportsSolutionsOfTwoEdges()
         {
             var ex = new Extrema_CC();
-            Assert.True(ex.SetData(Line(P(0, 0), P(2, 0)), Line(P(0, 3), P(2, 3))));
+            Assert.True(ex.SetData(Line(P(0, 0), P(2, 0)), Line(P(0, 2), P(2, 2))));
 
+            Assert.True(ex.IsParallel());
             Assert.True(ex.GetNbSolutions() >= 1);
-            Assert.Equal(9, ex.GetMinSquareDistance(), 6);
+            Assert.Equal(4, ex.GetMinSquareDistance(), 6);
             Assert.Equal(1, ex.GetMinSquareDistanceSolution());
-            Assert.Equal(3, ex.GetPointOn2(1).Y, 9);
+            Assert.Equal(2, ex.GetPointOn2(1).Y, 9);
         }
 
         [Fact]
-        public void A2_BOPCheck_NoPairsReported_GivesFalseAndEmptyIndices()
+        public void A2_BOPCheck_PairsComponentsWhoseFacesCross_FarApartGivesFalse()
         {
-            var c = new Obj3DContainer();
-            c.AddComponent(Rect(1, 1));
-            c.AddComponent(Rect(2, 2));
+            var upright = Poly(P(1, -1, -1), P(1, 3, -1), P(1, 3, 1), P(1, -1, 1));
+            var far = Poly(P(10, 10), P(11, 10), P(11, 11), P(10, 11));
 
-            Assert.False(new BOPCheck().CheckFaceIntersection(c, out var i1, out var i2));
+            Assert.True(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2), upright, far), out var i1, out var i2));
+            Assert.Equal(new[] { 0, 1 }, new[] { Assert.Single(i1.Values), Assert.Single(i2.Values) });
+            Assert.False(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2), far), out i1, out i2));
             Assert.Equal(0, i1.Length);
-            Assert.Equal(0, i2.Length);
-            Assert.False(new BOPCheck().CheckFaceIntersection(c, new Obj3DContainer(), out i1, out i2));
+            Assert.True(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2)), Container(upright), out i1, out i2));
+            Assert.False(new BOPCheck().CheckFaceIntersection(Container(Rect(2, 2)), Container(far), out i1, out i2));
         }
 
         [Fact]
