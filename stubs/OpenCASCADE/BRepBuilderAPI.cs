@@ -260,8 +260,7 @@ namespace BRepBuilderAPI
 
         /// <summary>The planar faces of straight edges among the shapes' faces.</summary>
         internal static List<StandIn_Planar> Faces(IEnumerable<TopoDS_Shape> shapes) =>
-            shapes.Where(s => s != null && !s.IsNull()).SelectMany(s => { var r = new List<StandIn_Planar>(); for (var x = new TopExp_Explorer(s, TopAbs_ShapeEnum.TopAbs_FACE); x.More(); x.Next()) r.Add(Of(x.Current())); return r; })
-                  .Where(f => f != null).ToList();
+            shapes.Where(s => s != null && !s.IsNull()).SelectMany(s => BRepGProp.BRepGProp.StandIn_All(s, TopAbs_ShapeEnum.TopAbs_FACE)).Select(Of).Where(f => f != null).ToList();
 
         /// <summary>Corner points of an edge, or of a wire in walking order (the closing point not repeated);
         /// null when an edge is curved.</summary>

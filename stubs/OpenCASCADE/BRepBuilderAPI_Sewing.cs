@@ -79,18 +79,14 @@ namespace BRepBuilderAPI
                             if (turn[j] == 0 && uses[j].Any(u => u.Item1 == s)) { turn[j] = -d * uses[j].First(u => u.Item1 == s).Item2 * turn[i]; todo.Enqueue(j); }
                 }
             }
-            var b = new BRep_Builder();
-            var shell = new TopoDS_Shell();
-            b.MakeShell(ref shell);
-            TopoDS_Shape ss = shell;
+            var sewn = new List<TopoDS_Face>();
             for (int i = 0; i < faces.Count; i++)
             {
                 var face = StandIn_Rebuilt(faces[i], e => { var (s, rev) = Share(e); return rev ? TopoDS.TopoDS.Edge(s.Edge.Reversed()) : s.Edge; });
                 if (!face.IsSame(faces[i])) context.History().AddModified(faces[i], face);
-                b.Add(ref ss, turn[i] < 0 ? face.Reversed() : face);
+                sewn.Add(turn[i] < 0 ? (TopoDS_Face)face.Reversed() : face);
             }
-            shell.Closed(BRep_Tool.IsClosed(shell));
-            sewed = shell;
+            sewed = BRepPrimAPI.StandIn_Prim.Shell(sewn);
         }
 
         /// <summary>The face itself when each of its edges maps to itself, else a new face on its surface whose wires hold the mapped edges.</summary>

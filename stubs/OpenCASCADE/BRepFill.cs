@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BOPAlgo;
-using BRep;
 using BRepBuilderAPI;
 using BRepTools;
 using Geom;
@@ -34,10 +33,7 @@ namespace BRepFill
                 rungs.Add((a, b, mk.IsDone() ? mk.Edge() : null));
                 return rungs.Last().Item3;
             }
-            var shell = new TopoDS_Shell();
-            var b = new BRep_Builder();
-            b.MakeShell(ref shell);
-            TopoDS_Shape ss = shell;
+            var faces = new List<TopoDS_Face>();
             for (int i = 0; i < e1.Count; i++)
             {
                 TopoDS_Edge a = e1[i], c = e2[i];
@@ -45,17 +41,16 @@ namespace BRepFill
                 var end = Rung(TopExp.TopExp.LastVertex(a, true), TopExp.TopExp.LastVertex(c, true));
                 var wire = StandIn_Make.Wire(new[] { a, end, (TopoDS_Edge)c.Reversed(), (TopoDS_Edge)start?.Reversed() }.Where(e => e != null));
                 var planar = new BRepBuilderAPI_MakeFace(wire, true);
-                if (planar.IsDone()) { b.Add(ref ss, planar.Face()); continue; }
+                if (planar.IsDone()) { faces.Add(planar.Face()); continue; }
                 List<gp_Pnt> p = BRepGProp.BRepGProp.StandIn_EdgePoints(a), q = BRepGProp.BRepGProp.StandIn_EdgePoints(c);
                 int n = Math.Max(p.Count, q.Count);
                 // the point a fraction j/(n-1) along the sampled points
                 double[] At(List<gp_Pnt> pts, int j) { double t = (double)j * (pts.Count - 1) / (n - 1); int k = Math.Min((int)t, pts.Count - 2); return StandIn_Geom.Lerp(StandIn_Geom.P(pts[k]), StandIn_Geom.P(pts[k + 1]), t - k); }
                 var g = new double[2, n][];
                 for (int j = 0; j < n; j++) { g[0, j] = At(p, j); g[1, j] = At(q, j); }
-                b.Add(ref ss, StandIn_Make.Face(Geom_BSplineSurface.StandIn_Linear(g, new double[] { 0, 1 }, StandIn_Geom.Uniform(0, 1, n)), new[] { wire }));
+                faces.Add(StandIn_Make.Face(Geom_BSplineSurface.StandIn_Linear(g, new double[] { 0, 1 }, StandIn_Geom.Uniform(0, 1, n)), new[] { wire }));
             }
-            shell.Closed(BRep_Tool.IsClosed(shell));
-            return shell;
+            return BRepPrimAPI.StandIn_Prim.Shell(faces);
         }
 
         /// <summary>The wire's edges in walking order, each as walked.</summary>
