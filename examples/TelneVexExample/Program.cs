@@ -58,7 +58,10 @@ namespace TelneVexExample
                 scene.ObjectManager.AddComponent(points);
                 scene.ObjectManager.AddComponent(spline);
                 scene.ObjectManager.AddComponent(plane);
-                scene.ObjectManager.AddComponent(revolved);
+                // UpdateTriangulation meshes an object's components, so the revolved face is meshed through a group.
+                var revolvedGroup = new Obj3D { Name = "Revolved" };
+                revolvedGroup.AddComponent(revolved);
+                scene.ObjectManager.AddComponent(revolvedGroup);
                 foreach (Obj3D o in scene.ObjectManager.Components)
                     o.UpdateTriangulation(DisplayQuality.Medium);
                 scene.ObjectManager.DrawComponents();

@@ -1,6 +1,6 @@
 // Stand-in for OpenCASCADE's BRepGProp package (.NET binding): properties from held data only:
-// lengths along polylines through curve points, areas of the planar polygons of the outer wires,
-// volumes of the solids those polygons enclose.
+// lengths along polylines through curve points, areas of the planar polygons of the outer wires and
+// of the grids of curved faces (OCCExt_Meshing.Grid), volumes of the solids those triangles enclose.
 using System.Collections.Generic;
 using System.Linq;
 using BRep;
@@ -52,6 +52,25 @@ namespace BRepGProp
             return pts;
         }
 
+        /// <summary>The triangles of a curved face's grid (OCCExt_Meshing.Grid) placed by the face's location; null for a face without one.</summary>
+        internal static List<gp_Pnt[]> StandIn_Grid(TopoDS_Face f)
+        {
+            var grid = OCCExt.OCCExt_Meshing.Grid(f);
+            if (grid == null) return null;
+            var t = f.Location().Transformation();
+            return Enumerable.Range(1, grid.NbTriangles()).Select(grid.Triangle)
+                .Select(tr => new[] { 1, 2, 3 }.Select(k => grid.Node(tr.Value(k)).Transformed(t)).ToArray()).ToList();
+        }
+
+        /// <summary>The face's triangles in its orientation: its grid, else the fan of its outer polygon.</summary>
+        internal static List<gp_Pnt[]> StandIn_Triangles(TopoDS_Face f)
+        {
+            var grid = StandIn_Grid(f);
+            if (grid != null) return grid;
+            var p = StandIn_FacePolygon(f);
+            return Enumerable.Range(2, System.Math.Max(0, p.Count - 2)).Select(i => new[] { p[0], p[i - 1], p[i] }).ToList();
+        }
+
         /// <summary>The sub-shapes of the type, as the explorer finds them.</summary>
         internal static IEnumerable<TopoDS_Shape> StandIn_All(TopoDS_Shape s, TopAbs_ShapeEnum t)
         {
@@ -73,6 +92,12 @@ namespace BRepGProp
             if (props == null) props = new GProp_GProps();
             foreach (var f in StandIn_All(s, TopAbs_ShapeEnum.TopAbs_FACE))
             {
+                var grid = StandIn_Grid(TopoDS.TopoDS.Face(f));
+                if (grid != null)
+                {
+                    foreach (var t in grid) props.StandIn_AddSimplex(new gp_Vec(t[0], t[1]).Crossed(new gp_Vec(t[0], t[2])).Magnitude() / 2, t);
+                    continue;
+                }
                 var p = StandIn_FacePolygon(TopoDS.TopoDS.Face(f));
                 var n = BRepBuilderAPI.StandIn_Make.Newell(p);
                 double len = n.Modulus();
@@ -91,17 +116,13 @@ namespace BRepGProp
             if (props == null) props = new GProp_GProps();
             gp_Pnt o = null;
             foreach (var f in StandIn_All(s, TopAbs_ShapeEnum.TopAbs_FACE))
-            {
-                var p = StandIn_FacePolygon(TopoDS.TopoDS.Face(f));
-                if (p.Count < 3) continue;
-                if (o == null) o = p[0];
-                for (int i = 2; i < p.Count; i++)
+                foreach (var t in StandIn_Triangles(TopoDS.TopoDS.Face(f)))
                 {
-                    var a = new gp_Vec(o, p[0]); var b = new gp_Vec(o, p[i - 1]); var c = new gp_Vec(o, p[i]);
+                    if (o == null) o = t[0];
+                    var a = new gp_Vec(o, t[0]); var b = new gp_Vec(o, t[1]); var c = new gp_Vec(o, t[2]);
                     var bc = b.Crossed(c);
-                    props.StandIn_AddSimplex((a.X() * bc.X() + a.Y() * bc.Y() + a.Z() * bc.Z()) / 6, o, p[0], p[i - 1], p[i]);
+                    props.StandIn_AddSimplex((a.X() * bc.X() + a.Y() * bc.Y() + a.Z() * bc.Z()) / 6, o, t[0], t[1], t[2]);
                 }
-            }
         }
     }
 }

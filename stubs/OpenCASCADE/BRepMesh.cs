@@ -1,5 +1,6 @@
 // Stand-in for OpenCASCADE's BRepMesh package (.NET binding): meshing gives each face without a
-// triangulation a fan over the vertices of its outer boundary (shared with OCCExt_Meshing).
+// triangulation a grid over its range (a curved face with a bounded range), else a fan over the vertices
+// of its outer boundary (shared with OCCExt_Meshing).
 using TopoDS;
 
 namespace BRepMesh

@@ -1,7 +1,7 @@
 // Stand-in for the OCCExt layer over OpenCASCADE's .NET binding: casts are real, curve lengths are
-// measured by sampling the curve, meshing fans each face's outer boundary into triangles, the
-// Netgen mesher reports done with those triangles, the face intersection check sections planar faces,
-// and the rest keeps what it is given.
+// measured by sampling the curve, meshing fans each planar face's outer boundary into triangles and
+// samples each face on a curved surface with a bounded range as a grid, the Netgen mesher reports done
+// with those triangles, the face intersection check sections planar faces, and the rest keeps what it is given.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -102,9 +102,11 @@ namespace OCCExt
         }
     }
 
-    /// <summary>Gives every face without a triangulation a fan over the vertices of its outer boundary.</summary>
+    /// <summary>Gives every face without a triangulation its grid (a curved face with a bounded range), else a fan over the
+    /// vertices of its outer boundary.</summary>
     public static partial class OCCExt_Meshing
     {
+        const int GridCells = 64;
         public static void Mesh(TopoDS_Compound shape, IMeshTools_Parameters parameters) => MeshFaces(shape);
 
         // Returns the faces meshed or already carrying a triangulation, with their node and triangle counts.
@@ -122,11 +124,40 @@ namespace OCCExt
                 var tri = BRep_Tool.Triangulation(face, ref loc);
                 if (tri == null || tri.IsNull())
                 {
-                    tri = Fan(face);
+                    tri = Grid(face) ?? Fan(face);
                     if (tri != null) builder.UpdateFace(face, tri);
                 }
                 if (tri != null && !tri.IsNull()) result?.Add(tri);
             }
+        }
+
+        /// <summary>A face on a surface other than a plane, with a bounded parameter range, sampled as a grid over that range:
+        /// two triangles a cell, those of zero area (at poles and on an axis) dropped, wound in the face's orientation, in
+        /// its local coordinates. Null for a face on a plane, with an unbounded range or without a surface.</summary>
+        internal static Poly_Triangulation Grid(TopoDS_Face face)
+        {
+            var loc = new TopLoc_Location();
+            var s = BRep_Tool.Surface(face, ref loc);
+            double u1 = 0, u2 = 0, v1 = 0, v2 = 0;
+            s?.Bounds(ref u1, ref u2, ref v1, ref v2);
+            if (s == null || s is Geom_Plane || new[] { u1, u2, v1, v2 }.Any(Precision.Precision.IsInfinite)) return null;
+            const int n = GridCells + 1;
+            var nodes = new List<gp_Pnt>();
+            for (int i = 0; i < n; i++)
+                for (int j = 0; j < n; j++) nodes.Add(s.Value(u1 + (u2 - u1) * i / GridCells, v1 + (v2 - v1) * j / GridCells));
+            bool reversed = face.Orientation() == TopAbs_Orientation.TopAbs_REVERSED;
+            var triangles = new List<Poly_Triangle>();
+            void Add(int a, int b, int c)
+            {
+                if (new gp_Vec(nodes[a], nodes[b]).Crossed(new gp_Vec(nodes[a], nodes[c])).Magnitude() > Precision.Precision.SquareConfusion())
+                    triangles.Add(reversed ? new Poly_Triangle(a + 1, c + 1, b + 1) : new Poly_Triangle(a + 1, b + 1, c + 1));
+            }
+            for (int i = 0; i < GridCells; i++)
+                for (int j = 0; j < GridCells; j++) { int a = i * n + j; Add(a, a + n, a + n + 1); Add(a, a + n + 1, a + 1); }
+            var tri = new Poly_Triangulation(nodes.Count, triangles.Count, false);
+            for (int i = 0; i < nodes.Count; i++) tri.SetNode(i + 1, nodes[i]);
+            for (int i = 0; i < triangles.Count; i++) tri.SetTriangle(i + 1, triangles[i]);
+            return tri;
         }
 
         static Poly_Triangulation Fan(TopoDS_Face face)
@@ -184,7 +215,7 @@ namespace OCCExt
         }
     }
 
-    /// <summary>Netgen is not run: meshing gives each face the boundary fan and reports done with those triangles.</summary>
+    /// <summary>Netgen is not run: meshing gives each face the grid or boundary fan and reports done with those triangles.</summary>
     public partial class OCCExt_NetgenMesher : Standard_Transient
     {
         bool canceled;

@@ -80,9 +80,13 @@ namespace TelneVex.Tests
             var sphere = new Obj3D_Sphere();
             sphere.SetData(P(0, 0, 0), 1);
 
+            var cube = new Obj3D_Solid();
+            cube.SetData(OperationsTests.Group(OperationsTests.Box(2)), 1e-3);
+
             Assert.True(sphere.ContainsPoint(P(0, 0, 0), 1e-3));
             Assert.True(sphere.ContainsPoint(P(1.0005, 0, 0), 1e-3));
             Assert.False(sphere.ContainsPoint(P(5, 0, 0), 1e-3));
+            Assert.Equal(new[] { true, true, true, false }, new[] { P(1, 1, 1), P(2, 1, 1), P(2, 0, 1), P(5, 5, 5) }.Select(p => cube.ContainsPoint(p, 1e-3)));
         }
 
         [Fact]

@@ -211,6 +211,28 @@ namespace TelneVex.Tests
         }
 
         [Fact]
+        public void E3_Sphere_MeshedMeasuredAndClassifiedOverItsSurface()
+        {
+            var sphere = new Obj3D_Sphere();
+            sphere.SetData(new Obj3D_Point(0, 0, 0), 2);
+
+            Assert.True(Export(new STLExporter { AsciiMode = true }, F("ball.stl"), true, Meshed(sphere)));
+            // The length of each vector the file holds, by its line's first word (facet normal, vertex).
+            var lengths = File.ReadLines(F("ball.stl")).Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                .Where(w => w.Length > 3).ToLookup(w => w[0], w => Math.Sqrt(w.Skip(w.Length - 3).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).Sum(x => x * x)));
+            double volume = 0, ix = 0, iy = 0, iz = 0;
+            sphere.CalcGeomProps(ref volume, out var centre, ref ix, ref iy, ref iz);
+
+            Assert.True(sphere.GetNbTriangles() > 100);
+            Assert.All(lengths["vertex"], r => Assert.Equal(2, r, 5));
+            Assert.All(lengths["facet"], n => Assert.Equal(1, n, 5));
+            Assert.Equal(16 * Math.PI, ((Obj3D_Face)sphere.Faces.Components[0]).CalcArea(), 0.005 * 16 * Math.PI);
+            Assert.Equal(32 * Math.PI / 3, volume, 0.005 * 32 * Math.PI / 3);
+            Assert.Equal(0, centre.Distance(new Obj3D_Point(0, 0, 0)), 9);
+            Assert.False(sphere.ContainsPoint(new Obj3D_Point(1.8, 1.8, 1.8), 1e-3));
+        }
+
+        [Fact]
         public void StlBinary_HeaderCountAndFiftyBytesPerTriangle()
         {
             Assert.True(Export(new STLExporter(), F("b.stl"), true, Meshed(Square(0, "A"))));
