@@ -35,8 +35,7 @@ namespace GeometryTransfer
 
             TransferData transferData = null;
             DataReference transferDataFileReference = null;
-            // The loop variable keeps the last bound item even when no key matches, so a
-            // non-matching transfer data can still reach the RemoveKey call below.
+            // Only the transfer data that holds the key reaches the RemoveKey call below.
             foreach (var associatedTransferData in ProjectSchematicHelper.GetDataReferencesByType(context, dataReference.Container, "TransferData"))
             {
                 transferData = context.Project.Bind<TransferData>(associatedTransferData);
@@ -47,7 +46,7 @@ namespace GeometryTransfer
                 }
             }
             // A count of zero means no downstream connection uses this transfer data any more.
-            if (transferData != null && transferData.RemoveKey(connectionKey) == 0)
+            if (transferDataFileReference != null && transferData.RemoveKey(connectionKey) == 0)
             {
                 // The geometry reference is cleared before deletion so the deleted object no
                 // longer points at it.
