@@ -168,7 +168,7 @@ namespace TelneVex
         {
             // The constant arguments are kernel filling settings (degree, iterations, tolerances,
             // and so on) given in the order the constructor expects.
-            var builder = new BRepOffsetAPI.BRepOffsetAPI_MakeFilling(3, 10.0, 2,
+            var builder = new BRepOffsetAPI.BRepOffsetAPI_MakeFilling(3, 10, 2,
                 anisotrop,
                 1.0e-5, 1.0e-4, 1e-02, 0.1, 8, 9);
 

@@ -701,17 +701,19 @@ namespace TelneVex
                                              Tol3D,
                                              Tol1, iterations, cutting, parametrizationType, squares);
 
-          // Continuity maps to the derivative order kept at the knots; any shape beyond C2 is
-          // treated as 3.
+          // Continuity maps to the derivative order kept at the knots, in both directions; any
+          // shape beyond C2 is treated as 3.
+          int continuityOrder;
           switch(Continuity)
           {
-            case GeomAbs.GeomAbs_Shape.GeomAbs_C0: approx1.SetContinuity(0); break;
+            case GeomAbs.GeomAbs_Shape.GeomAbs_C0: continuityOrder = 0; break;
             case GeomAbs.GeomAbs_Shape.GeomAbs_G1:
-            case GeomAbs.GeomAbs_Shape.GeomAbs_C1: approx1.SetContinuity(1); break;
+            case GeomAbs.GeomAbs_Shape.GeomAbs_C1: continuityOrder = 1; break;
             case GeomAbs.GeomAbs_Shape.GeomAbs_G2:
-            case GeomAbs.GeomAbs_Shape.GeomAbs_C2: approx1.SetContinuity(2); break;
-            default: approx1.SetContinuity(3); break;
+            case GeomAbs.GeomAbs_Shape.GeomAbs_C2: continuityOrder = 2; break;
+            default: continuityOrder = 3; break;
           }
+          approx1.SetContinuity(continuityOrder);
 
           // A tolerance of zero or below means exact interpolation instead of approximation.
           if (Tol3D <= 0)
@@ -754,6 +756,7 @@ namespace TelneVex
                                              DegMax,
                                              Tol3D,
                                              Tol1, iterations, cutting, parametrizationType, squares);
+          approx2.SetContinuity(continuityOrder);
 
           if (Tol3D <= 0)
           {

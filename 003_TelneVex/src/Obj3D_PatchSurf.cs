@@ -43,12 +43,16 @@ namespace TelneVex
         public void SetData(Obj3D_PointAr3 pointAr3)
         {
             System.Exception exceptionTemp = null;
+            var sectionSurfaces = new System.Collections.Generic.List<Obj3D>();
             
             // An empty input leaves the patch completely unchanged, with no components added.
             if (!pointAr3.HasPoints())
             {
                 return;
             }
+            // A further call replaces what the earlier one built.
+            RemoveComponents(false);
+            Surfaces.RemoveComponents(false);
             try
             {
                 // A single section yields its surface directly and needs no sewing.
@@ -67,11 +71,12 @@ namespace TelneVex
                     
                     foreach (Obj3D_PointAr2 pointAr2 in pointAr3)
                     {
+                        Obj3D f = null;
                         try
                         {
                             // A failing section does not stop the others; only the last error is
                             // kept and rethrown after sewing.
-                            Obj3D f = InterpolateSurface(pointAr2);
+                            f = InterpolateSurface(pointAr2);
                             if (f != null)
                             {
                                 Surfaces.AddComponent2(f, false);
@@ -81,6 +86,8 @@ namespace TelneVex
                         {
                             exceptionTemp = e;
                         }
+                        // One entry per section, null where the section has no surface.
+                        sectionSurfaces.Add(f);
                         // The curves of the strategy are added even after a failure, so the curve
                         // list keeps one entry per section.
                         Curves.AddComponent(InterpolationStrategy.Curves);
@@ -106,12 +113,12 @@ namespace TelneVex
                     {
                         for (int i = 0; i < Points.ComponentCount; i++)
                         {
-                            // Assumes one curve set and one surface per section; a section without
-                            // a surface makes the indices shift.
+                            // One curve set and one surface entry per section; the surface entry is
+                            // null for a section without a surface.
                             AddSide(
                                 (Obj3D_PointArray)Points[i],
                                 Curves.Components[i],
-                                Surfaces[i]
+                                sectionSurfaces[i]
                                 );    
                         }
                     }
@@ -121,7 +128,10 @@ namespace TelneVex
                     }
                     RenameSides(this);
                     AddComponent(Surface);
-                    this.Surface.Name = "Sewed surface";
+                    if (Surface != null)
+                    {
+                        this.Surface.Name = "Sewed surface";
+                    }
                 }
                 else
                 {
@@ -190,7 +200,7 @@ namespace TelneVex
             sideComp.AddComponent(surface);
 
             points.SetDefaultName();
-            curves.SetDefaultName();
+            curves?.SetDefaultName();
         }
 
         private void RenameSides(Obj3D composite)
@@ -286,7 +296,11 @@ namespace TelneVex
 
         public Obj3D_PatchSurf Splitted(int knot1, int knot2)
         {
-            var returnValue = new Obj3D_PatchSurf();
+            var returnValue = new Obj3D_PatchSurf()
+            {
+                InterpolationStrategy = InterpolationStrategy,
+                Tolerance = Tolerance,
+            };
 
             foreach (Obj3D comp in this.Surfaces)
             {

@@ -174,7 +174,7 @@ namespace BRepOffsetAPI
         readonly double tol3d;
         double g0;
 
-        public BRepOffsetAPI_MakeFilling(int degree = 3, double nbPtsOnCur = 15, int nbIter = 2, bool anisotropie = false,
+        public BRepOffsetAPI_MakeFilling(int degree = 3, int nbPtsOnCur = 15, int nbIter = 2, bool anisotropie = false,
             double tol2d = 1e-5, double tol3d = 1e-4, double tolAng = 1e-2, double tolCurv = 0.1, int maxDeg = 8, int maxSegments = 9) { this.tol3d = tol3d; }
         public void LoadInitSurface(TopoDS_Face f) => inputs.Insert(0, f);
         public int Add(TopoDS_Edge e, GeomAbs_Shape order, bool isBound) { if (isBound) bounds.Add(e); inputs.Add(e); return inputs.Count; }

@@ -336,6 +336,15 @@ namespace TelneVex.Tests
             var sewn = Assert.IsType<Obj3D_Shell>(patch.Surface);
             Assert.Equal(new[] { 2, 7 }, new[] { sewn.Faces.ComponentCount, sewn.GetBoundaryEdges().ComponentCount });
             Assert.Equal(2, patch.Splitted(0, 1).Surfaces.ComponentCount);
+
+            var gapped = new Obj3D_PointAr3();
+            gapped.InsertPointAr2(0, Grid(3, 3));
+            gapped.InsertPointAr2(1, Grid(3, 3, 2.05));
+            patch.Tolerance = 0.01;
+            patch.SetData(gapped);
+            Assert.Equal(new[] { 2, 3 }, new[] { patch.Surfaces.ComponentCount, patch.ComponentCount });
+            Assert.Equal(8, patch.Surface.GetBoundaryEdges().ComponentCount);
+            Assert.Equal(8, patch.Splitted(0, 1).Surface.GetBoundaryEdges().ComponentCount);
         }
 
         [Fact]

@@ -138,6 +138,29 @@ namespace TelneVex.Tests
         }
 
         [Fact]
+        public void LoftAndPatch_FailingSection_ThrowsItsOwnErrorWithSidesShown()
+        {
+            var rowsDiffer = new Obj3D_PointAr3();
+            rowsDiffer.InsertPointAr2(0, Grid(3, 3));
+            rowsDiffer.InsertPointAr2(1, Grid(2, 3, 2));
+            Assert.IsType<ArgumentOutOfRangeException>(Record.Exception(() => new Obj3D_LoftSurf().SetData(rowsDiffer)));
+
+            var single = new Obj3D_PointAr3();
+            single.InsertPointAr2(0, Grid(1, 3));
+            var one = new Obj3D_PatchSurf { DisplaySidesAboveGeometry = true };
+            Assert.IsType<InvalidOperationException>(Record.Exception(() => one.SetData(single)));
+
+            var sections = new Obj3D_PointAr3();
+            sections.InsertPointAr2(0, Grid(3, 3));
+            sections.InsertPointAr2(1, Grid(1, 3, 2));
+            sections.InsertPointAr2(2, Grid(3, 3, 4));
+            var patch = new Obj3D_PatchSurf { DisplaySidesAboveGeometry = true };
+            Assert.IsType<InvalidOperationException>(Record.Exception(() => patch.SetData(sections)));
+            Assert.Same(patch.Surfaces[1], patch[2][2]);
+            Assert.Equal(2, patch[1].ComponentCount);
+        }
+
+        [Fact]
         public void ShellFromWires_WithDifferentEdgeCounts_Throws()
         {
             var w1 = new Obj3D_Wire { Periodic = true };
