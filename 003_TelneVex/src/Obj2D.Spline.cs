@@ -64,9 +64,9 @@ namespace TelneVex
         /// <param name="finalTangent">Endtangente</param>
         public void LoadTangents(Obj2D_Point initialTangent, Obj2D_Point finalTangent)
         {
-            // A null argument leaves the stored tangent unchanged instead of clearing it.
-            if (initialTangent != null)	this.initialTang = new gp_Vec2d(initialTangent.Gp_Pnt2d.XY());
-            if (finalTangent != null)   this.finalTang = new gp_Vec2d(finalTangent.Gp_Pnt2d.XY());
+            // A null argument clears the stored tangent, so that end is free again.
+            this.initialTang = initialTangent != null ? new gp_Vec2d(initialTangent.Gp_Pnt2d.XY()) : null;
+            this.finalTang = finalTangent != null ? new gp_Vec2d(finalTangent.Gp_Pnt2d.XY()) : null;
         }
          
         /// <summary>
@@ -99,9 +99,10 @@ namespace TelneVex
 
                 // OCCT's Load takes both end tangents together. When only one is given, the
                 // missing one is taken from an unconstrained curve built first.
-                if (initialTang != null || finalTang != null)
+                gp_Vec2d initial = initialTang, final = finalTang;
+                if (initial != null || final != null)
                 {
-                    if (initialTang == null || finalTang == null)
+                    if (initial == null || final == null)
                     {
                         //Geometrie muss nochmal erstellt werden, falls nur die Tangente am anfang oder ende vorgegeben wurde
                         interpolator.Perform();
@@ -110,21 +111,21 @@ namespace TelneVex
                         Geom2d_BSplineCurve curve = interpolator.Curve();
                         gp_Pnt2d pnt = new gp_Pnt2d();
                         //freies anfnag
-                        if (initialTang == null)
+                        if (initial == null)
                         {
-                            // This stores the derived tangent in the field, so later computations
-                            // treat it as user-given.
-                            initialTang = new gp_Vec2d();
-                            curve.D1(curve.FirstParameter(), ref pnt, ref initialTang);
+                            // The derived tangent stays local, so the end remains free for later
+                            // computations.
+                            initial = new gp_Vec2d();
+                            curve.D1(curve.FirstParameter(), ref pnt, ref initial);
                         }
-                        else if (finalTang == null)
+                        else if (final == null)
                         {
                             //freies ende
-                            finalTang = new gp_Vec2d();
-                            curve.D1(curve.LastParameter(), ref pnt, ref finalTang);
+                            final = new gp_Vec2d();
+                            curve.D1(curve.LastParameter(), ref pnt, ref final);
                         }
                     }
-                    interpolator.Load(initialTang, finalTang);
+                    interpolator.Load(initial, final);
                 }
 
                 interpolator.Perform();

@@ -56,13 +56,13 @@ namespace TelneVex
 
         /// <summary>
         /// The recursion goes as deep as the longest chain of connected edges; the Contains check
-        /// stops cycles.
+        /// stops cycles. The edges are only listed in the result, not reparented.
         /// </summary>
         private void GetConnectedEdges(Obj3D_Edge edge, Obj3D_CurveAr1 result)
         {
             if (edge != null)
             {
-                result.AddEdge(edge);
+                result.AddCurve(edge, false);
 
                 foreach (var c in this)
                 {

@@ -371,11 +371,13 @@ namespace TelneVex
         /// </summary>
         public void ConvertC0BSplineToC1BSpline(double tolerance)
         {
-            // The converted curve is returned by the kernel and dropped; this edge's geometry is
-            // not changed here.
+            // The kernel hands the converted curve back through the reference; it becomes this
+            // edge's curve.
             if (Operations.Topology.IsBSpline(TopoDS_Edge))
             {
-                GeomConvert.GeomConvert.C0BSplineToC1BSplineCurve(Geom.Geom_BSplineCurve.DownCast(Geom_Curve), tolerance);
+                var bspline = Geom.Geom_BSplineCurve.DownCast(Geom_Curve);
+                GeomConvert.GeomConvert.C0BSplineToC1BSplineCurve(ref bspline, tolerance);
+                Geom_Curve = bspline;
             }
         }
 

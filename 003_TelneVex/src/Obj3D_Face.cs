@@ -242,7 +242,7 @@ namespace TelneVex
             {
                 Obj2D_PointAr1 tempPoints = new Obj2D_PointAr1();
                 Obj3D_PointAr1 boundaryPoints = GetBoundaryPoints();
-				GetProjectedPointParams(boundaryPoints, ref tempPoints);
+				if (!GetProjectedPointParams(boundaryPoints, ref tempPoints)){return null;}
 
 				foreach (Obj2D_Point point in tempPoints.Points)
 				{

@@ -83,6 +83,7 @@ namespace TelneVex
       var sfs = new ShapeFix_Shell(topoDSShell);
       // ShapeFix_Shell repairs face orientation and connectivity; the fixed shell, not the raw
       // built one, becomes Shape.
+      sfs.Perform();
       Shape = sfs.Shell();
 
       //map old geometry to new shape
@@ -105,15 +106,14 @@ namespace TelneVex
         //sometimes shell is the first child sometimes also first face or may be the second?
         TopoDS_Shape shell = null;
         if (sewed != null) shell = sewed.Shape;
-        // If SewFaces returns null, shell is still null here and this call is made on a null
-        // reference.
-        if (shell.IsNull())
+        // If SewFaces returns null, shell stays null and the error below is raised.
+        if (sewed != null && Topology.IsNull(shell))
         {
           //try to find it among the children
           for (int i = 0; i < sewed.ComponentCount; i++)
           {
             var child = sewed[i].Shape;
-            if (child.NotNull() && child.ShapeType() == TopAbs_ShapeEnum.TopAbs_SHELL) { shell = child; break; }
+            if (child.NotNull() && child.ShapeType() == TopAbs_ShapeEnum.TopAbs_SHELL) { shell = child; sewed = sewed[i]; break; }
           }
         }
         if (shell.NotNull())

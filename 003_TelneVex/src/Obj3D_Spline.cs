@@ -119,27 +119,28 @@ namespace TelneVex
                     // Only one tangent given: the curve is first interpolated without tangents and
                     // the missing end tangent is taken from its derivative, because Load needs
                     // both.
-                    if (initialTang != null || finalTang != null)
+                    gp_Vec anInitial = initialTang, aFinal = finalTang;
+                    if (anInitial != null || aFinal != null)
                     {
-                        if (initialTang == null || finalTang == null)
+                        if (anInitial == null || aFinal == null)
                         {
                             anInterpolation.Perform();
                             Geom_BSplineCurve aCurve = anInterpolation.Curve();
                             gp_Pnt aDummy = new gp_Pnt();
-                            if (initialTang == null)
+                            if (anInitial == null)
                             {
-                                initialTang = new gp_Vec();
-                                // This writes into the field, so the derived tangent stays loaded
-                                // for later calls too.
-                                aCurve.D1(aCurve.FirstParameter(), ref aDummy, ref initialTang);
+                                anInitial = new gp_Vec();
+                                // The derived tangent stays local, so it is not loaded for later
+                                // calls.
+                                aCurve.D1(aCurve.FirstParameter(), ref aDummy, ref anInitial);
                             }
-                            else if (finalTang == null)
+                            else if (aFinal == null)
                             {
-                                finalTang = new gp_Vec();
-                                aCurve.D1(aCurve.LastParameter(), ref aDummy, ref finalTang);
+                                aFinal = new gp_Vec();
+                                aCurve.D1(aCurve.LastParameter(), ref aDummy, ref aFinal);
                             }
                         }
-                        anInterpolation.Load(initialTang, finalTang, ScaleTangents);
+                        anInterpolation.Load(anInitial, aFinal, ScaleTangents);
                     }
                     anInterpolation.Perform();
                     // Null signals failure; ComputeSpline turns it into an exception.
@@ -331,6 +332,8 @@ namespace TelneVex
                 scaledKnots[i] = uStart + relativePos * newRange;
             }
             Geom_BSplineCurve.SetKnots(scaledKnots.TColStd_Array1OfReal);
+            // Reassigned so the edge is rebuilt over the new parameter range.
+            Geom_Curve = Geom_BSplineCurve;
 		}
 
 		/// <summary>

@@ -59,7 +59,7 @@ namespace GeomConvert
             return Geom_BSplineSurface.StandIn_Linear(StandIn_Grid(s, u, v), u, v);
         }
 
-        /// <summary>Not rebuilt: the curve stays as it is.</summary>
-        public static void C0BSplineToC1BSplineCurve(Geom_BSplineCurve c, double tol) { }
+        /// <summary>Not rebuilt: the curve handed back is the curve given.</summary>
+        public static void C0BSplineToC1BSplineCurve(ref Geom_BSplineCurve c, double tol) { }
     }
 }

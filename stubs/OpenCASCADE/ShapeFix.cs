@@ -36,6 +36,7 @@ namespace ShapeFix
     {
         readonly TopoDS_Shell shell;
         public ShapeFix_Shell(TopoDS_Shell s) { shell = s; }
+        public bool Perform() => false;
         public TopoDS_Shape Shell() => shell;
     }
 

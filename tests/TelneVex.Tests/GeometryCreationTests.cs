@@ -97,6 +97,7 @@ namespace TelneVex.Tests
             curves.AddCurve(b);
             curves.AddCurve(far);
             Assert.True(new Obj3D[] { line, b }.SequenceEqual(curves.GetConnectedEdges(line).Components));
+            Assert.Equal(new Obj3DContainer[] { null, curves }, new[] { line.Parent, b.Parent });
         }
 
         [Fact]
@@ -146,6 +147,8 @@ namespace TelneVex.Tests
 
             spline.Reparametrize(0, 1);
             Assert.Equal(new[] { 0.0, 0.25, 1 }, spline.Knots().Values);
+            Assert.True(spline.GetParametricDomain(out double first, out double last));
+            Assert.Equal(new[] { 0.0, 1 }, new[] { first, last });
 
             var through = new Obj3D_Spline();
             through.SetDataInterpolation(Points(P(0, 0), P(1, 0), P(2, 0)));

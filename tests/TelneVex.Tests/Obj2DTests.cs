@@ -223,12 +223,17 @@ namespace TelneVex.Tests
         }
 
         [Fact]
-        public void Spline_Approximation_RefusesPeriodicAndTangents()
+        public void Spline_Approximation_RefusesPeriodicAndTangents_UntilFreed()
         {
             Assert.Throws<Exception>(() => new Obj2D_Spline { Periodic = true }.SetDataApproximation(Row(0, 0, 1, 1, 2, 0)));
             var s = new Obj2D_Spline();
             s.LoadTangents(new Obj2D_Point(1, 0), null);
             Assert.Throws<Exception>(() => s.SetDataApproximation(Row(0, 0, 1, 1, 2, 0)));
+
+            s.SetDataInterpolation(Row(0, 0, 1, 1, 2, 0));
+            s.LoadTangents(null, null);
+            s.SetDataApproximation(Row(0, 0, 1, 1, 2, 0));
+            Assert.NotNull(s.Poles);
         }
 
         [Fact]
