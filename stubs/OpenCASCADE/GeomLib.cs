@@ -8,8 +8,8 @@ namespace GeomLib
 {
     public static partial class GeomLib
     {
-        /// <summary>The curve gets p as a new end pole (as a B-spline, see Geom_TrimmedCurve); the continuity is not used.</summary>
-        public static void ExtendCurveToPoint(Geom_BoundedCurve curve, gp_Pnt p, int cont, bool after) => curve.StandIn_Extend(StandIn_Geom.P(p), after);
+        /// <summary>The curve is replaced by a copy that gets p as a new end pole (as a B-spline, see Geom_TrimmedCurve); the continuity is not used.</summary>
+        public static void ExtendCurveToPoint(ref Geom_BoundedCurve curve, gp_Pnt p, int cont, bool after) { var c = (Geom_BoundedCurve)curve.Copy(); c.StandIn_Extend(StandIn_Geom.P(p), after); curve = c; }
         /// <summary>A B-spline surface gets a pole row length beyond its end row; other surfaces stay as they are.</summary>
         public static void ExtendSurfByLength(Geom_BoundedSurface surf, double length, int cont, bool inU, bool after) => (surf as Geom_BSplineSurface)?.StandIn_Extend(length, inU, after);
     }

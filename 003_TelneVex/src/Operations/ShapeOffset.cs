@@ -193,6 +193,7 @@ namespace TelneVex.Operations
                     var ext = new GeomAPI.GeomAPI_ExtremaCurveCurve(new Geom.Geom_Line(firstP, new gp.gp_Dir(firstV)), new Geom.Geom_Line(lastP, new gp.gp_Dir(lastV)));
                     if(ext.NbExtrema() == 0)
                     {
+                        offsetcurves.RemoveAt(cornerindex);
                         continue;
                     }
 

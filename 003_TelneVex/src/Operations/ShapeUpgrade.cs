@@ -57,6 +57,9 @@ namespace TelneVex.Operations
             }
             catch
             {
+                // A failure is passed on, so an unsplit or half-prepared object is never taken
+                // for a divided one.
+                throw;
             }
 
             return ret;

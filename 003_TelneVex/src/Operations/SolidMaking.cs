@@ -56,9 +56,9 @@ namespace TelneVex.Operations
             // remove parts without boundary edge on solid
             for (int i = result.ComponentCount - 1; i >= 0; i--)
             {
-                // A part is kept only if every section edge is among its boundary edges; with no
-                // section edges every part stays.
-                bool keep = true;
+                // A part is kept if any section edge is among its boundary edges, since separate
+                // section loops bound different parts; with no section edges every part stays.
+                bool keep = intersections.IsEmpty();
                 foreach (TopoDS_Shape inter in intersections)
                 {
                     // current part does not contain any intersection edge
@@ -69,7 +69,7 @@ namespace TelneVex.Operations
                         // check holds when a shared edge is reversed in the part.
                         contains = contains || edge.Shape.IsSame(inter);
                     }
-                    keep &= contains;
+                    keep |= contains;
                 }
 
                 if (!keep)

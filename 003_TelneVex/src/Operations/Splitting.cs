@@ -56,18 +56,23 @@ namespace TelneVex.Operations
 		}
 
 		/// <summary>
-		/// splitAt is passed straight through as the parameter bound, e.g. 0.3 gives the ranges
-		/// 0..0.3 and 0.3..1; 0 and 1 themselves are rejected to avoid an empty half.
+		/// splitAt is mapped onto the surface's parameter range in the split direction, e.g. 0.3
+		/// on the range 2..4 gives the ranges 2..2.6 and 2.6..4; 0 and 1 themselves are rejected
+		/// to avoid an empty half.
 		/// </summary>
 		internal static Geom.Geom_BSplineSurface[] SplitBSplineSurface(Geom.Geom_BSplineSurface surface, double splitAt, bool uSplit)
 		{
 			Geom.Geom_BSplineSurface[] result = null;
 			if ((splitAt > 0) && (splitAt < 1))
 			{
+				double u1 = 0, u2 = 0, v1 = 0, v2 = 0;
+				surface.Bounds(ref u1, ref u2, ref v1, ref v2);
+				double first = uSplit ? u1 : v1, last = uSplit ? u2 : v2;
+				double at = first + splitAt * (last - first);
 				result = new Geom.Geom_BSplineSurface[]
 				{
-					GeomConvert.GeomConvert.SplitBSplineSurface(surface, 0, splitAt, uSplit, gp.gp.Resolution()),
-					GeomConvert.GeomConvert.SplitBSplineSurface(surface, splitAt, 1, uSplit, gp.gp.Resolution()),
+					GeomConvert.GeomConvert.SplitBSplineSurface(surface, first, at, uSplit, gp.gp.Resolution()),
+					GeomConvert.GeomConvert.SplitBSplineSurface(surface, at, last, uSplit, gp.gp.Resolution()),
 				};
 			}
 			return result;

@@ -864,10 +864,11 @@ namespace TelneVex.Operations
 				return null;
 			}
 
-			// The curve is always trimmed here, so it can be extended at the chosen end before a
-			// new edge is built from it.
-			var tc = Geom_TrimmedCurve.DownCast(GetCurve(e, true));
-			GeomLib.GeomLib.ExtendCurveToPoint(tc, p, continuity, after);
+			// The curve is always trimmed here, so it can be extended at the chosen end; the
+			// kernel hands the extended curve back through the reference, and the new edge is
+			// built from that.
+			Geom_BoundedCurve tc = Geom_TrimmedCurve.DownCast(GetCurve(e, true));
+			GeomLib.GeomLib.ExtendCurveToPoint(ref tc, p, continuity, after);
 			return MakeEdge(tc);
 		}
 
