@@ -300,7 +300,7 @@ namespace TelneVex
 			if (!geomS.IsKind(Geom_BoundedSurface.TypeOf())){return;}
 
 			var bSurface = Geom_BoundedSurface.DownCast(geomS);
-			GeomLib.GeomLib.ExtendSurfByLength(bSurface, length, continuity, inUDir, after);
+			GeomLib.GeomLib.ExtendSurfByLength(ref bSurface, length, continuity, inUDir, after);
 			Geom_Surface = bSurface;
 		}
 

@@ -10,8 +10,12 @@ namespace GeomLib
     {
         /// <summary>The curve is replaced by a copy that gets p as a new end pole (as a B-spline, see Geom_TrimmedCurve); the continuity is not used.</summary>
         public static void ExtendCurveToPoint(ref Geom_BoundedCurve curve, gp_Pnt p, int cont, bool after) { var c = (Geom_BoundedCurve)curve.Copy(); c.StandIn_Extend(StandIn_Geom.P(p), after); curve = c; }
-        /// <summary>A B-spline surface gets a pole row length beyond its end row; other surfaces stay as they are.</summary>
-        public static void ExtendSurfByLength(Geom_BoundedSurface surf, double length, int cont, bool inU, bool after) => (surf as Geom_BSplineSurface)?.StandIn_Extend(length, inU, after);
+        /// <summary>A B-spline surface is replaced by a copy that gets a pole row length beyond its end row; other surfaces stay as they are.</summary>
+        public static void ExtendSurfByLength(ref Geom_BoundedSurface surf, double length, int cont, bool inU, bool after)
+        {
+            if (!(surf is Geom_BSplineSurface)) return;
+            var s = (Geom_BSplineSurface)surf.Copy(); s.StandIn_Extend(length, inU, after); surf = s;
+        }
     }
 
     public static partial class GeomLib_Tool
