@@ -103,7 +103,8 @@ namespace OCCExt
     }
 
     /// <summary>Gives every face without a triangulation its grid (a curved face with a bounded range), else a fan over the
-    /// vertices of its outer boundary.</summary>
+    /// vertices of its outer boundary, both of its forward view: the triangulation sits on the face's node, shared by
+    /// its views, and winds along the surface's normal whichever orientation the face is seen in.</summary>
     public static partial class OCCExt_Meshing
     {
         const int GridCells = 64;
@@ -124,7 +125,8 @@ namespace OCCExt
                 var tri = BRep_Tool.Triangulation(face, ref loc);
                 if (tri == null || tri.IsNull())
                 {
-                    tri = Grid(face) ?? Fan(face);
+                    var forward = TopoDS.TopoDS.Face(face.Oriented(TopAbs_Orientation.TopAbs_FORWARD));
+                    tri = Grid(forward) ?? Fan(forward);
                     if (tri != null) builder.UpdateFace(face, tri);
                 }
                 if (tri != null && !tri.IsNull()) result?.Add(tri);
