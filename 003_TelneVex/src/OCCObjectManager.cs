@@ -214,7 +214,8 @@ namespace TelneVex
         {
             if (Components.Count != 0)
             {
-                AisContext.RemoveAll(true);
+                if (AisContext != null)
+                    AisContext.RemoveAll(true);
                 foreach (var componentObj3D in Components)
                     componentObj3D.Dispose();
                 Components.Clear();

@@ -768,6 +768,11 @@ namespace TelneVex
 
         public void CreateNewView(IntPtr wnd)
         {
+            if (view != null)
+            {
+                view.Remove();
+                view.Dispose();
+            }
             view = objectManager.AisContext.CurrentViewer().CreateView();
 
             if (graphicDriver == null)
@@ -777,6 +782,10 @@ namespace TelneVex
             }
             WNT_Window m_window = new WNT_Window(wnd);
             view.SetWindow(m_window);
+            // The new window is kept, as InitViewer does, so that image and print code use it.
+            if (window != null)
+                window.Dispose();
+            window = m_window;
 
             // The values read back into width and height are not used afterwards.
             int width = 100, height = 100;
@@ -863,8 +872,8 @@ namespace TelneVex
 
         public void Print()
         {
-            // Any failure in the dialog or while printing is swallowed, so the caller gets no
-            // signal that printing did not happen.
+            // Any failure in the dialog or while printing is rethrown with the method's name, so
+            // the caller learns that printing did not happen.
             PrintDocument printDocument = new PrintDocument() { DefaultPageSettings = { Landscape = true } };
             printDocument.PrintPage += InitializeViewPrint;
             PrintDialog printDialog = new PrintDialog() { Document = printDocument };
@@ -875,8 +884,9 @@ namespace TelneVex
                     printDocument.Print();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                throw new Exception("OCCViewer.Print: Printing failed. " + ex.Message);
             }
         }
 

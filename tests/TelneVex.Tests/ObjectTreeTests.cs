@@ -166,6 +166,19 @@ namespace TelneVex.Tests
         }
 
         [Fact]
+        public void T3_IsTriangulationWatertight_CornersCloserThanMergeTolerance_GivesFalse()
+        {
+            // The fan from (0,0) has a triangle with two corners 0.00005 apart and one with all three within 0.0001.
+            var face = OperationsTests.Quad(new Obj3D_Point(0, 0, 0), new Obj3D_Point(1, 0, 0), new Obj3D_Point(1, 0.00005, 0),
+                new Obj3D_Point(1, 1, 0), new Obj3D_Point(0, 1, 0), new Obj3D_Point(0, 0.00005, 0), new Obj3D_Point(0.00005, 0, 0));
+            var group = new Obj3D();
+            group.AddComponent(face);
+            group.UpdateTriangulation(DisplayQuality.Medium);
+
+            Assert.False(group.IsTriangulationWatertight());
+        }
+
+        [Fact]
         public void T4_Transform_ComposesAndInstancesAreSharedAcrossSubtree()
         {
             using (var s = new WindowedScene())

@@ -233,6 +233,23 @@ namespace TelneVex.Tests
         }
 
         [Fact]
+        public void E3_StlOfSolid_FacetsOfItsReversedFacesFaceOutward()
+        {
+            // The sewn cube turns some of its faces; each facet must still face away from the centre (1,1,1).
+            var cube = new Obj3D_Solid();
+            cube.SetData(OperationsTests.Group(OperationsTests.Box(2)), 1e-3);
+
+            Assert.True(Export(new STLExporter { AsciiMode = true }, F("cube.stl"), true, Meshed(cube)));
+            var vectors = File.ReadLines(F("cube.stl")).Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)).Where(w => w.Length > 3)
+                .Select(w => w.Skip(w.Length - 3).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToList();
+            var facets = Enumerable.Range(0, vectors.Count / 4).Select(i => vectors.Skip(4 * i).Take(4).ToArray()).ToList();
+
+            Assert.Equal(12, facets.Count);
+            // Normal (from the corners' winding), then the corners: it points from the centre towards them.
+            Assert.All(facets, f => Assert.True(Enumerable.Range(0, 3).Sum(k => f[0][k] * (f[1][k] + f[2][k] + f[3][k] - 3)) > 0));
+        }
+
+        [Fact]
         public void StlBinary_HeaderCountAndFiftyBytesPerTriangle()
         {
             Assert.True(Export(new STLExporter(), F("b.stl"), true, Meshed(Square(0, "A"))));

@@ -102,10 +102,14 @@ namespace TelneVex.Analyses
 				#region PRECALC NORMAL ; INITIALIZE 2ND-ORDER MEMBERS (neighborTriaNeighbors), as each triangle is a neighbor of itself
 
 				// The normal follows the winding order n1→n2→n3. A degenerate triangle has a zero
-				// cross product, and normalizing it would fail.
+				// cross product, which cannot be normalized and is kept as its normal.
 				gp_Vec v1 = new gp_Vec( _triangulation.Node( n1 ), _triangulation.Node( n2 ) );
 				gp_Vec v2 = new gp_Vec( _triangulation.Node( n1 ), _triangulation.Node( n3 ) );
-				_normalPerTria[tIndex] = v1.Crossed( v2 ).Normalized();
+				gp_Vec normal = v1.Crossed( v2 );
+				_normalPerTria[tIndex] = normal.Magnitude() > gp.gp.Resolution() ? normal.Normalized() : normal;
+				// Every triangle gets its set here, also one whose corners all merged into one node
+				// and so never shares an edge.
+				_neighborTriasPerTria[tIndex] = new HashSet<int>();
 
 				#endregion
 			}
@@ -122,8 +126,8 @@ namespace TelneVex.Analyses
 					// one neighbour node, the intersection gives every triangle on that edge.
 					foreach( int triaFromNodeIndex in _neighborTriasPerNode[nodeIndex].Intersect( _neighborTriasPerNode[neighborIndex] ) )
 					{
-						// A triangle whose nodes have no neighbour entries never gets a set and
-						// stays null, which breaks later Count checks.
+						// The sets were made with the normals above; a triangle whose nodes have no
+						// neighbour entries keeps an empty one.
 						if( _neighborTriasPerTria[triaFromNodeIndex] == null )
 							_neighborTriasPerTria[triaFromNodeIndex] = new HashSet<int>();
 
@@ -219,7 +223,7 @@ namespace TelneVex.Analyses
 			// Coordinates are snapped to a grid with cell size tol. For example, tol 0.1 gives x =
 			// 1.23 → 12.3 → 12, so points in the same cell share a hash. Points close together
 			// across a cell border get different hashes.
-			int CoordHash( double coord ) => (int)Math.Round( coord / tol, 1 );
+			int CoordHash( double coord ) => (int)Math.Floor( coord / tol );
 
 			#endregion
 
@@ -436,8 +440,8 @@ namespace TelneVex.Analyses
 		}
 
 		/// <summary>
-		/// Returns the normal of the given triangle. The normal is already normalized. 
-		/// it is no adjustment performed here.
+		/// Returns the normal of the given triangle. The normal is already normalized, or zero for a
+		/// degenerate triangle. it is no adjustment performed here.
 		/// </summary>
 		/// <param name="tIndex">The index of the triangle (1-based)</param>
 		public gp_Vec GetNormalOfTriangle( int tIndex )
@@ -451,8 +455,7 @@ namespace TelneVex.Analyses
 		/// <returns>Result of the check</returns>
 		public bool IsWatertight()
 		{
-			// A null set, for a triangle with no neighbours, would throw here rather than return
-			// false.
+			// A triangle with no neighbours has an empty set, which makes the mesh not watertight.
 			foreach( HashSet<int> neighborTrians in _neighborTriasPerTria )
 				if( neighborTrians.Count < 3 )
 					return false;

@@ -95,8 +95,8 @@ public class NetgenMesher {
 						ValidateMesh(objToMesh, listOfInvalidFace, ref notMeshedObj3Ds, ref criticalMeshedObj3Ds, ref faulty);
 						if (!res) {
 							status = ReturnStatus.Failed;
-						} else {
-							// The containers hold results from all objects so far, so one bad
+						} else if (status != ReturnStatus.Failed) {
+							// The containers hold results from all objects so far, and a failed
 							// object keeps the status Failed for the rest.
 							if (notMeshedObj3Ds.ComponentCount > 0) {
 								status = ReturnStatus.Failed;

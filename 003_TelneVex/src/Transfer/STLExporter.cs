@@ -57,6 +57,10 @@ namespace TelneVex.Transfer
                     {
                         var t = tri.Triangle(i);
                         t.Get(ref index, ref index1, ref index2);
+                        // The triangulation winds along the surface's normal; a reversed face
+                        // faces the other way, so its corners are read in reverse winding.
+                        if (face.Orientation() == TopAbs.TopAbs_Orientation.TopAbs_REVERSED)
+                            t.Get(ref index, ref index2, ref index1);
 
                         // Triangulation indices are 1-based, hence the minus one into the 0-based
                         // node list.
