@@ -126,11 +126,6 @@ namespace TelneVex.Analyses
 					// one neighbour node, the intersection gives every triangle on that edge.
 					foreach( int triaFromNodeIndex in _neighborTriasPerNode[nodeIndex].Intersect( _neighborTriasPerNode[neighborIndex] ) )
 					{
-						// The sets were made with the normals above; a triangle whose nodes have no
-						// neighbour entries keeps an empty one.
-						if( _neighborTriasPerTria[triaFromNodeIndex] == null )
-							_neighborTriasPerTria[triaFromNodeIndex] = new HashSet<int>();
-
 						foreach( int triaFromNeighborIndex in _neighborTriasPerNode[nodeIndex].Intersect( _neighborTriasPerNode[neighborIndex] ) )
 							_neighborTriasPerTria[triaFromNodeIndex].Add( triaFromNeighborIndex );
 

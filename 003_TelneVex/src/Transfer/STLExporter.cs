@@ -53,14 +53,16 @@ namespace TelneVex.Transfer
                         nodes.Add(tri.Node(i).Transformed(lengthUnitTrsf));
 
                     int index = -1, index1 = -1, index2 = -1;
+                    // The triangulation winds along the surface's normal; a reversed face faces
+                    // the other way, so its corners are read in reverse winding.
+                    bool reversed = face.Orientation() == TopAbs.TopAbs_Orientation.TopAbs_REVERSED;
                     for (int i = 1; i <= tri.NbTriangles(); i++)
                     {
                         var t = tri.Triangle(i);
-                        t.Get(ref index, ref index1, ref index2);
-                        // The triangulation winds along the surface's normal; a reversed face
-                        // faces the other way, so its corners are read in reverse winding.
-                        if (face.Orientation() == TopAbs.TopAbs_Orientation.TopAbs_REVERSED)
+                        if (reversed)
                             t.Get(ref index, ref index2, ref index1);
+                        else
+                            t.Get(ref index, ref index1, ref index2);
 
                         // Triangulation indices are 1-based, hence the minus one into the 0-based
                         // node list.
