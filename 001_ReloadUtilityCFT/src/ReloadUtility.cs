@@ -9,9 +9,7 @@ namespace ReloadUtilityCFT
             // A 0.0 floor admits every installed version, so the match rests on the unique
             // identifier alone.
             DefinitionVersion minVersion = new DefinitionVersion() { Major = 0, Minor = 0 };
-            IExtensionDefinition def = manager.ExtensionDefinitionCollection.Query(uniqueID, null, minVersion, false, false);
-
-            return def;
+            return manager.ExtensionDefinitionCollection.Query(uniqueID, null, minVersion, false, false);
         }
 
     }
