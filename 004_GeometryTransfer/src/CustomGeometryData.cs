@@ -34,19 +34,19 @@ namespace GeometryTransfer
             var dataReference = GetDataReference();
 
             TransferData transferData = null;
-            DataReference transferDataFileReference = null;
+            DataReference transferDataReference = null;
             // Only the transfer data that holds the key reaches the RemoveKey call below.
             foreach (var associatedTransferData in ProjectSchematicHelper.GetDataReferencesByType(context, dataReference.Container, "TransferData"))
             {
                 transferData = context.Project.Bind<TransferData>(associatedTransferData);
                 if (transferData.ConnectionKeys.Contains(connectionKey))
                 {
-                    transferDataFileReference = associatedTransferData;
+                    transferDataReference = associatedTransferData;
                     break;
                 }
             }
             // A count of zero means no downstream connection uses this transfer data any more.
-            if (transferDataFileReference != null && transferData.RemoveKey(connectionKey) == 0)
+            if (transferDataReference != null && transferData.RemoveKey(connectionKey) == 0)
             {
                 // The geometry reference is cleared before deletion so the deleted object no
                 // longer points at it.
@@ -112,24 +112,24 @@ namespace GeometryTransfer
 
             DataReference geometryReference = null;
             TransferData transferData = null;
-            DataReference transferDataFileReference = null;
+            DataReference transferDataReference = null;
             foreach (var associatedTransferData in ProjectSchematicHelper.GetDataReferencesByType(context, currentParentSystemReference.Container, "TransferData"))
             {
                 transferData = context.Project.Bind<TransferData>(associatedTransferData);
                 if (transferData.ConnectionKeys.Contains(connectionKey))
                 {
-                    transferDataFileReference = associatedTransferData;
+                    transferDataReference = associatedTransferData;
                     break;
                 }
             }
 
             // Without a transfer data holding this key, the method returns null and creates
             // nothing.
-            if (transferDataFileReference != null)
+            if (transferDataReference != null)
             {
                 using (var readLock = context.ContainerReadLock(currentParentSystemReference.Container))
                 {
-                    geometryReference = (DataReference)context.Project.GetProperty(transferDataFileReference, "Data");
+                    geometryReference = (DataReference)context.Project.GetProperty(transferDataReference, "Data");
                 }
 
                 // update/create geo
@@ -160,7 +160,7 @@ namespace GeometryTransfer
                         geometryReference = (DataReference)createDataMethod.Invoke(dataFactory, null);
                         using (var writeLock = context.ContainerWriteLock(currentParentSystemReference.Container))
                         {
-                            context.Project.SetProperty(transferDataFileReference, "Data", geometryReference);
+                            context.Project.SetProperty(transferDataReference, "Data", geometryReference);
                         }
                     }
                 }
@@ -190,11 +190,11 @@ namespace GeometryTransfer
             var currentParentSystemReference = GetDataReference();
             var dataModelId = args.DataType;
 
-            foreach (var associatedTransferDataFileReference in ProjectSchematicHelper.GetDataReferencesByType(context, currentParentSystemReference.Container, "TransferData"))
+            foreach (var associatedTransferDataReference in ProjectSchematicHelper.GetDataReferencesByType(context, currentParentSystemReference.Container, "TransferData"))
             {
-                if (associatedTransferDataFileReference.Name == dataModelId == true)
+                if (associatedTransferDataReference.Name == dataModelId == true)
                 {
-                    var associatedTransferData = context.Project.Bind<TransferData>(associatedTransferDataFileReference);
+                    var associatedTransferData = context.Project.Bind<TransferData>(associatedTransferDataReference);
                     return CreateAndSetKey(associatedTransferData);
                 }
             }
