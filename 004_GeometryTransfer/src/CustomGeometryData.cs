@@ -133,8 +133,7 @@ namespace GeometryTransfer
                 }
 
                 // update/create geo
-                var type = typeof(Ansys.DesignModeler.Core.DataModel.GeometryDataObject);
-                var assembly = type.Assembly; // DesignModeler.Core
+                var assembly = typeof(Ansys.DesignModeler.Core.DataModel.GeometryDataObject).Assembly; // DesignModeler.Core
 
                 // The factory type is loaded by name through reflection from the same assembly as
                 // GeometryDataObject.
@@ -192,7 +191,7 @@ namespace GeometryTransfer
 
             foreach (var associatedTransferDataReference in ProjectSchematicHelper.GetDataReferencesByType(context, currentParentSystemReference.Container, "TransferData"))
             {
-                if (associatedTransferDataReference.Name == dataModelId == true)
+                if (associatedTransferDataReference.Name == dataModelId)
                 {
                     var associatedTransferData = context.Project.Bind<TransferData>(associatedTransferDataReference);
                     return CreateAndSetKey(associatedTransferData);
@@ -200,14 +199,13 @@ namespace GeometryTransfer
             }
 
             // No encontró nada, entonces crea
-            var container = this.Container;
             TransferData transferData = null;
             // A new transfer data is named after the data type so later requests for the same type
             // can find and reuse it.
             using (var writeLock = context.ContainerWriteLock(currentParentSystemReference.Container))
             {
                 // crear memento
-                transferData = new TransferData(dataModelId, container);
+                transferData = new TransferData(dataModelId, this.Container);
             }
 
             return CreateAndSetKey(transferData);
