@@ -262,8 +262,8 @@ namespace TelneVex
 
         public void SetGeometryFilterOnlyVisible(bool aOnlyVisible)
         {
-            foreach (var obj4D in Geometry)
-                ((Obj3D_DynamicGroup)obj4D).OnlyVisible = aOnlyVisible;
+            foreach (var group in Geometry)
+                ((Obj3D_DynamicGroup)group).OnlyVisible = aOnlyVisible;
         }
 
         protected override void SetIsoLineCountOfThis(int isoLineCount) 
@@ -425,7 +425,7 @@ namespace TelneVex
                 while((parent = root.Parent as Obj3D) != null && _selectedObjects.Contains(parent))
                     root = parent;
                 selectionRoots.Add(root);
-                root.PerformRecursive(o => { selectedToHandle.Remove((Obj3D)o);});
+                root.PerformRecursive(o => { selectedToHandle.Remove(o);});
                 // If the walked subtree did not contain the starting object, the parent links are
                 // inconsistent; thrown to stop an endless loop.
                 if (selectedToHandle.Contains(selected))
