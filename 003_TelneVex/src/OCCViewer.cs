@@ -668,11 +668,11 @@ namespace TelneVex
         /// </summary>
         private void PerformHandlingImmediateUpdate(Action method, bool update)
         {
-            bool doUpdate = view.SetImmediateUpdate(update);
+            bool previousImmediateUpdate = view.SetImmediateUpdate(update);
 
             method();
 
-            view.SetImmediateUpdate(doUpdate);
+            view.SetImmediateUpdate(previousImmediateUpdate);
         }
 
         public void Convert(int xP, int yP, ref double x, ref double y, ref double z)
