@@ -575,12 +575,12 @@ namespace TelneVex
         {
             // Looking along +X, the view is turned -90° about Z so that the up direction matches
             // the other standard views.
-            SetProjTurn(V3d_TypeOfOrientation.V3d_Xpos, V3d_TypeOfAxe.V3d_Z, -1.57079632679489656e+00);
+            SetProjTurn(V3d_TypeOfOrientation.V3d_Xpos, V3d_TypeOfAxe.V3d_Z, -Math.PI / 2);
         }
 
         public void ViewBack()
         {
-            SetProjTurn(V3d_TypeOfOrientation.V3d_Xneg, V3d_TypeOfAxe.V3d_Z, 1.57079632679489656e+00);
+            SetProjTurn(V3d_TypeOfOrientation.V3d_Xneg, V3d_TypeOfAxe.V3d_Z, Math.PI / 2);
         }
 
         public void ViewTop()
@@ -595,7 +595,7 @@ namespace TelneVex
 
         public void ViewLeft()
         {
-            SetProjTurn(V3d_TypeOfOrientation.V3d_Ypos, V3d_TypeOfAxe.V3d_Z, 3.14159265358979312e+00);
+            SetProjTurn(V3d_TypeOfOrientation.V3d_Ypos, V3d_TypeOfAxe.V3d_Z, Math.PI);
         }
 
         public void ViewRight()
@@ -1150,12 +1150,12 @@ namespace TelneVex
             gp_Vec projV = new gp_Vec(0, 0, 1);
             // Tilts the projection and up vectors by -135° about X and -15° about Y, giving the
             // default axonometric direction.
-            projV = projV.Rotated(gp.gp.OX(), -2.356194490192345);
-            projV = projV.Rotated(gp.gp.OY(), -0.2617993877991494);
+            projV = projV.Rotated(gp.gp.OX(), -3 * Math.PI / 4);
+            projV = projV.Rotated(gp.gp.OY(), -Math.PI / 12);
             SetProj(projV.X(), projV.Y(), projV.Z());
             gp_Vec upV = new gp_Vec(0, 1, 0);
-            upV = upV.Rotated(gp.gp.OX(), -2.356194490192345);
-            upV = upV.Rotated(gp.gp.OY(), -0.2617993877991494);
+            upV = upV.Rotated(gp.gp.OX(), -3 * Math.PI / 4);
+            upV = upV.Rotated(gp.gp.OY(), -Math.PI / 12);
             SetUp(upV.X(), upV.Y(), upV.Z());
             // Scale 1 must be avoided here, because at scale 1 the clipping plane visibility comes
             // out wrong.
