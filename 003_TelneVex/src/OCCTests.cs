@@ -188,11 +188,11 @@ namespace TelneVex
 
             // Prism
             // Aus dem Wire einen Prism extrahieren, entlang des Vektors
-            gp.gp_Vec  mirroredAxis = new gp.gp_Vec(0,100,10);
+            gp.gp_Vec  prismVector = new gp.gp_Vec(0,100,10);
 
             // The wire is swept along (0,100,10), so each edge becomes a face, not a closed solid.
             BRepPrimAPI_MakePrism mp = 
-                new BRepPrimAPI_MakePrism( MirrorWire, mirroredAxis);
+                new BRepPrimAPI_MakePrism( MirrorWire, prismVector);
 
             ObjectManager.AisContext.Display(
                 new AIS_Shape( mp.Shape()), true);
