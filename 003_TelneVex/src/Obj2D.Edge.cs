@@ -74,13 +74,11 @@ namespace TelneVex
         {
             // The parameter of the nearest projection is returned. If the projection finds no
             // point, OCCT raises an error.
-            Geom2dAPI_ProjectPointOnCurve result = new Geom2dAPI_ProjectPointOnCurve(p.Gp_Pnt2d, Geom2d_Curve);
-            return result.LowerDistanceParameter();
+            return new Geom2dAPI_ProjectPointOnCurve(p.Gp_Pnt2d, Geom2d_Curve).LowerDistanceParameter();
         }
         public double GetProjectedPointParam(Obj2D_Point p, double uMin, double uMax)
         {
-            Geom2dAPI_ProjectPointOnCurve result = new Geom2dAPI_ProjectPointOnCurve(p.Gp_Pnt2d, Geom2d_Curve, uMin, uMax);
-            return result.LowerDistanceParameter();
+            return new Geom2dAPI_ProjectPointOnCurve(p.Gp_Pnt2d, Geom2d_Curve, uMin, uMax).LowerDistanceParameter();
         }
 
         /// <summary>
@@ -197,8 +195,7 @@ namespace TelneVex
         {
             // The curve is lifted onto the XY plane at z = 0.
             Geom_Plane plane = new Geom_Plane(new gp_Pnt(0.0, 0.0, 0.0), new gp_Dir(0.0, 0.0, 1.0));
-            Geom_Curve cur = GeomAPI.GeomAPI.To3d(Geom2d_Curve,plane.Pln());
-            return new Obj3D_Edge(){Geom_Curve = cur};
+            return new Obj3D_Edge(){Geom_Curve = GeomAPI.GeomAPI.To3d(Geom2d_Curve,plane.Pln())};
         }
     }
 }

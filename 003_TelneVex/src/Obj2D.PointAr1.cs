@@ -52,8 +52,7 @@ namespace TelneVex
                     TColgp_HArray1OfPnt2d nodes = new TColgp_HArray1OfPnt2d(1, len);
                     for(int i = 1; i<=len; i++)
                     {
-                        gp_Pnt2d p=GetPoint(i-1).Gp_Pnt2d;
-                        nodes.SetValue(i,p);
+                        nodes.SetValue(i,GetPoint(i-1).Gp_Pnt2d);
                     }
                     return nodes;
                 }

@@ -212,8 +212,7 @@ namespace TelneVex
             Geom2d_BSplineCurve spline = Geom2d_BSplineCurve;
             if(spline.NbKnots()<occt_i1 || spline.NbKnots()<occt_i2)
                 throw new Exception("Tried to split a spline at invalid knot index. Spline has only "+spline.NbKnots()+" knots.");
-            Geom2d_BSplineCurve newSpline = Geom2dConvert.Geom2dConvert.SplitBSplineCurve(Geom2d_BSplineCurve, occt_i1, occt_i2, true);
-            return new Obj2D_Spline(){Geom2d_BSplineCurve = newSpline};
+            return new Obj2D_Spline(){Geom2d_BSplineCurve = Geom2dConvert.Geom2dConvert.SplitBSplineCurve(Geom2d_BSplineCurve, occt_i1, occt_i2, true)};
         }
         
         public override string ToString() 
