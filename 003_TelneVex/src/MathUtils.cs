@@ -406,8 +406,7 @@ namespace TelneVex
 		{
 			for (int i = Length; i > 1; i--)
 			{
-				int P = FindMax(i);
-				Swap(ref intArray[P], ref intArray[i - 1]);
+				Swap(ref intArray[FindMax(i)], ref intArray[i - 1]);
 			}
 		}
 
@@ -415,8 +414,7 @@ namespace TelneVex
 		{
 			for (int i = Length; i > 1; i--)
 			{
-				int P = FindMin(i);
-				Swap(ref intArray[P], ref intArray[i - 1]);
+				Swap(ref intArray[FindMin(i)], ref intArray[i - 1]);
 			}
 		}
 
