@@ -777,21 +777,20 @@ namespace TelneVex
 
             if (graphicDriver == null)
             {
-                Aspect_DisplayConnection m_display = new Aspect_DisplayConnection();
-                graphicDriver = new OpenGl_GraphicDriver(m_display);
+                graphicDriver = new OpenGl_GraphicDriver(new Aspect_DisplayConnection());
             }
-            WNT_Window m_window = new WNT_Window(wnd);
-            view.SetWindow(m_window);
+            WNT_Window newWindow = new WNT_Window(wnd);
+            view.SetWindow(newWindow);
             // The new window is kept, as InitViewer does, so that image and print code use it.
             if (window != null)
                 window.Dispose();
-            window = m_window;
+            window = newWindow;
 
             // The values read back into width and height are not used afterwards.
             int width = 100, height = 100;
-            m_window.Size(ref width, ref height);
-            if (!m_window.IsMapped())
-                m_window.Map();
+            newWindow.Size(ref width, ref height);
+            if (!newWindow.IsMapped())
+                newWindow.Map();
         }
 
         public bool IfWindow()
@@ -905,17 +904,17 @@ namespace TelneVex
                         // Fits the image into the margin box while keeping the window aspect: it
                         // first fills the height, and if that is too wide it fills the width
                         // instead. The result is centred.
-                        int height2 = e.MarginBounds.Height;
-                        int width2 = (int)((double)height2 * window.Ratio());
-                        if (width2 > e.MarginBounds.Width)
+                        int printHeight = e.MarginBounds.Height;
+                        int printWidth = (int)((double)printHeight * window.Ratio());
+                        if (printWidth > e.MarginBounds.Width)
                         {
-                            width2 = e.MarginBounds.Width;
-                            height2 = (int)((double)width2 / window.Ratio());
+                            printWidth = e.MarginBounds.Width;
+                            printHeight = (int)((double)printWidth / window.Ratio());
                         }
-                        int left = e.MarginBounds.X + (e.MarginBounds.Width - width2) / 2;
-                        int top = e.MarginBounds.Y + (e.MarginBounds.Height - height2) / 2;
+                        int left = e.MarginBounds.X + (e.MarginBounds.Width - printWidth) / 2;
+                        int top = e.MarginBounds.Y + (e.MarginBounds.Height - printHeight) / 2;
                         e.Graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                        e.Graphics.DrawImage(bitmap, left, top, width2, height2);
+                        e.Graphics.DrawImage(bitmap, left, top, printWidth, printHeight);
                     }
                 }
             }
