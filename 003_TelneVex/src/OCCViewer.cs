@@ -575,12 +575,12 @@ namespace TelneVex
         {
             // Looking along +X, the view is turned -90° about Z so that the up direction matches
             // the other standard views.
-            SetProjTurn(V3d_TypeOfOrientation.V3d_Xpos, V3d_TypeOfAxe.V3d_Z, -1.57079632679489656e+00);
+            SetProjTurn(V3d_TypeOfOrientation.V3d_Xpos, V3d_TypeOfAxe.V3d_Z, -Math.PI / 2);
         }
 
         public void ViewBack()
         {
-            SetProjTurn(V3d_TypeOfOrientation.V3d_Xneg, V3d_TypeOfAxe.V3d_Z, 1.57079632679489656e+00);
+            SetProjTurn(V3d_TypeOfOrientation.V3d_Xneg, V3d_TypeOfAxe.V3d_Z, Math.PI / 2);
         }
 
         public void ViewTop()
@@ -595,7 +595,7 @@ namespace TelneVex
 
         public void ViewLeft()
         {
-            SetProjTurn(V3d_TypeOfOrientation.V3d_Ypos, V3d_TypeOfAxe.V3d_Z, 3.14159265358979312e+00);
+            SetProjTurn(V3d_TypeOfOrientation.V3d_Ypos, V3d_TypeOfAxe.V3d_Z, Math.PI);
         }
 
         public void ViewRight()
@@ -668,11 +668,11 @@ namespace TelneVex
         /// </summary>
         private void PerformHandlingImmediateUpdate(Action method, bool update)
         {
-            bool doUpdate = view.SetImmediateUpdate(update);
+            bool previousImmediateUpdate = view.SetImmediateUpdate(update);
 
             method();
 
-            view.SetImmediateUpdate(doUpdate);
+            view.SetImmediateUpdate(previousImmediateUpdate);
         }
 
         public void Convert(int xP, int yP, ref double x, ref double y, ref double z)
@@ -777,21 +777,20 @@ namespace TelneVex
 
             if (graphicDriver == null)
             {
-                Aspect_DisplayConnection m_display = new Aspect_DisplayConnection();
-                graphicDriver = new OpenGl_GraphicDriver(m_display);
+                graphicDriver = new OpenGl_GraphicDriver(new Aspect_DisplayConnection());
             }
-            WNT_Window m_window = new WNT_Window(wnd);
-            view.SetWindow(m_window);
+            WNT_Window newWindow = new WNT_Window(wnd);
+            view.SetWindow(newWindow);
             // The new window is kept, as InitViewer does, so that image and print code use it.
             if (window != null)
                 window.Dispose();
-            window = m_window;
+            window = newWindow;
 
             // The values read back into width and height are not used afterwards.
             int width = 100, height = 100;
-            m_window.Size(ref width, ref height);
-            if (!m_window.IsMapped())
-                m_window.Map();
+            newWindow.Size(ref width, ref height);
+            if (!newWindow.IsMapped())
+                newWindow.Map();
         }
 
         public bool IfWindow()
@@ -905,17 +904,17 @@ namespace TelneVex
                         // Fits the image into the margin box while keeping the window aspect: it
                         // first fills the height, and if that is too wide it fills the width
                         // instead. The result is centred.
-                        int height2 = e.MarginBounds.Height;
-                        int width2 = (int)((double)height2 * window.Ratio());
-                        if (width2 > e.MarginBounds.Width)
+                        int printHeight = e.MarginBounds.Height;
+                        int printWidth = (int)((double)printHeight * window.Ratio());
+                        if (printWidth > e.MarginBounds.Width)
                         {
-                            width2 = e.MarginBounds.Width;
-                            height2 = (int)((double)width2 / window.Ratio());
+                            printWidth = e.MarginBounds.Width;
+                            printHeight = (int)((double)printWidth / window.Ratio());
                         }
-                        int left = e.MarginBounds.X + (e.MarginBounds.Width - width2) / 2;
-                        int top = e.MarginBounds.Y + (e.MarginBounds.Height - height2) / 2;
+                        int left = e.MarginBounds.X + (e.MarginBounds.Width - printWidth) / 2;
+                        int top = e.MarginBounds.Y + (e.MarginBounds.Height - printHeight) / 2;
                         e.Graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                        e.Graphics.DrawImage(bitmap, left, top, width2, height2);
+                        e.Graphics.DrawImage(bitmap, left, top, printWidth, printHeight);
                     }
                 }
             }
@@ -1150,12 +1149,12 @@ namespace TelneVex
             gp_Vec projV = new gp_Vec(0, 0, 1);
             // Tilts the projection and up vectors by -135° about X and -15° about Y, giving the
             // default axonometric direction.
-            projV = projV.Rotated(gp.gp.OX(), -2.356194490192345);
-            projV = projV.Rotated(gp.gp.OY(), -0.2617993877991494);
+            projV = projV.Rotated(gp.gp.OX(), -3 * Math.PI / 4);
+            projV = projV.Rotated(gp.gp.OY(), -Math.PI / 12);
             SetProj(projV.X(), projV.Y(), projV.Z());
             gp_Vec upV = new gp_Vec(0, 1, 0);
-            upV = upV.Rotated(gp.gp.OX(), -2.356194490192345);
-            upV = upV.Rotated(gp.gp.OY(), -0.2617993877991494);
+            upV = upV.Rotated(gp.gp.OX(), -3 * Math.PI / 4);
+            upV = upV.Rotated(gp.gp.OY(), -Math.PI / 12);
             SetUp(upV.X(), upV.Y(), upV.Z());
             // Scale 1 must be avoided here, because at scale 1 the clipping plane visibility comes
             // out wrong.
