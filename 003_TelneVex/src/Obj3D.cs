@@ -1176,13 +1176,13 @@ namespace TelneVex
             System.Collections.Generic.List<TopoDS_Vertex> result =
                 new System.Collections.Generic.List<TopoDS_Vertex>();
 
-            foreach (TopoDS_Vertex vair in first)
-                foreach (TopoDS_Vertex vac in second)
+            foreach (TopoDS_Vertex firstVertex in first)
+                foreach (TopoDS_Vertex secondVertex in second)
                 {
                     // Squared distances are compared, which avoids a square root. A vertex of the
                     // first list is added once for every vertex of the second list it matches.
-                    if (vair.IsSame(vac) || BRep_Tool.Pnt(vair).SquareDistance(BRep_Tool.Pnt(vac)) < squareTolerance)
-                        result.Add(vair);
+                    if (firstVertex.IsSame(secondVertex) || BRep_Tool.Pnt(firstVertex).SquareDistance(BRep_Tool.Pnt(secondVertex)) < squareTolerance)
+                        result.Add(firstVertex);
                 }
             return result;
         }
