@@ -569,8 +569,8 @@ namespace TelneVex
 
             PerformRecursive(o =>
             {
-                ((Obj3D)o).Instances.Add(instance);
-                ((Obj3D)o).AisObjectValid = false;
+                o.Instances.Add(instance);
+                o.AisObjectValid = false;
             });
         }
 
@@ -578,8 +578,8 @@ namespace TelneVex
         {
             PerformRecursive(o =>
             {
-                ((Obj3D)o).Instances.Clear();
-                ((Obj3D)o).AisObjectValid = false;
+                o.Instances.Clear();
+                o.AisObjectValid = false;
             });
         }
 
@@ -591,7 +591,7 @@ namespace TelneVex
 
             Instances[index].Visible = visible;
 
-            PerformRecursive(o => ((Obj3D)o).AisObjectValid = false);
+            PerformRecursive(o => o.AisObjectValid = false);
         }
 
         public bool GetInstanceVisibility(int index)
