@@ -175,7 +175,7 @@ namespace TelneVex
         /// </summary>
         protected void AddCountAsNameIndex(Obj3D o)
         {
-            ((Obj3DContainer)o).nameIndex = ComponentCount;
+            o.nameIndex = ComponentCount;
         }
 
         /// <summary>
