@@ -89,7 +89,7 @@ namespace TelneVex
         /// </summary>
         public void SetRGBColor(int r, int g, int b)
         {
-            this.Color = new occQty.Quantity_Color((double)r / 255.0, (double)g / 255.0, (double)b / 255.0, occQty.Quantity_TypeOfColor.Quantity_TOC_RGB);
+            this.Color = new occQty.Quantity_Color(r / 255.0, g / 255.0, b / 255.0, occQty.Quantity_TypeOfColor.Quantity_TOC_RGB);
         }
 
         /// <summary>
@@ -100,9 +100,9 @@ namespace TelneVex
         {
             if (color != null)
             {
-                r = (int)((double)color.Red() * 255.0);
-                g = (int)((double)color.Green() * 255.0);
-                b = (int)((double)color.Blue() * 255.0);
+                r = (int)(color.Red() * 255.0);
+                g = (int)(color.Green() * 255.0);
+                b = (int)(color.Blue() * 255.0);
                 return true;
             }
             return false;
