@@ -43,10 +43,10 @@ namespace TelneVex
 
 		private void ComputeSurface(Action<GeomAPI_PointsToBSplineSurface> surfaceFromPointsFunc)
 		{
-			GeomAPI_PointsToBSplineSurface crv = new GeomAPI_PointsToBSplineSurface();
-			surfaceFromPointsFunc(crv);
+			GeomAPI_PointsToBSplineSurface builder = new GeomAPI_PointsToBSplineSurface();
+			surfaceFromPointsFunc(builder);
 
-			Geom_Surface = crv.Surface();
+			Geom_Surface = builder.Surface();
 		}
 
 		public int NbUPoles { get { return BSplineSurface.NbUPoles(); } }
