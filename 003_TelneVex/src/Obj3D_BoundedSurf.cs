@@ -128,9 +128,9 @@ namespace TelneVex
         {
             Build(() =>
             {
-                var curve = GeomFilling(CurveConstraints);
+                var surface = GeomFilling(CurveConstraints);
 
-                return new Obj3D_Face { Geom_Surface = curve };
+                return new Obj3D_Face { Geom_Surface = surface };
             }, () => IsClosedBoundary_GeomFilling(tolerance));
         }
 
@@ -301,10 +301,10 @@ namespace TelneVex
         private static bool CheckSurfacePoints(IEnumerable<TopoDS.TopoDS_Vertex> surfaceboundarypoints, IEnumerable<TopoDS.TopoDS_Shape> boundaryconstraints, double tol)
         {
             var surfacecompound = Operations.Topology.MakeCompound(surfaceboundarypoints);
-            foreach (var vertices in boundaryconstraints)
+            foreach (var constraintShape in boundaryconstraints)
             {
                 var constraintcompound =
-                    Operations.Topology.MakeCompound(Operations.Topology.DeriveVertices(vertices, true));
+                    Operations.Topology.MakeCompound(Operations.Topology.DeriveVertices(constraintShape, true));
                 if (!Analyses.MinDistHelper.IsAnyNear(constraintcompound, surfacecompound, tol))
                 {
                     return false;
