@@ -38,8 +38,7 @@ namespace TelneVex
             foreach (var c in curves)
             {
                 // Throws if curves holds a component that is not a curve.
-                var cu = (Obj3D_Curve)c;
-                AddCurve(cu, setParent);
+                AddCurve((Obj3D_Curve)c, setParent);
             }
         }
 
