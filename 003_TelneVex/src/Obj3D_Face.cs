@@ -458,15 +458,15 @@ namespace TelneVex
 		private List<TopoDS_Edge> CalcCommonEdges(Obj3D_Face f, Analyses.Equality.EqualEdgesMode mode)
 		{
 			List<TopoDS_Edge> commonEdges = new List<TopoDS_Edge>();
-			List<TopoDS_Edge> thisEdges = Topology.DeriveEdges(f.Shape, false);
+			List<TopoDS_Edge> otherEdges = Topology.DeriveEdges(f.Shape, false);
 
-			foreach (TopoDS_Edge te in Topology.DeriveEdges(Shape, false))
+			foreach (TopoDS_Edge thisEdge in Topology.DeriveEdges(Shape, false))
 			{
-				foreach (TopoDS_Edge tie in thisEdges)
+				foreach (TopoDS_Edge otherEdge in otherEdges)
 				{
-					if (Analyses.Equality.CheckEdgesEquality(te, tie, mode))
+					if (Analyses.Equality.CheckEdgesEquality(thisEdge, otherEdge, mode))
 					{
-						commonEdges.Add(te);
+						commonEdges.Add(thisEdge);
 						break;
 					}
 				}
