@@ -114,8 +114,7 @@ namespace TelneVex
 
 			for (int i = 0; i < pts.Points.Count; i++)
 			{
-				Obj3D_Point pointOnSurface = pts.Points[i];
-				gppos.Init(pointOnSurface.Gp_Pnt, surf, Extrema_ExtAlgo.Extrema_ExtAlgo_Grad);
+				gppos.Init(pts.Points[i].Gp_Pnt, surf, Extrema_ExtAlgo.Extrema_ExtAlgo_Grad);
 				success = gppos.IsDone();
 				if (!success){break;}
 
@@ -241,8 +240,7 @@ namespace TelneVex
             if (faceBounds)
             {
                 Obj2D_PointAr1 tempPoints = new Obj2D_PointAr1();
-                Obj3D_PointAr1 boundaryPoints = GetBoundaryPoints();
-				if (!GetProjectedPointParams(boundaryPoints, ref tempPoints)){return null;}
+				if (!GetProjectedPointParams(GetBoundaryPoints(), ref tempPoints)){return null;}
 
 				foreach (Obj2D_Point point in tempPoints.Points)
 				{
