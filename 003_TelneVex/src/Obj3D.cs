@@ -569,8 +569,8 @@ namespace TelneVex
 
             PerformRecursive(o =>
             {
-                ((Obj3D)o).Instances.Add(instance);
-                ((Obj3D)o).AisObjectValid = false;
+                o.Instances.Add(instance);
+                o.AisObjectValid = false;
             });
         }
 
@@ -578,8 +578,8 @@ namespace TelneVex
         {
             PerformRecursive(o =>
             {
-                ((Obj3D)o).Instances.Clear();
-                ((Obj3D)o).AisObjectValid = false;
+                o.Instances.Clear();
+                o.AisObjectValid = false;
             });
         }
 
@@ -591,7 +591,7 @@ namespace TelneVex
 
             Instances[index].Visible = visible;
 
-            PerformRecursive(o => ((Obj3D)o).AisObjectValid = false);
+            PerformRecursive(o => o.AisObjectValid = false);
         }
 
         public bool GetInstanceVisibility(int index)
@@ -1176,13 +1176,13 @@ namespace TelneVex
             System.Collections.Generic.List<TopoDS_Vertex> result =
                 new System.Collections.Generic.List<TopoDS_Vertex>();
 
-            foreach (TopoDS_Vertex vair in first)
-                foreach (TopoDS_Vertex vac in second)
+            foreach (TopoDS_Vertex firstVertex in first)
+                foreach (TopoDS_Vertex secondVertex in second)
                 {
                     // Squared distances are compared, which avoids a square root. A vertex of the
                     // first list is added once for every vertex of the second list it matches.
-                    if (vair.IsSame(vac) || BRep_Tool.Pnt(vair).SquareDistance(BRep_Tool.Pnt(vac)) < squareTolerance)
-                        result.Add(vair);
+                    if (firstVertex.IsSame(secondVertex) || BRep_Tool.Pnt(firstVertex).SquareDistance(BRep_Tool.Pnt(secondVertex)) < squareTolerance)
+                        result.Add(firstVertex);
                 }
             return result;
         }

@@ -114,8 +114,7 @@ namespace TelneVex
 
 			for (int i = 0; i < pts.Points.Count; i++)
 			{
-				Obj3D_Point pointOnSurface = pts.Points[i];
-				gppos.Init(pointOnSurface.Gp_Pnt, surf, Extrema_ExtAlgo.Extrema_ExtAlgo_Grad);
+				gppos.Init(pts.Points[i].Gp_Pnt, surf, Extrema_ExtAlgo.Extrema_ExtAlgo_Grad);
 				success = gppos.IsDone();
 				if (!success){break;}
 
@@ -241,8 +240,7 @@ namespace TelneVex
             if (faceBounds)
             {
                 Obj2D_PointAr1 tempPoints = new Obj2D_PointAr1();
-                Obj3D_PointAr1 boundaryPoints = GetBoundaryPoints();
-				if (!GetProjectedPointParams(boundaryPoints, ref tempPoints)){return null;}
+				if (!GetProjectedPointParams(GetBoundaryPoints(), ref tempPoints)){return null;}
 
 				foreach (Obj2D_Point point in tempPoints.Points)
 				{
@@ -458,15 +456,15 @@ namespace TelneVex
 		private List<TopoDS_Edge> CalcCommonEdges(Obj3D_Face f, Analyses.Equality.EqualEdgesMode mode)
 		{
 			List<TopoDS_Edge> commonEdges = new List<TopoDS_Edge>();
-			List<TopoDS_Edge> thisEdges = Topology.DeriveEdges(f.Shape, false);
+			List<TopoDS_Edge> otherEdges = Topology.DeriveEdges(f.Shape, false);
 
-			foreach (TopoDS_Edge te in Topology.DeriveEdges(Shape, false))
+			foreach (TopoDS_Edge thisEdge in Topology.DeriveEdges(Shape, false))
 			{
-				foreach (TopoDS_Edge tie in thisEdges)
+				foreach (TopoDS_Edge otherEdge in otherEdges)
 				{
-					if (Analyses.Equality.CheckEdgesEquality(te, tie, mode))
+					if (Analyses.Equality.CheckEdgesEquality(thisEdge, otherEdge, mode))
 					{
-						commonEdges.Add(te);
+						commonEdges.Add(thisEdge);
 						break;
 					}
 				}
