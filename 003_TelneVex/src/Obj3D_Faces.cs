@@ -32,8 +32,7 @@ namespace TelneVex
 		{
 			foreach (Obj3D o in newFaces)
 			{
-				Obj3D_Face f = (Obj3D_Face)o;
-				AddFace(f, setParent);
+				AddFace((Obj3D_Face)o, setParent);
 			}
 		}
 	}

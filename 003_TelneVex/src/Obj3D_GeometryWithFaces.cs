@@ -38,8 +38,7 @@ namespace TelneVex
 		protected void SetData(Obj3D surfacesObj, double tolerance,
 			Func<Obj3D, double, Obj3D_FaceComposite> createGeometry)
 		{
-			Obj3D_FaceComposite geometry = createGeometry(surfacesObj, tolerance);
-			SetData(geometry);
+			SetData(createGeometry(surfacesObj, tolerance));
 		}
 
 		#endregion
@@ -121,12 +120,12 @@ namespace TelneVex
 			if (Faces == null)
 				return;
 			// Faces are regrouped under a new root that replaces the old container in place.
-			Obj3D csysObj = CreateGroups(Faces);
+			Obj3D groupedFaces = CreateGroups(Faces);
 
 			// in base group there is not name yet
-			csysObj.RenameBy(Faces);
+			groupedFaces.RenameBy(Faces);
 
-			ReplaceComponent(Faces, csysObj);
+			ReplaceComponent(Faces, groupedFaces);
 		}
 
 		#endregion
