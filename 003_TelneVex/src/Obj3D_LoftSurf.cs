@@ -521,11 +521,11 @@ namespace TelneVex
             for (int k = 0; k < splitKnots.Count - 1; k++)
             {
                 // Knots are shifted by one because the surface knot indices start at 1.
-                var temp = splitKnots[k] + 1;
-                var temp2 = splitKnots[k + 1] + 1;
+                var fromKnot = splitKnots[k] + 1;
+                var toKnot = splitKnots[k + 1] + 1;
                 
                 var surface = GeomConvert.GeomConvert.SplitBSplineSurface(bsSurface, 
-                    temp, temp2, false);
+                    fromKnot, toKnot, false);
                 this.AddSurface(surface);
             }
         }
@@ -628,11 +628,11 @@ namespace TelneVex
             // not depend on it afterwards.
             using (TColgp.TColgp_Array2OfPnt points_Temp = pointAr2.TColgp_Array2OfPnt)
             {
-                GeomAPI.GeomAPI_PointsToBSplineSurface temp =
+                GeomAPI.GeomAPI_PointsToBSplineSurface interpolation =
                     new GeomAPI.GeomAPI_PointsToBSplineSurface();
-                temp.Interpolate(points_Temp, (Approx.Approx_ParametrizationType)ParametrizationType);
+                interpolation.Interpolate(points_Temp, (Approx.Approx_ParametrizationType)ParametrizationType);
 
-                return temp.Surface();
+                return interpolation.Surface();
             }
         }
 
@@ -735,9 +735,9 @@ namespace TelneVex
           TColStd.TColStd_Array1OfInteger mults2 = bsplines.Multiplicities();
 
           // 2. Direction v1 - Second sequence of curves
-          int uiu = NPu1 - NPu + 1;
-          AppDef.AppDef_MultiLine lines2 = new AppDef.AppDef_MultiLine(uiu);
-          for (j = 1; j <= uiu; j++)
+          int nbRows = NPu1 - NPu + 1;
+          AppDef.AppDef_MultiLine lines2 = new AppDef.AppDef_MultiLine(nbRows);
+          for (j = 1; j <= nbRows; j++)
           {
             bsplines.Curve(j, ref poles2);
             AppDef.AppDef_MultiPointConstraint tempLine2 =
@@ -788,9 +788,7 @@ namespace TelneVex
           }
 
           // the surface
-          Geom.Geom_BSplineSurface resultsurf =
-            new Geom.Geom_BSplineSurface(poles, knots1, knots2, mults1, mults2, Deg1, Deg2);
-          return resultsurf;
+          return new Geom.Geom_BSplineSurface(poles, knots1, knots2, mults1, mults2, Deg1, Deg2);
         }
     }
 }
