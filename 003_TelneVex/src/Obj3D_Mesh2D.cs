@@ -38,8 +38,7 @@ namespace TelneVex
 
 			if (fromObj.AisObject != null)
 			{
-				MeshVS_Mesh tri = MeshVS_Mesh.DownCast(fromObj.AisObject);
-				SetData(tri.GetDataSource());
+				SetData(MeshVS_Mesh.DownCast(fromObj.AisObject).GetDataSource());
 			}
 		}
 
