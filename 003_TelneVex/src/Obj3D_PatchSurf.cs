@@ -169,10 +169,10 @@ namespace TelneVex
                 sew.Add(surface);
             }
             
-            Obj3D test = sew.Perform();
-            if (test is ISurface)
+            Obj3D sewed = sew.Perform();
+            if (sewed is ISurface)
             {
-                Surface = test;
+                Surface = sewed;
             }
             else
             {
@@ -180,7 +180,7 @@ namespace TelneVex
                 // shape.
                 Surface = new Obj3D()
                 {
-                    Shape = test.Shape,
+                    Shape = sewed.Shape,
                 };
             }
         }
