@@ -71,9 +71,9 @@ namespace TelneVex
           var shell = obj as Obj3D_Shell;
           if (shell != null)
           {
-            foreach (Obj3D obj2 in shell.Faces)
+            foreach (Obj3D face in shell.Faces)
             {
-              b.Add(ref sheeledShell, obj2.Shape);
+              b.Add(ref sheeledShell, face.Shape);
             }
           }
         }
