@@ -138,7 +138,7 @@ namespace TelneVex
           Shape = solid;
 
           //map old geometry to new shape
-          GeometryMapping.MapPropertiesOfModified(BRepHistory, (Obj3DContainer) sewed, Faces);
+          GeometryMapping.MapPropertiesOfModified(BRepHistory, sewed, Faces);
         }
         else
         {
