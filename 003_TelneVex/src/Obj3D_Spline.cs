@@ -165,15 +165,15 @@ namespace TelneVex
                     throw new System.Exception("Obj3D_Spline: This interpolation method cannot be used if a tangent is defined!");
                 ComputeSpline(points, tol, delegate(Obj3D_PointAr1 aPts, double aTol)
                 {
-                    GeomAPI_PointsToBSpline anInterpolation;
+                    GeomAPI_PointsToBSpline anApproximation;
                     if (paras == null)
-                        anInterpolation = new GeomAPI_PointsToBSpline(aPts.TColgp_HArray1OfPnt.Array1(),
+                        anApproximation = new GeomAPI_PointsToBSpline(aPts.TColgp_HArray1OfPnt.Array1(),
                             Approx_ParametrizationType.Approx_ChordLength, 1, 3, GeomAbs_Shape.GeomAbs_C2, aTol);
                     else
-                        anInterpolation = new GeomAPI_PointsToBSpline(aPts.TColgp_HArray1OfPnt.Array1(), paras.Array1(),
+                        anApproximation = new GeomAPI_PointsToBSpline(aPts.TColgp_HArray1OfPnt.Array1(), paras.Array1(),
                             1, 3, GeomAbs_Shape.GeomAbs_C2, aTol);
                                     //3rd order polynomial segments, C2 Continous
-                    return !anInterpolation.IsDone() ? null : anInterpolation.Curve();
+                    return !anApproximation.IsDone() ? null : anApproximation.Curve();
                 });
             }
         }
@@ -301,8 +301,7 @@ namespace TelneVex
                 Geom_BSplineCurve spline_gs = Geom_BSplineCurve;
                 if (spline_gs.NbKnots() < n1 || spline_gs.NbKnots() < n2)
                     throw new System.Exception("Tried to split a spline at invalid knot index. Spline has only " + spline_gs.NbKnots() + " knots.");
-                Geom_BSplineCurve splitted1 = GeomConvert.GeomConvert.SplitBSplineCurve(spline_gs, n1, n2);
-                return new Obj3D_Spline() { Geom_Curve = splitted1 };
+                return new Obj3D_Spline() { Geom_Curve = GeomConvert.GeomConvert.SplitBSplineCurve(spline_gs, n1, n2) };
             };
             Obj3D_CurveAr1 result = new Obj3D_CurveAr1();
             for (int i = 1; i < knotIndices.Length; i++)
