@@ -36,11 +36,11 @@ namespace TelneVex
         /// </summary>
         public Obj3D_Point CalcCenterOfMass()
         {
-            GProp_GProps gPropsProps = new GProp_GProps();
+            GProp_GProps gProps = new GProp_GProps();
             // The properties object must exist before the call, which fills it through the ref
             // argument.
-            BRepGProp.BRepGProp.SurfaceProperties(this.Shape, ref gPropsProps);
-            return new Obj3D_Point(gPropsProps.CentreOfMass());
+            BRepGProp.BRepGProp.SurfaceProperties(this.Shape, ref gProps);
+            return new Obj3D_Point(gProps.CentreOfMass());
         }
     }
 }
