@@ -79,8 +79,7 @@ namespace TelneVex.Operations
          // is reported to the caller as null.
          try
          {
-            Obj3D result = CutSurfaceBySectionEdgeList(original, sections, debugObj).GetObj3D();
-            return result;
+            return CutSurfaceBySectionEdgeList(original, sections, debugObj).GetObj3D();
          }
          catch (Exception)
          {
@@ -116,8 +115,7 @@ namespace TelneVex.Operations
          //ENDE Debug 
          try
          {
-            Obj3D result = CutSurfaceBySectionEdgeList(original, sectionEdgeList, debugObj).GetObj3D();
-            return result;
+            return CutSurfaceBySectionEdgeList(original, sectionEdgeList, debugObj).GetObj3D();
          }
          catch (Exception)
          {
@@ -341,12 +339,12 @@ namespace TelneVex.Operations
                normalProjection.Build();
                if (normalProjection.IsDone())
                {
-                  TopoDS_Shape pp = normalProjection.Projection();
-                  dbgSplit.AddComponent(new Obj3D() { Name = "Projected curves", Shape = pp });
+                  TopoDS_Shape projectedCurves = normalProjection.Projection();
+                  dbgSplit.AddComponent(new Obj3D() { Name = "Projected curves", Shape = projectedCurves });
                   Obj3D projectedWireObj = new Obj3D() { Name = "Projected Wire" };
                   dbgSplit.AddComponent(projectedWireObj);
                   BRepBuilderAPI_MakeWire wireMaker = new BRepBuilderAPI_MakeWire();
-                  foreach (TopoDS_Edge e in Topology.DeriveEdges(pp))
+                  foreach (TopoDS_Edge e in Topology.DeriveEdges(projectedCurves))
                   {
                      if (this.ReverseIntersectionWire)
                      {
@@ -413,8 +411,7 @@ namespace TelneVex.Operations
       }
       public Obj3D Common(Obj3D o1, Obj3D o2)
       {
-         TopoDS_Shape shape = this.DoOperation(BOPAlgo_Operation.BOPAlgo_COMMON, o1.Shape, o2.Shape);
-         Obj3D geomOut = this.CreateBooleanResult(shape);
+         Obj3D geomOut = this.CreateBooleanResult(this.DoOperation(BOPAlgo_Operation.BOPAlgo_COMMON, o1.Shape, o2.Shape));
          Obj3DContainer cutSources = new Obj3DContainer() { Components = new List<Obj3D> { o1, o2 } };
          this.MapFaceProperties(cutSources, geomOut);
          return geomOut;
@@ -436,7 +433,7 @@ namespace TelneVex.Operations
          Obj3D geomOut = this.CreateBooleanResult(BooleanOp.GetResultShape(splitMaker));
          // Properties are mapped from the split history onto the pieces, then a second time onto
          // the shapes shared between argument and tool.
-         GeometryMapping.MapPropertiesOfModified(splitMaker.History(), (Obj3DContainer)obj, (Obj3DContainer)geomOut);
+         GeometryMapping.MapPropertiesOfModified(splitMaker.History(), obj, geomOut);
          sharedgeoms = new Obj3DContainer();
 
          //workaround shape=>obj3d=>shape
@@ -445,7 +442,7 @@ namespace TelneVex.Operations
             // Each shared shape is turned into an Obj3D so it can take the mapped properties.
             sharedgeoms.AddComponent2(Topology.CreateObj3D(it.Value()), false);
          }
-         GeometryMapping.MapPropertiesOfModified(splitMaker.History(), (Obj3DContainer)obj, sharedgeoms);
+         GeometryMapping.MapPropertiesOfModified(splitMaker.History(), obj, sharedgeoms);
 
          return geomOut;
       }

@@ -77,9 +77,9 @@ namespace TelneVex.Operations
                 var postshape = t.Item1;
                 foreach(var postshapefaceorself in t.Item2)
                 {
-                    foreach(var i in pregeomsmappables)
+                    foreach(var pregeom in pregeomsmappables)
                     {
-                        if(DoMap(i, postshapefaceorself, postshape, canmap, domap))
+                        if(DoMap(pregeom, postshapefaceorself, postshape, canmap, domap))
                         {
                             break;
                         }
@@ -97,7 +97,7 @@ namespace TelneVex.Operations
             var pregeomsmappables = GetMappables(pregeoms);
             var grouppreandpostshape = GetGeomAndMappables(postgeoms);
 
-            foreach(var i in pregeomsmappables)
+            foreach(var pregeom in pregeomsmappables)
             {
                 foreach(var t in grouppreandpostshape)
                 {
@@ -106,7 +106,7 @@ namespace TelneVex.Operations
                     bool break2 = false;
                     foreach(var postshapefaceorself in postshapefacesorself)
                     {
-                        if(DoMap(i, postshapefaceorself, postshape, canmap, domap))
+                        if(DoMap(pregeom, postshapefaceorself, postshape, canmap, domap))
                         {
                             break2 = true;
                             break;
