@@ -248,17 +248,17 @@ namespace TelneVex.Operations
         {
             for(int i = 0; i < offsetcurves.Count; i++)
             {
-                var refFaces = new List<TopoDS.TopoDS_Edge>();
+                var refEdges = new List<TopoDS.TopoDS_Edge>();
                 foreach(var f in AdjacentCurveFuncs)
                 {
                     int adjacentcurveindex;
                     if (f(i, offsetcurves.Count, wireclosed, out adjacentcurveindex))
                     {
-                        refFaces.Add(offsetcurves[adjacentcurveindex]);
+                        refEdges.Add(offsetcurves[adjacentcurveindex]);
                     }   
                 }
 
-                offsetcurves[i] = ApplyCorrespondingEnds(offsetcurves[i], refFaces);
+                offsetcurves[i] = ApplyCorrespondingEnds(offsetcurves[i], refEdges);
             }
         }
 
@@ -328,21 +328,21 @@ namespace TelneVex.Operations
             var p12 = curve.Value(curve.LastParameter());
 
             var distance = double.MaxValue;
-            var first = false;
+            var after = false;
             foreach(var p2 in new gp.gp_Pnt[] { refP1, refP2 })
             {
-                foreach(var otherf in new bool[] { false, true })
+                foreach(var atLast in new bool[] { false, true })
                 {
-                    var d1 = (otherf ? p12 : p11).SquareDistance(p2);
+                    var d1 = (atLast ? p12 : p11).SquareDistance(p2);
                     if (d1 < distance)
                     {
                         distance = d1;
-                        first = otherf;
+                        after = atLast;
                     }
                 }
             }
 
-            return Topology.ExtendToPoint(e, corner, 2, first);
+            return Topology.ExtendToPoint(e, corner, 2, after);
         }
 
         static private TopoDS.TopoDS_Edge ApplyCorrespondingEnds(TopoDS.TopoDS_Edge e, IEnumerable<TopoDS.TopoDS_Edge> eRefs)
@@ -357,9 +357,9 @@ namespace TelneVex.Operations
                 // the closest one wins.
                 var diff = 0.001;
                 gp.gp_Pnt bestp = null;
-                foreach(var lastu in eRefs)
+                foreach(var eRef in eRefs)
                 {
-                    foreach(var v in Topology.DeriveVertices(lastu))
+                    foreach(var v in Topology.DeriveVertices(eRef))
                     {
                         var p = BRep.BRep_Tool.Pnt(v);
                         var d = curve.Pole(i).SquareDistance(p);
