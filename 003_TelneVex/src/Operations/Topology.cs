@@ -417,7 +417,7 @@ namespace TelneVex.Operations
 			TopoDS_Shape initial = s;
 
 			TopoDS_Shape res = initial;
-			TopAbs_ShapeEnum tse = initial.ShapeType();
+			TopAbs_ShapeEnum initialType = initial.ShapeType();
 			bool valid = IsValidShape(initial);
 
 			if(!valid)
@@ -438,36 +438,36 @@ namespace TelneVex.Operations
 
 			if(!valid)
 			{
-				TopoDS_Shape r2 = res;
+				TopoDS_Shape wireFixInput = res;
 
 				// Wire gap repair is attempted only when the original shape was a solid or a
 				// shell.
-				switch(tse)
+				switch(initialType)
 				{
 					case TopAbs_ShapeEnum.TopAbs_SOLID:
 					case TopAbs_ShapeEnum.TopAbs_SHELL:
-						ShapeFix_Wireframe fixWF = new ShapeFix_Wireframe(r2);
+						ShapeFix_Wireframe fixWF = new ShapeFix_Wireframe(wireFixInput);
 						if(fixWF.FixWireGaps())
 						{
 							res = fixWF.Shape();
 							valid = IsValidShape(res);
 
-							brepHistory.Merge(ConvertToHistory(fixWF, r2));
+							brepHistory.Merge(ConvertToHistory(fixWF, wireFixInput));
 						}
 						break;
 				}
 			}
 
-			TopAbs_ShapeEnum tfix = res.ShapeType();
+			TopAbs_ShapeEnum resultType = res.ShapeType();
 			// A repair that changed the shape type is not accepted as it stands, because callers
 			// expect the original type back.
-			if(tfix != tse)
+			if(resultType != initialType)
 			{
-				if(tfix == TopAbs_ShapeEnum.TopAbs_COMPOUND)
+				if(resultType == TopAbs_ShapeEnum.TopAbs_COMPOUND)
 				{
 					// When the repair produced a compound, the first sub shape of the original
 					// type is taken from it.
-					TopExp_Explorer i = new TopExp_Explorer(res, tse);
+					TopExp_Explorer i = new TopExp_Explorer(res, initialType);
 					while(i.More())
 					{
 						res = i.Current();
@@ -477,7 +477,7 @@ namespace TelneVex.Operations
 
 				// If no sub shape of the original type was found, every repair is discarded and
 				// validity is checked again on the initial shape.
-				if(res.ShapeType() != tse)
+				if(res.ShapeType() != initialType)
 				{
 					res = initial;
 				}
@@ -896,8 +896,7 @@ namespace TelneVex.Operations
 		/// </summary>
 		public static bool IsBSpline(TopoDS_Edge e)
 		{
-			bool r = GetCurveType(e, out GeomAbs_CurveType ct) && ct == GeomAbs_CurveType.GeomAbs_BSplineCurve;
-			return r;
+			return GetCurveType(e, out GeomAbs_CurveType ct) && ct == GeomAbs_CurveType.GeomAbs_BSplineCurve;
 		}
 
 		/// <summary>
@@ -905,8 +904,7 @@ namespace TelneVex.Operations
 		/// </summary>
 		public static bool IsOffsetCurve(TopoDS_Edge e)
 		{
-			bool r = GetCurveType(e, out GeomAbs_CurveType ct) && ct == GeomAbs_CurveType.GeomAbs_OffsetCurve;
-			return r;
+			return GetCurveType(e, out GeomAbs_CurveType ct) && ct == GeomAbs_CurveType.GeomAbs_OffsetCurve;
 		}
 
 		/// <summary>
@@ -927,9 +925,7 @@ namespace TelneVex.Operations
 		public static Obj3DContainer GetWithInstances(Obj3D o)
 		{
 			// An object without components is treated as a list holding only itself.
-			var comps = o.HasComponents() ? new List<Obj3D>(o.Components) : new List<Obj3D> { o };
-
-			var res = comps;
+			var res = o.HasComponents() ? new List<Obj3D>(o.Components) : new List<Obj3D> { o };
 
 			// The count is taken before the loop, so only instances of the starting objects are
 			// added and appended entries are not expanded again.
