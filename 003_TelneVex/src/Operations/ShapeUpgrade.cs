@@ -10,10 +10,10 @@ namespace TelneVex.Operations
             var ret = new Obj3DContainer();
             foreach(var c in container.ComponentsRecursive)
             {
-                var w = DivideClosedFaces(c);
-                if(w.HasShape)
+                var divided = DivideClosedFaces(c);
+                if(divided.HasShape)
                 {
-                    ret.AddComponent2(w, false);
+                    ret.AddComponent2(divided, false);
                 }
             }
             return ret;
@@ -37,9 +37,9 @@ namespace TelneVex.Operations
                         // name.
                         if(o is Obj3D_Face)
                         {
-                            foreach(var executablefacet in ret)
+                            foreach(var face in ret)
                             {
-                                executablefacet.RenameBy(o);
+                                face.RenameBy(o);
                             }
                         }
                         else if(o is IFaces)
@@ -50,7 +50,7 @@ namespace TelneVex.Operations
                             history.Merge(divider.GetContext().History());
                             history.Merge(ret.BRepHistory);
 
-                            GeometryMapping.MapPropertiesOfModified(history, (Obj3DContainer)o, (Obj3DContainer)ret);
+                            GeometryMapping.MapPropertiesOfModified(history, o, ret);
                         }
                     }
                 }
