@@ -48,7 +48,7 @@ namespace TelneVex.Operations
 
             // Caches the section operation so its options can be set; valid only because this
             // class always runs the section operation.
-            Sectioner = (BRepAlgoAPI_Section)(object)operation;
+            Sectioner = (BRepAlgoAPI_Section)operation;
 
             Sectioner.ComputePCurveOn1(ComputePCurveOn1);
             Sectioner.ComputePCurveOn2(ComputePCurveOn2);
