@@ -54,10 +54,10 @@ namespace TelneVex.Operations
             // higher value has been needed (rather at the contour edges of the fillet, too ambitious with low values), we do two is better than just one
             if (!redo)
             {
-                Topology.GetToleranceMax(result, out double tol1);
+                Topology.GetToleranceMax(result, out double maxTol);
                 // The sewn shape needing more than the requested tolerance also triggers the
                 // second run.
-                if (tol1 > tol)
+                if (maxTol > tol)
                 {
                     redo = true;
                 }
