@@ -69,8 +69,7 @@ namespace TelneVex.Operations
 
         private double GetValue(double x, double y, int ix, int iy)
         {
-            var pnt = _plate.EvaluateDerivative(new gp.gp_XY(x, y), ix, iy);
-            return pnt.Z();
+            return _plate.EvaluateDerivative(new gp.gp_XY(x, y), ix, iy).Z();
         }
 
         /// <summary>
