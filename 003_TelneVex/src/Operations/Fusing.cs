@@ -27,26 +27,26 @@ namespace TelneVex.Operations
             if (all.ComponentCount > 1)
             {
                 // The first object is the argument and all others are tools of the fuse.
-                var lo1 = new TopTools_ListOfShape();
+                var arguments = new TopTools_ListOfShape();
                 if (all[0].HasShape)
                 {
-                    lo1.Append(all[0].Shape);
+                    arguments.Append(all[0].Shape);
                 }
 
-                var lo2 = new TopTools_ListOfShape();
+                var tools = new TopTools_ListOfShape();
                 for (int i = 1; i < all.ComponentCount; i++) // also don't collect undefined shape (geom obj)
                 {
                     if (all[i].HasShape)
                     {
-                        lo2.Append(all[i].Shape);
+                        tools.Append(all[i].Shape);
                     }
                 }
 
                 // Needs at least one shape on each side; otherwise the result stays null.
-                if (lo1.Size() > 0 && lo2.Size() > 0) // else attempt would crash
+                if (arguments.Size() > 0 && tools.Size() > 0) // else attempt would crash
                 {
                     result = Topology.CreateObj3D(
-                        DoOperation(BOPAlgo_Operation.BOPAlgo_FUSE, lo1, lo2), true, false, false, false);
+                        DoOperation(BOPAlgo_Operation.BOPAlgo_FUSE, arguments, tools), true, false, false, false);
                     // Face properties of the inputs are carried onto the fused result.
                     MapFaceProperties(all, result);
                 }
