@@ -587,8 +587,7 @@ namespace TelneVex.Operations
             }
 
             // there are valid solutions, but each with problems. choose the best one (the one with the smallest tolerance resulting from fillet operation).
-            var sorted = SortGeomQuality(filletconfigs);
-            filleter = sorted.First().Filleter;
+            filleter = SortGeomQuality(filletconfigs).First().Filleter;
             return true;
         }
 
