@@ -145,9 +145,7 @@ namespace TelneVex.Operations
 
             // The shape is pruned before it is wrapped, so the returned object is the pruned shell
             // or solid.
-            TopoDS_Shape result = Topology.PruneShell(this.sweep.Shape());
-
-            return Topology.CreateObj3D(result, true, false, false, false);
+            return Topology.CreateObj3D(Topology.PruneShell(this.sweep.Shape()), true, false, false, false);
         }
 
         #endregion 
