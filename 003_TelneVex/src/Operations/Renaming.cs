@@ -89,15 +89,15 @@ namespace TelneVex.Operations
 
             Action<Obj3DContainer> addAllFaces = (aGeomWithFaces) =>
             {                
-                result.Components.AddRange(((IFaces)(object)aGeomWithFaces).Faces.Components);
+                result.Components.AddRange(((IFaces)aGeomWithFaces).Faces.Components);
             };
             Obj3DContainer geometryContainer;
             // A single Obj3D that has its own shape is wrapped in a one-item container, so the
             // loop below treats it as the only component instead of iterating its children.
-            if((object)geometry is Obj3D && ((Obj3D)(object)geometry).HasShape)
+            if(geometry is Obj3D && ((Obj3D)geometry).HasShape)
             {
                 geometryContainer = new Obj3DContainer();
-                geometryContainer.Components.Add((Obj3D)(object)geometry);
+                geometryContainer.Components.Add((Obj3D)geometry);
             }
             else
             {
@@ -108,9 +108,9 @@ namespace TelneVex.Operations
             {
                 // A component with faces contributes its faces, not itself, so renaming matches at
                 // face level; its own shape is then not added.
-                if ((object)component is IFaces)
+                if (component is IFaces)
                 {
-                    addAllFaces((Obj3DContainer)(object)component);
+                    addAllFaces(component);
                 }
                 else if(component.HasShape)
                 {
@@ -125,16 +125,16 @@ namespace TelneVex.Operations
                     {
                         Obj3D original = component.Copies[i].Original;
                         Obj3D copy = Topology.CreateObj3D(component.Copies[i].Shape, true, false, false, false);
-                        if ((object)copy is IFaces)
+                        if (copy is IFaces)
                         {
-                            ((IFaces)(object)copy).Faces.RenameComponentsAccordingOriginalIndex(((IFaces)(object)original).Faces);
-                            foreach (Obj3D item in ((IFaces)(object)copy).Faces)
+                            ((IFaces)copy).Faces.RenameComponentsAccordingOriginalIndex(((IFaces)original).Faces);
+                            foreach (Obj3D item in ((IFaces)copy).Faces)
                             {
                                 // The suffix starts at 1 so it stays distinct from the uncopied
                                 // original; the first copy gets i + 1 = 1, the third gets 3.
                                 item.AddNameIndex(i + 1);
                             }
-                            addAllFaces((Obj3DContainer)(object)copy);
+                            addAllFaces(copy);
                         }
                         else
                         {
