@@ -18,10 +18,10 @@ namespace TelneVex.Analyses
           internal static bool CalcLinearProps( TopoDS_Shape s, out double length )
           {
                GProp_GProps props;
-               bool isNull = GetShapeProps( s, BRepGProp.BRepGProp.LinearProperties, out props );
+               bool isNotNull = GetShapeProps( s, BRepGProp.BRepGProp.LinearProperties, out props );
 
                length = props.Mass();
-               return isNull;
+               return isNotNull;
           }
 
           /// <summary>
@@ -30,10 +30,10 @@ namespace TelneVex.Analyses
           internal static bool CalcSurfaceProps( TopoDS_Shape s, out double area )
           {
                GProp_GProps props;
-               bool isNull = GetShapeProps( s, BRepGProp.BRepGProp.SurfaceProperties, out props );
+               bool isNotNull = GetShapeProps( s, BRepGProp.BRepGProp.SurfaceProperties, out props );
 
                area = props.Mass();
-               return isNull;
+               return isNotNull;
           }
 
           /// <summary>
@@ -53,7 +53,7 @@ namespace TelneVex.Analyses
                                                 out double Ix, out double Iy, out double Iz )
           {
                GProp_GProps props;
-               bool isNull = GetShapeProps( s, BRepGProp.BRepGProp.VolumeProperties, out props );
+               bool isNotNull = GetShapeProps( s, BRepGProp.BRepGProp.VolumeProperties, out props );
 
                volume = props.Mass();
                centerOfMass = props.CentreOfMass();
@@ -63,7 +63,7 @@ namespace TelneVex.Analyses
                Ix = props.MomentOfInertia( new gp_Ax1( centerOfMass, new gp_Dir( 1, 0, 0 ) ) );
                Iy = props.MomentOfInertia( new gp_Ax1( centerOfMass, new gp_Dir( 0, 1, 0 ) ) );
                Iz = props.MomentOfInertia( new gp_Ax1( centerOfMass, new gp_Dir( 0, 0, 1 ) ) );
-               return isNull;
+               return isNotNull;
           }
 
           /// <summary>
