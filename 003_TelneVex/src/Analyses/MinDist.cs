@@ -177,7 +177,7 @@ namespace TelneVex.Analyses
 
                // The delegates are chosen once for the requested side, so the code below works for
                // both shapes.
-               Func<int, BRepExtrema.BRepExtrema_SupportType> satisfiesSupportType = GetInputShapeFunc<Func<int, BRepExtrema.BRepExtrema_SupportType>>( inputShape, extrema.SupportTypeShape1, extrema.SupportTypeShape2 );
+               Func<int, BRepExtrema.BRepExtrema_SupportType> getSupportType = GetInputShapeFunc<Func<int, BRepExtrema.BRepExtrema_SupportType>>( inputShape, extrema.SupportTypeShape1, extrema.SupportTypeShape2 );
                Func<int, TopoDS_Shape> getSupportOnShape = GetInputShapeFunc<Func<int, TopoDS_Shape>>( inputShape, extrema.SupportOnShape1, extrema.SupportOnShape2 );
                ParOnEdge getParOnEdgeS = GetInputShapeFunc<ParOnEdge>( inputShape, extrema.ParOnEdgeS1, extrema.ParOnEdgeS2 );
                TopoDS_Shape shape = inputShape == InputShape.Shape1 ? shape1 : shape2;
@@ -186,7 +186,7 @@ namespace TelneVex.Analyses
 
                double result = 0;
 
-               BRepExtrema.BRepExtrema_SupportType type = satisfiesSupportType( solutionNb );
+               BRepExtrema.BRepExtrema_SupportType type = getSupportType( solutionNb );
                if( type == BRepExtrema.BRepExtrema_SupportType.BRepExtrema_IsVertex )
                {
                     // A vertex solution has no edge parameter from the library, so it is read from
@@ -207,7 +207,7 @@ namespace TelneVex.Analyses
           {
                #region FUNCTION POINTERS FOR SHAPE SWITCH
 
-               Func<int, BRepExtrema.BRepExtrema_SupportType> satisfiesSupportType = GetInputShapeFunc<Func<int, BRepExtrema.BRepExtrema_SupportType>>( inputShape, extrema.SupportTypeShape1, extrema.SupportTypeShape2 );
+               Func<int, BRepExtrema.BRepExtrema_SupportType> getSupportType = GetInputShapeFunc<Func<int, BRepExtrema.BRepExtrema_SupportType>>( inputShape, extrema.SupportTypeShape1, extrema.SupportTypeShape2 );
                Func<int, gp_Pnt> getPointOn = GetInputShapeFunc<Func<int, gp_Pnt>>( inputShape, GetPointOn1, GetPointOn2 );
                ParOnFace getParOnFaceS = GetInputShapeFunc<ParOnFace>( inputShape, extrema.ParOnFaceS1, extrema.ParOnFaceS2 );
                TopoDS_Shape shape = inputShape == InputShape.Shape1 ? shape1 : shape2;
@@ -217,7 +217,7 @@ namespace TelneVex.Analyses
                double u = -1.0;
                double v = -1.0;
 
-               BRepExtrema.BRepExtrema_SupportType type = satisfiesSupportType( solutionNb );
+               BRepExtrema.BRepExtrema_SupportType type = getSupportType( solutionNb );
                // For vertex and edge solutions the library gives no UV, so the point is mapped
                // back onto the face surface.
                if( type == BRepExtrema.BRepExtrema_SupportType.BRepExtrema_IsVertex ||
@@ -230,7 +230,7 @@ namespace TelneVex.Analyses
                     // The surface is moved by the face location so that it matches the point in
                     // world coordinates.
                     if( !L.IsIdentity() )
-                         S = (Geom_Surface)Geom_Surface.DownCast( S.Transformed( L.Transformation() ) );
+                         S = Geom_Surface.DownCast( S.Transformed( L.Transformation() ) );
                     // Points more than 0.001 from the surface are not accepted.
                     if( !GeomLib.GeomLib_Tool.Parameters( S, getPointOn( solutionNb ), 0.001, ref u, ref v ) )
                          throw new Exception(
@@ -284,16 +284,16 @@ namespace TelneVex.Analyses
                bool parallel = s1.ShapeType() == TopAbs.TopAbs_ShapeEnum.TopAbs_COMPOUND ||
                                s2.ShapeType() == TopAbs.TopAbs_ShapeEnum.TopAbs_COMPOUND;
 
-               BRepExtrema.BRepExtrema_DistShapeShape maxDist = new BRepExtrema.BRepExtrema_DistShapeShape();
-               maxDist.LoadS1( s1 );
-               maxDist.LoadS2( s2 );
+               BRepExtrema.BRepExtrema_DistShapeShape distShapeShape = new BRepExtrema.BRepExtrema_DistShapeShape();
+               distShapeShape.LoadS1( s1 );
+               distShapeShape.LoadS2( s2 );
 
-               maxDist.SetMultiThread( parallel );
+               distShapeShape.SetMultiThread( parallel );
                // The deflection is set to the tolerance, so the accuracy of the result follows the
                // requested closeness.
-               maxDist.SetDeflection( tolerance );
+               distShapeShape.SetDeflection( tolerance );
                // Returns false when the computation fails, not only when the shapes are far apart.
-               return maxDist.Perform() && maxDist.Value() <= tolerance;
+               return distShapeShape.Perform() && distShapeShape.Value() <= tolerance;
           }
 
           private enum InputShape
