@@ -19,10 +19,7 @@ namespace TelneVex.Analyses
           /// </summary>
           public bool SetData( Obj3D_Edge c1, Obj3D_Edge c2 )
           {
-               TopoDS_Edge e1 = c1.TopoDS_Edge;
-               TopoDS_Edge e2 = c2.TopoDS_Edge;
-
-               return SetData( e1, e2 );
+               return SetData( c1.TopoDS_Edge, c2.TopoDS_Edge );
           }
 
           internal bool SetData( TopoDS_Edge e1, TopoDS_Edge e2 )
