@@ -47,12 +47,12 @@ public class IGESExporter : ListBasedExporter {
 				if (finder.FindTypedTransient(mapper, IGESData_IGESEntity.TypeOf(), output)) {
 					IGESData_IGESEntity igesEntity = IGESData_IGESEntity.DownCast(output);
 					TCollection_HAsciiString name = GetExportName(o.CaptionPath);
-					IGESBasic_Name name2 = new IGESBasic_Name();
+					IGESBasic_Name nameProperty = new IGESBasic_Name();
 					// The name property is added to the model too, otherwise it is not written to
 					// the file.
-					name2.Init(1, name);
-					igesEntity.AddProperty(name2);
-					model.AddEntity(name2);
+					nameProperty.Init(1, name);
+					igesEntity.AddProperty(nameProperty);
+					model.AddEntity(nameProperty);
 				}
 			}
         }
