@@ -14,8 +14,7 @@ public class IGESImporter : Importer {
             if (reader.ReadFile(filePath) == IFSelect.IFSelect_ReturnStatus.IFSelect_RetDone &&
                 reader.TransferRoots() > 0) {
                 res = true;
-                var shape = reader.OneShape();
-                ImportedObjects.Shape = shape;
+                ImportedObjects.Shape = reader.OneShape();
                 
                 // The base result is ignored; true is returned once the transfer worked.
                 base.Import();
