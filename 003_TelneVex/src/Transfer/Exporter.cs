@@ -78,8 +78,7 @@ public abstract class ListBasedExporter : Exporter {
 		base.PrepareExportObjects();
 		// Wraps the filtered list so instances can be expanded, then filters again because
 		// expansion can bring in inactive or hidden objects.
-		var voc = new Obj3D{Components = objects};
-		objects = Operations.Topology.GetWithInstances(voc).Components;
+		objects = Operations.Topology.GetWithInstances(new Obj3D{Components = objects}).Components;
 		Filter();
 	}
 }
