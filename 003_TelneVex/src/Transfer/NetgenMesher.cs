@@ -200,8 +200,7 @@ public class NetgenMesher {
 			}
 		}
 
-		foreach (Obj3D vocF in faces) {
-			var f = vocF;
+		foreach (Obj3D f in faces) {
 			HashSet<int> criticalMeshedTriaIndicies = new HashSet<int>();
 			foreach (TopoDS_Face face in Operations.Topology.DeriveFaces(f.Shape,false)) {
 				if (!mapOfInvalidFaces.Contains(face)) {
@@ -225,11 +224,11 @@ public class NetgenMesher {
 
 						for (int nb = 1; nb <= prefabTriangulation.NbTriangles(); nb++) {
 							// This is the unit triangle vector of one triangle
-							gp_Vec trknd = postprocessor.GetNormalOfTriangle(nb);
+							gp_Vec triaNormal = postprocessor.GetNormalOfTriangle(nb);
 							foreach(int neig in postprocessor.GetNeighborTrianglesOfTriangle(nb)) {
 								// Neighbouring normals more than 170° apart (π − π/18) mark both
 								// triangles as folded.
-								if (trknd.Angle(postprocessor.GetNormalOfTriangle(neig)) > Math.PI - Math.PI / 18.0) {
+								if (triaNormal.Angle(postprocessor.GetNormalOfTriangle(neig)) > Math.PI - Math.PI / 18.0) {
 									criticalMeshedTriaIndicies.Add(nb);
 									criticalMeshedTriaIndicies.Add(neig);
 								}
