@@ -34,11 +34,11 @@ namespace TelneVex.Transfer {
 			// The first time an instance root is met, it is written together with its instances as
 			// one anonymous group and removed so it is not expanded again.
 			if (_instanceRoots.Contains(o)) {
-				Obj3D o2 = o.GetInstances(true);
-				o2.Components.Insert(0, o);
-				o2.AnonymousState =  AnonymousState.SelfOnly;
+				Obj3D instanceGroup = o.GetInstances(true);
+				instanceGroup.Components.Insert(0, o);
+				instanceGroup.AnonymousState =  AnonymousState.SelfOnly;
 				_instanceRoots.Remove(o);
-				o = o2;
+				o = instanceGroup;
 			}
 
 			if (o.AnonymousState == AnonymousState.SelfOnly || o.AnonymousState == AnonymousState.SelfAndComponents) {
