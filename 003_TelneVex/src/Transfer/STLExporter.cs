@@ -232,25 +232,25 @@ namespace TelneVex.Transfer
 
             // Binary STL layout: an 80-byte header, a 4-byte triangle count, then 50 bytes per
             // triangle (12 floats plus a 2-byte attribute).
-            int size1 = 80;
-            int size2 = bNbTris.Length;
-            int size3 = 50;
+            int headerSize = 80;
+            int countSize = bNbTris.Length;
+            int triangleSize = 50;
             // Example: 10 triangles give 80 + 4 + 500 = 584 bytes.
-            var result = new byte[size1 + size2 + size3 * nbTris];
+            var result = new byte[headerSize + countSize + triangleSize * nbTris];
 
             int pos = 0;
 
             // Header
             var header = Encoding.ASCII.GetBytes("STL exported by DaldeVo");
             // Longer header text is cut at 80 bytes; the rest of the header stays zero.
-            for (int i = 0; i < header.Length && i < size1; i++)
+            for (int i = 0; i < header.Length && i < headerSize; i++)
                 result[pos + i] = header[i];
-            pos += size1;
+            pos += headerSize;
 
             // Number of triangles
             for (int i = 0; i < bNbTris.Length; i++)
                 result[pos + i] = bNbTris[i];
-            pos += size2;
+            pos += countSize;
 
             foreach (var tri in triangles)
             {
