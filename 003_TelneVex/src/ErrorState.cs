@@ -19,7 +19,7 @@ namespace TelneVex
 		/// </summary>
 		Propagated,
 		/// <summary>
-		/// Nonfatal error. Only TopoLoc_Location for transform couldn't be created. On call tests Shape.IsNull().
+		/// Nonfatal error. Only TopLoc_Location for transform couldn't be created. On call tests Shape.IsNull().
 		/// </summary>
 		NoError,
 	}

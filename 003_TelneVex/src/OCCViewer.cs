@@ -541,8 +541,8 @@ namespace TelneVex
         {
             // Angles are measured from the drag start, not from the last move, at 400 pixels per
             // radian. Screen Y grows downward, so the up/down sign is inverted.
-            double leftRight = (double)(screenX - this._xRotStart) / 400.0;
-            double upDown = (double)(this._yRotStart - screenY) / 400.0;
+            double leftRight = (screenX - this._xRotStart) / 400.0;
+            double upDown = (this._yRotStart - screenY) / 400.0;
             PerformHandlingImmediateUpdate(
                 () => 
                 { 
@@ -905,11 +905,11 @@ namespace TelneVex
                         // first fills the height, and if that is too wide it fills the width
                         // instead. The result is centred.
                         int printHeight = e.MarginBounds.Height;
-                        int printWidth = (int)((double)printHeight * window.Ratio());
+                        int printWidth = (int)(printHeight * window.Ratio());
                         if (printWidth > e.MarginBounds.Width)
                         {
                             printWidth = e.MarginBounds.Width;
-                            printHeight = (int)((double)printWidth / window.Ratio());
+                            printHeight = (int)(printWidth / window.Ratio());
                         }
                         int left = e.MarginBounds.X + (e.MarginBounds.Width - printWidth) / 2;
                         int top = e.MarginBounds.Y + (e.MarginBounds.Height - printHeight) / 2;
@@ -971,7 +971,7 @@ namespace TelneVex
             window.Size(ref width, ref height);
             // round width to make it dividable by 4 (because of OCC bug regarding width=1366 and height=768 with ratio=1.7791687...)
             width = (width / 4) * 4;
-            height = (int)((double)width / window.Ratio());
+            height = (int)(width / window.Ratio());
             return GetViewImage(new Size(width, height));
         }
 

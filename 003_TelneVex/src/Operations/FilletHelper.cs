@@ -199,7 +199,7 @@ namespace TelneVex.Operations
             out List<gp_Pnt2d> urpairs)
         {
 
-            // >>> WARNING: This method is difficult to understand as it must deal with quite some special cases. It seemed unnecessary elegant to try to rewrite it and provide a simpler solution, since POCC's method RelativeAbscissa() returns relative abscissa and not relative abscissa w.r.t. start vertice of whole contour. Therefore, specific methods in this algorithm take abscissa boundaries into account for queried objects, and convert the passed possibly shifted abscissa boundaries to standard boundaries in the end, in order to create a proper [u; r] distribution.
+            // >>> WARNING: This method is difficult to understand as it must deal with quite some special cases. It seemed unnecessary elegant to try to rewrite it and provide a simpler solution, since OCC's method RelativeAbscissa() returns relative abscissa and not relative abscissa w.r.t. start vertice of whole contour. Therefore, specific methods in this algorithm take abscissa boundaries into account for queried objects, and convert the passed possibly shifted abscissa boundaries to standard boundaries in the end, in order to create a proper [u; r] distribution.
 
             urpairs = new List<gp_Pnt2d>();
 
