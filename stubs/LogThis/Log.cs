@@ -1,5 +1,5 @@
 // Stand-in for the LogThis logging library: each call writes one line, level and message, to the
-// standard error stream. Its enums are TelneVex's own (003_TelneVex/src/LogThis/ExternalEnums.cs).
+// standard error stream. Its enums are TelneVex's own (TelneVex/src/LogThis/ExternalEnums.cs).
 using System;
 
 namespace LogThis
